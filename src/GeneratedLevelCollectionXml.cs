@@ -1,0 +1,24 @@
+using System.Xml;
+
+public class GeneratedLevelCollectionXml
+{
+	private static string[] _xmls = new string[]{"<LevelCollection floor='1X' name='Alternative Beginnings' menuTheme='EverdearHard' >  <ShopInfo_Floor description='Can you beat this\nalternative first floor of 30\nsuper hard levels?' thumb='EverdearHard' displayName='Alternative\nBeginnings' price='100' spriteMapFile='' nameInSpriteMap=''/>  <Levels>    <D001 />    <D002 />    <D003 />    <D004 />    <D005 />    <D006 />    <D007 />    <D008 />    <D009 />    <D010 />    <D011 />    <D012 />    <D013 />    <D014 />    <D015 />    <D016 />    <D017 />    <D018 />    <D019 />    <D020 />    <D021 />    <D022 />    <D023 />    <D024 />    <D025 />    <D026 />    <D027 />    <D028 />    <D029 />    <D030 />  </Levels>  </LevelCollection>"	,"<LevelCollection floor='4' name='Danger Zone' menuTheme='SewerHard' >  <ShopInfo_Floor description='Survive the treacherous\nturmoil in 30 super hard\nlevels of flame and\nlaser bonanza!' thumb='SewerHard' displayName='Danger Zone' price='100' spriteMapFile='' nameInSpriteMap=''/>  <Levels>    <E001 />    <E002 />    <E003 />    <E004 />    <E005 />    <E006 />    <E007 />    <E008 />    <E009 />    <E010 />    <E011 />    <E012 />    <E013 />    <E014 />\t<E015 />    <E016 />    <E017 />    <E018 />    <E019 />    <E020 />    <E021 />    <E022 />    <E023 />    <E024 />    <E025 />    <E026 />    <E027 />    <E028 />    <E029 />\t<E030 />  </Levels>  </LevelCollection>"	,"<LevelCollection floor='1' standard='true' name='Tumble Beginnings' menuTheme='Everdear'>    <ShopInfo_Floor description='This set of 30 levels should\nbe good practice for any\naspiring tumblerer.' spriteMapFile='' nameInSpriteMap='' displayName='Tumble\nBeginnings' price='100' thumb='Everdear'/>  <Levels>    <A001introduction />    <A002firstTilting />    <A003 />    <A004 />    <A005 />    <A006firstHinges />    <A007 />    <A008 />    <A009 />    <A010firstBreakable />    <A011firstLasers />    <A012 />    <A013 />    <A014firstSwitch />    <A015firstBoss />    <A016Lou />    <A017 />    <A018 />    <A019 />    <A020firstCages />    <A021 />    <A022 />    <A023 />    <A024 />    <A025 />    <A026 />    <A027firstMotors />    <A028 />    <A029Milo />    <A030 />  </Levels>  </LevelCollection>"	,"<LevelCollection floor='2' standard='true' name='Fire in da house' menuTheme='Retro'>  <ShopInfo_Floor description='What&apos;s going on in the\nkitchen? Check out this set\nof 30 levels to find out!' spriteMapFile='' nameInSpriteMap='' displayName='Fire in\nda house' price='100' thumb='Retro'/>  <Levels>    <B001Ravi />    <B002FirstFire />    <B003 />    <B004 />    <B005Ravi />    <B006 />    <B007 />    <B008 />    <B009 />    <B010 />    <B011 />    <B012 />    <B013Milo />    <B014 />    <B015 />    <B016 />    <B017Milo />    <B018 />    <B019Ravi />    <B020Milo />    <B021 />    <B022Milo />    <B023 />    <B024 />    <B025 />    <B026 />    <B027 />    <B028 />    <B029 />    <B030 />  </Levels>  </LevelCollection>"	,"<LevelCollection floor='3' standard='true' name='Askewer sewer' menuTheme='Sewer'>  <ShopInfo_Floor description='What&apos;s a sewer doing in the\nbuilding? Dr. Bubblegum\nhas really turned this floor\nof 30 levels upside-down!' spriteMapFile='' nameInSpriteMap='' displayName='Askewer sewer' price='100' thumb='Sewer'/>  <Levels>    <C001 />    <C002 />    <C003Milo />    <C004 />    <C005Lou />    <C006 />    <C007 />    <C008 />    <C009 />    <C010 />    <C011Lou />    <C012Lou />    <C013Ravi />    <C014Ravi />    <C015 />    <C016 />    <C017Milo />    <C018 />    <C019 />    <C020 />    <C021 />    <C022 />    <C023 />    <C024 />    <C025 />    <C026Lou />    <C027Milo />    <C028 />    <C029 />    <C030 />  </Levels></LevelCollection>"	,"<LevelCollection floor='0' name='Lite' menuTheme='EverdearLite' lite='true'>  <ShopInfo_Floor description='' thumb='' displayName='' price='' spriteMapFile='' nameInSpriteMap=''/>  <Levels>    <Lite001 />    <Lite002 />    <Lite003 />    <Lite004 />    <Lite005 />    <Lite006 />    <Lite007 />    <Lite008 />    <Lite009 />    <Lite010 />    <Lite011 />    <Lite012 />    <Lite013 />    <Lite014 />    <Lite015 />  </Levels>  </LevelCollection>"
+};
+	
+    static XmlDocument[] _xmlDocuments; 	//An array of xmlDocuments (built lazily/as needed)
+	public static string[] _files = new string[]{"altfloor1", "dangerzonefloor", "floor1", "floor2", "floor3", "liteFloor1"};
+    public static XmlDocument[] xmlDocuments{
+    	get{
+	        if(_xmlDocuments==null){
+				int numLCs = _xmls.Length;
+	  		    _xmlDocuments = new XmlDocument[numLCs];
+    	
+	    		for(int i=0; i<numLCs; i++){
+					_xmlDocuments[i] = new XmlDocument();
+					_xmlDocuments[i].LoadXml(_xmls[i]);
+				}
+			}
+			return _xmlDocuments;
+		}
+    }
+}

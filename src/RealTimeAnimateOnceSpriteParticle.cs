@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public class RealTimeAnimateOnceSpriteParticle : AnimateOnceSpriteParticle
+{
+    protected override float deltaTime
+    {
+        get { return RealTime.deltaTime; }
+    }
+}

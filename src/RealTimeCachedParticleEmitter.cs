@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public class RealTimeCachedParticleEmitter : CachedParticleEmitter
+{
+    protected override float deltaTime
+    {
+        get { return RealTime.deltaTime; }
+    }
+}

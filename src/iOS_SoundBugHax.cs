@@ -1,0 +1,11 @@
+using UnityEngine;
+
+public class iOS_SoundBugHax : MonoBehaviour 
+{
+
+    public void Start() {
+        enabled = false;
+	    DestroyImmediate(this);
+	}
+	
+}

@@ -1,0 +1,10 @@
+using UnityEngine;
+
+public class PauseButton : ClickableItem {
+	
+	
+	protected override void select()
+	{		
+		Pause.pause();
+	}
+}
