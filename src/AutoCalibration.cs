@@ -1,6 +1,7 @@
 using System.Collections;
 using System.Diagnostics;
 using UnityEngine;
+using Debug = UnityEngine.Debug;
 
 public class AutoCalibration {
 	public bool IsCurrentlyStabil { get; private set; }

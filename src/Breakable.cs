@@ -162,7 +162,7 @@ public class Breakable : MonoBehaviour
         // fall & explode effect
         _destroyedEffect.emit(transform.position); 
 		
-		_playsSoundsScript.PlayHookedRandomSound(false, PlaysSoundsAdvanced.HookTimeUpdateFunc.STANDARD, DestructionSoundDone, SoundCat);
+		_playsSoundsScript.PlayHookedRandomSound(false, PlaysSoundsAdvanced.HookTimeUpdateFunc.STANDARD, DestructionSoundDone, SoundCat, true);
     }
     
     private void DisableAllColliders()

@@ -34,6 +34,17 @@ public class GeneratedBackgroundSpriteXml
   <Sprite name='dustParticle' left='291' bottom='115' width='40' height='43' />
   <Sprite name='smokeParticle' left='340' bottom='114' width='38' height='42' />
   <Sprite name='hit' left='144' bottom='138' width='70' height='70' />
+  <Sprite name='solidEverdear' left='0' bottom='900' width='64' height='64' />
+  <Sprite name='solidRetro' left='64' bottom='900' width='64' height='64' />
+  <Sprite name='solidSewer' left='128' bottom='900' width='64' height='64' />
+  <Sprite name='attributeEverdear' left='192' bottom='900' width='64' height='64' />
+  <Sprite name='attributeRetro' left='256' bottom='900' width='64' height='64' />
+  <Sprite name='attributeSewer' left='320' bottom='900' width='64' height='64' />
+  <Sprite name='wallpaperEverdear' left='384' bottom='900' width='64' height='64' />
+  <Sprite name='wallpaperRetro' left='448' bottom='900' width='64' height='64' />
+  <Sprite name='wallpaperSewer' left='512' bottom='900' width='64' height='64' />
+  <Sprite name='wallpaperBack' left='576' bottom='900' width='64' height='64' />
+  <Sprite name='solidWhite' left='640' bottom='900' width='8' height='8' />
   <TileMap name='bricks' char='1' tileWidth='40' tileHeight='40'>
     <NoEdge left='2' bottom='820' />
     <UpRightDownLeftEdge left='45' bottom='820' />

@@ -360,7 +360,7 @@ public sealed class LevelUpdater : MonoBehaviour
 			{
 				foreach(PlaysSoundsAdvanced playsSoundsAdvanced in soundsAdvanced)
 				{
-					if(playsSoundsAdvanced._soundType == PlaysSoundsAdvanced.SoundType.LOOPING)
+					if(playsSoundsAdvanced._soundType == PlaysSounds.SoundType.LOOPING)
 					{
 						playsSoundsAdvanced.EndLooping();
 					}

@@ -19,7 +19,8 @@ public class PlaysSounds : MonoBehaviour {
 		SFX,
 		
 		//Used for music - muted by the music option
-		MUSIC
+		MUSIC,
+		LOOPING
 	}
 	
 	/*

@@ -3,7 +3,6 @@ using System.Collections;
 using System.Collections.Generic;
 using PreviewLabs;
 using UnityEngine;
-using NativePluginSocial;
 using PlayerPrefs = PreviewLabs.PlayerPrefs;
 
 //-----------------------------------------------------------------------------

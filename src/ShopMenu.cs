@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Collections;
-using Util;
+using static Util;
 using UnityEngine;
 using PreviewLabs;
 

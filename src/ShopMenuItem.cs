@@ -1,7 +1,7 @@
 using System;
 using UnityEngine;
 using PreviewLabs;
-using Util;
+using static Util;
 
 /// <summary>
 /// A component you add to your visual ShopMenuItem representation that is clicked upon

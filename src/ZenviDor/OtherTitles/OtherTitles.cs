@@ -614,7 +614,7 @@ namespace ZenviDor.OtherTitles
 		/// </summary>
 		private static Dictionary<string, string> imagesNeededForDownload = new Dictionary<string, string>(); //what images in this dictionary we need to download
 
-		private static ZenviDor.OtherTitles.OtherTitles_Spotlight _spotLightData = null; //the data for showing a spotlight button if the player hasn't downloaded this one already
+		private static OtherTitles_Spotlight _spotLightData = null; //the data for showing a spotlight button if the player hasn't downloaded this one already
 		#endregion
 	}
 }

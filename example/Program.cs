@@ -1,0 +1,40 @@
+// The start of the game: the example program that does the engine player's part. Settings:
+//   --data DIR   the data folder (Application.persistentDataPath; default ./data)
+//   --web DIR    the web folder that WWW reads as the network (default: none, no network)
+//   --scene NAME the scene to start at (default: the first scene, the intro movies)
+// Then it reads typed commands on stdin (see README.md).
+using System;
+using System.IO;
+
+public static class Program
+{
+	public static int Main(string[] args)
+	{
+		string data = Path.Combine(Directory.GetCurrentDirectory(), "data"), web = null, scene = Host.FirstScene;
+		for (int i = 0; i + 1 < args.Length; i += 2)
+		{
+			if (args[i] == "--data")
+				data = args[i + 1];
+			else if (args[i] == "--web")
+				web = args[i + 1];
+			else if (args[i] == "--scene")
+				scene = args[i + 1];
+		}
+		var host = new Host(Console.Out, data, web);
+		host.Start(scene);
+		string line;
+		while ((line = Console.ReadLine()) != null)
+		{
+			try
+			{
+				if (!host.Execute(line))
+					break;
+			}
+			catch (ArgumentException e)
+			{
+				Console.WriteLine("error: " + e.Message);
+			}
+		}
+		return 0;
+	}
+}

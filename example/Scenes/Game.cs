@@ -1,0 +1,10 @@
+// The Game scene.
+using UnityEngine;
+
+public static partial class Scenes
+{
+	static void Game()
+	{
+		Common();
+	}
+}

@@ -1,0 +1,10 @@
+// The Menu scene.
+using UnityEngine;
+
+public static partial class Scenes
+{
+	static void Menu()
+	{
+		Common();
+	}
+}

@@ -1,0 +1,300 @@
+// Engine stand-in: time, input, screen, camera, application, resources, log, device, attributes.
+// The clock is simulated and stepped by the host; input is set by the host.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+
+namespace UnityEngine
+{
+	public static class Time
+	{
+		public static float timeScale = 1f;
+		public static float time { get; private set; }
+		public static float deltaTime { get; private set; }
+		public static float smoothDeltaTime { get { return deltaTime; } }
+		public static float fixedDeltaTime { get { return Engine.frameStep * timeScale; } set { } }
+		public static float realtimeSinceStartup { get; private set; }
+		public static int frameCount { get; private set; }
+		internal static float levelLoadTime;
+		public static float timeSinceLevelLoad { get { return time - levelLoadTime; } }
+
+		internal static void Advance(float step)
+		{
+			frameCount++;
+			deltaTime = step * timeScale;
+			time += deltaTime;
+			realtimeSinceStartup += step;
+		}
+		internal static void MovieShown(float seconds) { realtimeSinceStartup += seconds; }
+		internal static void Reset()
+		{
+			timeScale = 1f;
+			time = deltaTime = realtimeSinceStartup = levelLoadTime = 0f;
+			frameCount = 0;
+		}
+	}
+
+	public struct AccelerationEvent
+	{
+		public Vector3 acceleration;
+		public float deltaTime;
+	}
+
+	public static class Input
+	{
+		static readonly bool[] buttons = new bool[3], down = new bool[3], up = new bool[3];
+		static readonly HashSet<KeyCode> keys = new HashSet<KeyCode>(), keysDown = new HashSet<KeyCode>(), keysUp = new HashSet<KeyCode>();
+		public static Vector3 mousePosition;
+		public static Vector3 acceleration = new Vector3(0f, -1f, 0f);
+
+		// ---- the host's side ----
+		/// <summary>Presses or releases a mouse button (the down/up edges show in the next frame).</summary>
+		public static void SetMouseButton(int button, bool pressed)
+		{
+			if (pressed && !buttons[button])
+				down[button] = true;
+			if (!pressed && buttons[button])
+				up[button] = true;
+			buttons[button] = pressed;
+		}
+		public static void SetKey(KeyCode key, bool pressed)
+		{
+			if (pressed && keys.Add(key))
+				keysDown.Add(key);
+			if (!pressed && keys.Remove(key))
+				keysUp.Add(key);
+		}
+		internal static void BeginFrame() { }
+		internal static void EndFrame()
+		{
+			Array.Clear(down, 0, 3);
+			Array.Clear(up, 0, 3);
+			keysDown.Clear();
+			keysUp.Clear();
+		}
+		internal static void Reset()
+		{
+			EndFrame();
+			Array.Clear(buttons, 0, 3);
+			keys.Clear();
+			mousePosition = Vector3.zero;
+			acceleration = new Vector3(0f, -1f, 0f);
+		}
+
+		// ---- the scripts' side ----
+		public static bool GetMouseButton(int button) { return buttons[button]; }
+		public static bool GetMouseButtonDown(int button) { return down[button]; }
+		public static bool GetMouseButtonUp(int button) { return up[button]; }
+		public static bool GetKey(KeyCode key) { return keys.Contains(key); }
+		public static bool GetKeyDown(KeyCode key) { return keysDown.Contains(key); }
+		public static bool GetKeyUp(KeyCode key) { return keysUp.Contains(key); }
+		public static int accelerationEventCount { get { return 1; } }
+		public static AccelerationEvent GetAccelerationEvent(int index) { return new AccelerationEvent { acceleration = acceleration, deltaTime = Time.deltaTime }; }
+	}
+
+	public enum KeyCode { None, Backspace = 8, Return = 13, Escape = 27, Space = 32, UpArrow = 273, DownArrow = 274, RightArrow = 275, LeftArrow = 276, Menu = 319 }
+
+	public static class SleepTimeout
+	{
+		public const int NeverSleep = -1;
+		public const int SystemSetting = -2;
+	}
+
+	public static class Screen
+	{
+		public static int width = 960;
+		public static int height = 640;
+		public static int sleepTimeout = SleepTimeout.SystemSetting;
+	}
+
+	public class Camera : Behaviour
+	{
+		public bool orthographic = true;
+		public float orthographicSize = 5f;
+		public Color backgroundColor = Color.black;
+		public Rect rect = new Rect(0f, 0f, 1f, 1f);
+		public float depth;
+		public int cullingMask = -1;
+
+		public static Camera main
+		{
+			get
+			{
+				foreach (GameObject go in Engine.objects)
+					if (go.activeInHierarchy && go.tag == "MainCamera")
+					{
+						var c = go.GetComponent<Camera>();
+						if (c != null && c.enabled)
+							return c;
+					}
+				return null;
+			}
+		}
+		public float aspect { get { return (Screen.width * rect.width) / (Screen.height * rect.height); } }
+		float UnitsPerPixel { get { return orthographicSize * 2f / (Screen.height * rect.height); } }
+
+		public Vector3 ScreenToWorldPoint(Vector3 p)
+		{
+			float u = UnitsPerPixel;
+			Vector3 local = new Vector3((p.x - Screen.width * (rect.x + rect.width / 2f)) * u, (p.y - Screen.height * (rect.y + rect.height / 2f)) * u, p.z);
+			return transform.position + transform.rotation * local;
+		}
+		public Vector3 WorldToScreenPoint(Vector3 p)
+		{
+			float u = UnitsPerPixel;
+			Vector3 local = Quaternion.Inverse(transform.rotation) * (p - transform.position);
+			return new Vector3(local.x / u + Screen.width * (rect.x + rect.width / 2f), local.y / u + Screen.height * (rect.y + rect.height / 2f), local.z);
+		}
+		public Ray ScreenPointToRay(Vector3 p)
+		{
+			Vector3 origin = ScreenToWorldPoint(new Vector3(p.x, p.y, 0f));
+			return new Ray(origin, transform.forward);
+		}
+	}
+
+	public enum NetworkReachability { NotReachable, ReachableViaCarrierDataNetwork, ReachableViaLocalAreaNetwork }
+	public enum RuntimePlatform { Android = 11 }
+
+	public class AsyncOperation : YieldInstruction
+	{
+		public bool isDone { get { return Application.loadedLevelName == scene; } }
+		internal string scene;
+		public float progress { get { return isDone ? 1f : 0f; } }
+	}
+
+	public static class Application
+	{
+		public static string loadedLevelName { get; internal set; }
+		public static bool isPlaying { get { return true; } }
+		public static bool isEditor { get { return false; } }
+		public static RuntimePlatform platform { get { return RuntimePlatform.Android; } }
+		/// <summary>The data folder: set by the host (a setting); the current folder's "data" by default.</summary>
+		public static string persistentDataPath = Path.Combine(Directory.GetCurrentDirectory(), "data");
+		public static NetworkReachability internetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
+
+		public static void LoadLevel(string name) { Engine.RequestScene(name); }
+		public static AsyncOperation LoadLevelAsync(string name)
+		{
+			Engine.RequestScene(name);
+			return new AsyncOperation { scene = name };
+		}
+		public static void OpenURL(string url)
+		{
+			Engine.openedUrls.Add(url);
+			Engine.log("OpenURL " + url);
+		}
+		public static void Quit()
+		{
+			Engine.quitRequested = true;
+			Engine.log("Quit");
+		}
+	}
+
+	public static class Resources
+	{
+		internal static readonly Dictionary<string, Object> assets = new Dictionary<string, Object>();
+
+		/// <summary>The host registers what Load and LoadAssetAtPath serve.</summary>
+		public static void Register(string path, Object asset) { assets[path] = asset; }
+
+		/// <summary>The host may make an asset on demand for a path it has not registered (null: missing).</summary>
+		public static Func<string, Object> resolver;
+
+		public static Object Load(string path)
+		{
+			Object o;
+			if (!assets.TryGetValue(path, out o) && resolver != null && (o = resolver(path)) != null)
+				assets[path] = o;
+			return o;
+		}
+		public static Object Load(string path, Type type)
+		{
+			Object o = Load(path);
+			if (o is GameObject go && !type.IsInstanceOfType(o) && typeof(Component).IsAssignableFrom(type))
+				return go.GetComponent(type);
+			return type.IsInstanceOfType(o) ? o : null;
+		}
+		public static T Load<T>(string path) where T : Object { return Load(path, typeof(T)) as T; }
+		public static Object LoadAssetAtPath(string path, Type type) { return Load(path, type); }
+		public static void UnloadUnusedAssets() { }
+	}
+
+	public static class Debug
+	{
+		public static void Log(object message) { Engine.log(message == null ? "Null" : message.ToString()); }
+		public static void Log(object message, Object context) { Log(message); }
+		public static void LogWarning(object message) { Log("Warning: " + message); }
+		public static void LogWarning(object message, Object context) { LogWarning(message); }
+		public static void LogError(object message) { Log("Error: " + message); }
+		public static void LogError(object message, Object context) { LogError(message); }
+		public static void DrawLine(Vector3 a, Vector3 b, Color c) { }
+		public static void DrawRay(Vector3 a, Vector3 d, Color c) { }
+		public static void Break() { }
+	}
+
+	public static class StackTraceUtility
+	{
+		public static string ExtractStackTrace() { return Environment.StackTrace; }
+	}
+
+	public enum FullScreenMovieControlMode { Full, Minimal, CancelOnInput, Hidden }
+	public enum FullScreenMovieScalingMode { None, AspectFit, AspectFill, Fill }
+
+	/// <summary>The device: a movie "plays" (it is reported) and returns once played.</summary>
+	public static class Handheld
+	{
+		public static readonly List<string> moviesPlayed = new List<string>();
+		/// <summary>How long a movie plays: the real clock runs on while the engine's frames wait.</summary>
+		public static float movieLength = 3f;
+		public static bool PlayFullScreenMovie(string path, Color bgColor, FullScreenMovieControlMode controlMode, FullScreenMovieScalingMode scalingMode)
+		{
+			moviesPlayed.Add(path);
+			Engine.log("Movie " + path);
+			Time.MovieShown(movieLength);
+			return true;
+		}
+	}
+
+	public class WaitForSeconds : YieldInstruction
+	{
+		internal float seconds;
+		public WaitForSeconds(float seconds) { this.seconds = seconds; }
+	}
+	public class WaitForFixedUpdate : YieldInstruction { }
+	public class WaitForEndOfFrame : YieldInstruction { }
+
+	public static class LayerMask
+	{
+		static readonly string[] names = { "Default", "TransparentFX", "Ignore Raycast", "", "Water", "" };
+		static readonly Dictionary<int, string> layers = names.Select((n, i) => new { n, i }).ToDictionary(x => x.i, x => x.n);
+
+		/// <summary>The host names a layer.</summary>
+		public static void SetLayerName(int layer, string name) { layers[layer] = name; }
+		public static int NameToLayer(string name)
+		{
+			foreach (var pair in layers)
+				if (pair.Value == name)
+					return pair.Key;
+			return -1;
+		}
+		public static string LayerToName(int layer)
+		{
+			string n;
+			return layers.TryGetValue(layer, out n) ? n : "";
+		}
+	}
+
+	[AttributeUsage(AttributeTargets.Class, AllowMultiple = true)]
+	public class RequireComponent : Attribute
+	{
+		public Type m_Type0, m_Type1, m_Type2;
+		public RequireComponent(Type t) { m_Type0 = t; }
+		public RequireComponent(Type t, Type t1) { m_Type0 = t; m_Type1 = t1; }
+		public RequireComponent(Type t, Type t1, Type t2) { m_Type0 = t; m_Type1 = t1; m_Type2 = t2; }
+	}
+	[AttributeUsage(AttributeTargets.Field | AttributeTargets.Property)] public class HideInInspector : Attribute { }
+	[AttributeUsage(AttributeTargets.Field)] public class SerializeField : Attribute { }
+	[AttributeUsage(AttributeTargets.Class)] public class ExecuteInEditMode : Attribute { }
+	[AttributeUsage(AttributeTargets.Class)] public class AddComponentMenu : Attribute { public AddComponentMenu(string menu) { } }
+}

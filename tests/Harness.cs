@@ -1,0 +1,81 @@
+// Test helpers: run the example as a player does (a fresh process, typed commands, its own data folder),
+// or set up the engine stand-in in this process for the rule tests.
+using System;
+using System.Diagnostics;
+using System.IO;
+using UnityEngine;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+public static class Harness
+{
+	public static string NewDataFolder()
+	{
+		string dir = Path.Combine(Path.GetTempPath(), "game-tests", Guid.NewGuid().ToString("N"));
+		Directory.CreateDirectory(dir);
+		return dir;
+	}
+
+	/// <summary>Runs the example with the commands on its stdin; returns what it printed.</summary>
+	public static string Play(string data, string options, params string[] commands)
+	{
+		string dll = typeof(Host).Assembly.Location;
+		var info = new ProcessStartInfo("dotnet", "\"" + dll + "\" --data \"" + data + "\" " + options)
+		{
+			RedirectStandardInput = true,
+			RedirectStandardOutput = true,
+			RedirectStandardError = true,
+			UseShellExecute = false,
+			WorkingDirectory = data,
+		};
+		using (Process p = Process.Start(info))
+		{
+			var error = p.StandardError.ReadToEndAsync();
+			foreach (string c in commands)
+				p.StandardInput.WriteLine(c);
+			p.StandardInput.WriteLine("quit");
+			p.StandardInput.Close();
+			string output = p.StandardOutput.ReadToEnd();
+			Assert.True(p.WaitForExit(120000), "the example did not end");
+			return output + error.Result;
+		}
+	}
+
+	/// <summary>A fresh engine in this process with its data folder (a program start).</summary>
+	public static string FreshEngine()
+	{
+		string data = NewDataFolder();
+		Engine.Reset();
+		Application.persistentDataPath = data;
+		PreviewLabs.PlayerPrefs.Reload();
+		return data;
+	}
+
+	/// <summary>The saved prefs as the file holds them.</summary>
+	public static string PrefsFile(string data) { return File.ReadAllText(Path.Combine(data, "PlayerPrefs.txt")); }
+}
+
+/// <summary>A second start of the program in this process: the scripts and the stand-ins loaded afresh
+/// (their static state new), reading the same data folder.</summary>
+public class Restart : System.Runtime.Loader.AssemblyLoadContext
+{
+	readonly string _dir = Path.GetDirectoryName(typeof(SaveSystem).Assembly.Location);
+
+	public Restart(string data) : base(true)
+	{
+		Type app = LoadFromAssemblyName(new System.Reflection.AssemblyName("Stubs")).GetType("UnityEngine.Application");
+		app.GetField("persistentDataPath").SetValue(null, data);
+	}
+
+	protected override System.Reflection.Assembly Load(System.Reflection.AssemblyName name)
+	{
+		return name.Name == "Stubs" || name.Name == "Game" ? LoadFromAssemblyPath(Path.Combine(_dir, name.Name + ".dll")) : null;
+	}
+
+	/// <summary>Calls a static method of the scripts in the restarted program.</summary>
+	public object Call(string type, string method, params object[] args)
+	{
+		return LoadFromAssemblyName(new System.Reflection.AssemblyName("Game")).GetType(type).GetMethod(method).Invoke(null, args);
+	}
+}
