@@ -1,0 +1,10 @@
+// The level objects' prefabs: the other types.
+using UnityEngine;
+
+public static partial class Scenes
+{
+	static Transform MorePrefab(LevelObjectType type)
+	{
+		return null;
+	}
+}
