@@ -15,6 +15,8 @@ public class Host
 	public Host(TextWriter output, string dataFolder, string webFolder)
 	{
 		_out = output;
+		CultureInfo.DefaultThreadCurrentCulture = CultureInfo.InvariantCulture;
+		CultureInfo.CurrentCulture = CultureInfo.InvariantCulture;
 		Engine.Reset();
 		Engine.log = line => _out.WriteLine(line);
 		Engine.sceneLoaded = name => _out.WriteLine("scene " + name);
