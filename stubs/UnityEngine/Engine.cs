@@ -200,6 +200,7 @@ namespace UnityEngine
 			quitRequested = false;
 			Time.Reset();
 			Input.Reset();
+			Random.seed = 1;
 			Resources.assets.Clear();
 			Physics.gravity = new Vector3(0f, -9.81f, 0f);
 			Physics.ignored.Clear();

@@ -515,7 +515,7 @@ namespace UnityEngine
 	// The engine's shared random number generator; setting seed restarts it so a sequence can be repeated.
 	public static class Random
 	{
-		static int _seed = Environment.TickCount;
+		static int _seed = 1;
 		static System.Random _generator = new System.Random(_seed);
 
 		public static int seed
