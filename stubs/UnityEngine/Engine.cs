@@ -18,6 +18,7 @@ namespace UnityEngine
 		static readonly Dictionary<string, MethodInfo> methods = new Dictionary<string, MethodInfo>();
 		static readonly List<Contact> contacts = new List<Contact>();
 		static string pendingScene;
+		static float fixedTime;
 		static bool loadingScene;
 
 		/// <summary>The simulated length of one frame (and of one physics step), in seconds.</summary>
@@ -130,9 +131,11 @@ namespace UnityEngine
 		{
 			Time.Advance(frameStep);
 			Input.BeginFrame();
-			if (Time.timeScale > 0f)
+			for (fixedTime += Time.deltaTime; fixedTime >= Time.fixedDeltaTime - 1e-6f && Time.fixedDeltaTime > 0f; fixedTime -= Time.fixedDeltaTime)
 			{
+				Time.inFixedStep = true;
 				ForLive(b => Call(b, "FixedUpdate", null));
+				Time.inFixedStep = false;
 				foreach (Contact c in contacts.ToArray())
 				{
 					if (!c.a || !c.b)
@@ -197,6 +200,7 @@ namespace UnityEngine
 			scenes.Clear();
 			openedUrls.Clear();
 			pendingScene = null;
+			fixedTime = 0f;
 			quitRequested = false;
 			Time.Reset();
 			Input.Reset();

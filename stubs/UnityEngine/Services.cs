@@ -11,9 +11,12 @@ namespace UnityEngine
 	{
 		public static float timeScale = 1f;
 		public static float time { get; private set; }
-		public static float deltaTime { get; private set; }
-		public static float smoothDeltaTime { get { return deltaTime; } }
-		public static float fixedDeltaTime { get { return Engine.frameStep * timeScale; } set { } }
+		static float frameDelta;
+		internal static bool inFixedStep;
+		/// <summary>The frame's scaled step (in a physics step, the physics step).</summary>
+		public static float deltaTime { get { return inFixedStep ? fixedDeltaTime : frameDelta; } }
+		public static float smoothDeltaTime { get { return frameDelta; } }
+		public static float fixedDeltaTime = 0.02f;
 		public static float realtimeSinceStartup { get; private set; }
 		public static int frameCount { get; private set; }
 		internal static float levelLoadTime;
@@ -22,15 +25,16 @@ namespace UnityEngine
 		internal static void Advance(float step)
 		{
 			frameCount++;
-			deltaTime = step * timeScale;
-			time += deltaTime;
+			frameDelta = step * timeScale;
+			time += frameDelta;
 			realtimeSinceStartup += step;
 		}
 		internal static void MovieShown(float seconds) { realtimeSinceStartup += seconds; }
 		internal static void Reset()
 		{
 			timeScale = 1f;
-			time = deltaTime = realtimeSinceStartup = levelLoadTime = 0f;
+			fixedDeltaTime = 0.02f;
+			time = frameDelta = realtimeSinceStartup = levelLoadTime = 0f;
 			frameCount = 0;
 		}
 	}
