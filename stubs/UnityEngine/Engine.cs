@@ -130,7 +130,6 @@ namespace UnityEngine
 		public static void Step()
 		{
 			Time.Advance(frameStep);
-			Input.BeginFrame();
 			for (fixedTime += Time.deltaTime; fixedTime >= Time.fixedDeltaTime - 1e-6f && Time.fixedDeltaTime > 0f; fixedTime -= Time.fixedDeltaTime)
 			{
 				Time.inFixedStep = true;

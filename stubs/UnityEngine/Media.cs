@@ -109,7 +109,9 @@ namespace UnityEngine
 	public static class GUI
 	{
 		public static Color color = Color.white;
-		public static void Label(Rect position, string text) { }
+		/// <summary>The labels drawn (nothing is drawn: they are kept).</summary>
+		public static readonly List<string> labels = new List<string>();
+		public static void Label(Rect position, string text) { labels.Add(text); }
 	}
 
 	public class AudioClip : Object
@@ -157,7 +159,6 @@ namespace UnityEngine
 			pausedLeft = -1f;
 			Engine.Played(this);
 		}
-		public void Play(ulong delay) { Play(); }
 		public void PlayOneShot(AudioClip c) { PlayOneShot(c, 1f); }
 		public void PlayOneShot(AudioClip c, float volumeScale) { Engine.Played(this, c); }
 		public void Stop()

@@ -69,7 +69,6 @@ namespace UnityEngine
 			if (!pressed && keys.Remove(key))
 				keysUp.Add(key);
 		}
-		internal static void BeginFrame() { }
 		internal static void EndFrame()
 		{
 			Array.Clear(down, 0, 3);
@@ -208,10 +207,13 @@ namespace UnityEngine
 		public static Object Load(string path)
 		{
 			Object o;
-			if (!assets.TryGetValue(path, out o) && resolver != null && (o = resolver(path)) != null)
-				assets[path] = o;
+			if (assets.TryGetValue(path, out o) || made.TryGetValue(path, out o))
+				return o;
+			if (resolver != null && (o = resolver(path)) != null)
+				made[path] = o;
 			return o;
 		}
+		static readonly Dictionary<string, Object> made = new Dictionary<string, Object>();
 		public static Object Load(string path, Type type)
 		{
 			Object o = Load(path);
@@ -221,7 +223,8 @@ namespace UnityEngine
 		}
 		public static T Load<T>(string path) where T : Object { return Load(path, typeof(T)) as T; }
 		public static Object LoadAssetAtPath(string path, Type type) { return Load(path, type); }
-		public static void UnloadUnusedAssets() { }
+		/// <summary>Forgets the assets made on demand (they are made again when loaded).</summary>
+		public static void UnloadUnusedAssets() { made.Clear(); }
 	}
 
 	public static class Debug
@@ -232,9 +235,6 @@ namespace UnityEngine
 		public static void LogWarning(object message, Object context) { LogWarning(message); }
 		public static void LogError(object message) { Log("Error: " + message); }
 		public static void LogError(object message, Object context) { LogError(message); }
-		public static void DrawLine(Vector3 a, Vector3 b, Color c) { }
-		public static void DrawRay(Vector3 a, Vector3 d, Color c) { }
-		public static void Break() { }
 	}
 
 	public static class StackTraceUtility
