@@ -130,10 +130,11 @@ namespace UnityEngine
 		public static void Step()
 		{
 			Time.Advance(frameStep);
+			ForLive(StartOnce);
 			for (fixedTime += Time.deltaTime; fixedTime >= Time.fixedDeltaTime - 1e-6f && Time.fixedDeltaTime > 0f; fixedTime -= Time.fixedDeltaTime)
 			{
 				Time.inFixedStep = true;
-				ForLive(b => Call(b, "FixedUpdate", null));
+				ForLive(b => { if (b.started) Call(b, "FixedUpdate", null); });
 				Time.inFixedStep = false;
 				foreach (Contact c in contacts.ToArray())
 				{
@@ -147,14 +148,7 @@ namespace UnityEngine
 				}
 				Resume(r => r.wait is WaitForFixedUpdate);
 			}
-			ForLive(b =>
-			{
-				if (!b.started)
-				{
-					b.started = true;
-					Call(b, "Start", null);
-				}
-			});
+			ForLive(StartOnce);
 			ForLive(b => { if (b.started) Call(b, "Update", null); });
 			Resume(r => !(r.wait is WaitForFixedUpdate) && !(r.wait is WaitForEndOfFrame));
 			ForLive(b => { if (b.started) Call(b, "LateUpdate", null); });
@@ -175,6 +169,16 @@ namespace UnityEngine
 				string name = pendingScene;
 				pendingScene = null;
 				LoadScene(name);
+			}
+		}
+
+		/// <summary>Start runs once, before the behaviour's first FixedUpdate or Update.</summary>
+		static void StartOnce(MonoBehaviour b)
+		{
+			if (!b.started)
+			{
+				b.started = true;
+				Call(b, "Start", null);
 			}
 		}
 
