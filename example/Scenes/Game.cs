@@ -247,10 +247,29 @@ public static partial class Scenes
 				go.transform.position = new Vector3(0f, 0f, -8f);
 				Sprite(go, "helpScreen")._drawLayer = 80;
 				Text(go.transform, "Topic", help);
-				Add<HelpScreen>(go);
+				if (help == "firstTilting")
+					TiltChoice(go);
+				else
+					Add<HelpScreen>(go);
 				return go;
 			});
 		Resource("FloorClear/Default", FloorClear);
+	}
+
+	/// <summary>The tilting help: it asks for the control method (tilt or draw) and closes once one is chosen.</summary>
+	static void TiltChoice(GameObject go)
+	{
+		SendMessageButton tilt = Button<SendMessageButton>(go.transform, "Tilt", "buttonTilt", -1.5f, -1.5f);
+		SendMessageButton draw = Button<SendMessageButton>(go.transform, "Draw", "buttonDraw", 1.5f, -1.5f);
+		tilt._message = "ClickedTilt";
+		draw._message = "ClickedDraw";
+		PlaysSounds sound = Add<PlaysSounds>(go, p => p._soundCategory = "GUI");
+		Add<TiltHelpScreen>(go, h =>
+		{
+			h._tiltButton = Add<ScaleAnimation>(tilt.gameObject, a => a._maxOffset = 0f);
+			h._drawButton = Add<ScaleAnimation>(draw.gameObject, a => a._maxOffset = 0f);
+			h._soundPlayer = sound;
+		});
 	}
 
 	static GameObject FloorClear()
