@@ -25,12 +25,19 @@ public static partial class Scenes
 
 	static readonly Dictionary<string, GameObject> assetCache = new Dictionary<string, GameObject>();
 
-	/// <summary>An asset built once per program start (an engine reset destroys it) and served at a resource path.</summary>
-	static GameObject Resource(string path, Func<GameObject> build)
+	/// <summary>An asset built once per program start (an engine reset destroys it).</summary>
+	static GameObject Cached(string key, Func<GameObject> build)
 	{
 		GameObject go;
-		if (!assetCache.TryGetValue(path, out go) || !go)
-			assetCache[path] = go = build();
+		if (!assetCache.TryGetValue(key, out go) || !go)
+			assetCache[key] = go = build();
+		return go;
+	}
+
+	/// <summary>An asset served at a resource path.</summary>
+	static GameObject Resource(string path, Func<GameObject> build)
+	{
+		GameObject go = Cached(path, build);
 		if (go)
 			Resources.Register(path, go);
 		return go;
@@ -305,7 +312,7 @@ public static partial class Scenes
 	static CachedParticleEmitter Emitter(string sprite, Transform parent)
 	{
 		GameObject go = Obj(sprite, parent);
-		GameObject particle = Resource("Particles/" + sprite, () =>
+		GameObject particle = Cached("particle " + sprite, () =>
 		{
 			GameObject p = Asset(sprite);
 			Sprite(p, sprite, SpriteLayer.MAIN, "once")._drawLayer = 25;

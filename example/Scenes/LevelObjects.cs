@@ -147,13 +147,9 @@ public static partial class Scenes
 	static Transform LevelGraphicsPrefab()
 	{
 		GameObject go = Asset("LevelGraphics");
-		Add<LevelGraphics>(go, l =>
-		{
-			l._type = LevelObjectType.LEVEL_COLLISION_GRAPHICS;
-			l._attributes = new[] { LevelObjectAttribute.X, LevelObjectAttribute.Y, LevelObjectAttribute.OTHER };
-			l._upperLeftPosition = new Vector2(-6f, 4.5f);
-			l._helpScreen = "";
-		});
+		LevelGraphics graphics = Level<LevelGraphics>(go, LevelObjectType.LEVEL_COLLISION_GRAPHICS, LevelObjectAttribute.X, LevelObjectAttribute.Y, LevelObjectAttribute.OTHER);
+		graphics._upperLeftPosition = new Vector2(-6f, 4.5f);
+		graphics._helpScreen = "";
 		return go.transform;
 	}
 
@@ -165,13 +161,8 @@ public static partial class Scenes
 			t._spriteLayer = SpriteLayer.BACKGROUND;
 			t._drawLayer = -90;
 		});
-		Add<Wallpaper>(go, w =>
-		{
-			w._type = LevelObjectType.WALLPAPER;
-			w._attributes = new[] { LevelObjectAttribute.X, LevelObjectAttribute.Y, LevelObjectAttribute.SCALE_X, LevelObjectAttribute.SCALE_Y,
-				LevelObjectAttribute.SPRITE_NAME, LevelObjectAttribute.OTHER };
-			w._backgroundSpriteName = "wallpaperBack";
-		});
+		Level<Wallpaper>(go, LevelObjectType.WALLPAPER, LevelObjectAttribute.X, LevelObjectAttribute.Y, LevelObjectAttribute.SCALE_X, LevelObjectAttribute.SCALE_Y,
+			LevelObjectAttribute.SPRITE_NAME, LevelObjectAttribute.OTHER)._backgroundSpriteName = "wallpaperBack";
 		return go.transform;
 	}
 }
