@@ -26,7 +26,17 @@ public static class Program
 		}
 		var host = new Host(Console.Out, data, web);
 		if (level != null)
-			Host.ChooseLevel(level);
+		{
+			try
+			{
+				Host.ChooseLevel(level);
+			}
+			catch (ArgumentException e)
+			{
+				Console.WriteLine("error: " + e.Message);
+				return 1;
+			}
+		}
 		host.Start(scene);
 		string line;
 		while ((line = Console.ReadLine()) != null)

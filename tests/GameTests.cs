@@ -67,16 +67,17 @@ public class GameTests
 	public void J7_ATapJumpsAWallKnocksBackTiltIsCalibratedASwipeJumpsAndADrawnDragSetsGravity()
 	{
 		string output = Harness.Play(Harness.NewDataFolder(), Level1,
-			"tilt -0.5 0 -0.8", "wait 3", "click Block(Clone)", "wait 0.1", "touch Player(Clone) Solid(Clone)#3", "show",
-			"tilt -0.2 0 -0.8", "show", "tilt -0.5 -0.8 -0.6", "show", "wait 0.5", "drag -4.5 -3.5 2 0", "show");
+			"tilt -0.5 0 -0.8", "wait 3", "click Block(Clone)", "wait 0.1", "show", "drag -4.5 -3.5 -6.5 -3.5", "wait 0.1",
+			"touch Player(Clone) Solid(Clone)#3", "show", "tilt -0.2 0 -0.8", "show", "tilt -0.5 -0.8 -0.6", "show");
 		NoExceptions(output);
 		string[] shows = Shows(output);
 		Assert.Contains("ParDisplay/Jumps (-0.5, 4.38) text=\"1\"", shows[0]);
-		Assert.Contains("Player(Clone)/Sprite (-4.5, -3.5) sprite=? anim=knockBack", shows[0]);
-		Assert.Contains("sound Audio/Player/HitWall01 on Player(Clone)", output);
-		Assert.Contains("gravity (0, 9.81)", shows[1]);
-		Assert.Contains("gravity (9.81, 0)", shows[2]);
-		Assert.Contains("ParDisplay/Jumps (-0.5, 4.38) text=\"2\"", shows[3]);
+		Assert.Contains("Player(Clone)/Sprite (-4.5, -3.5) sprite=? anim=flying", shows[0]);
+		Assert.Contains("ParDisplay/Jumps (-0.5, 4.38) text=\"2\"", shows[1]); // a swipe jumps in flight, where a tap does not
+		Assert.Contains("sound Audio/Player/HitWall01 on Player(Clone)", shows[1]);
+		Assert.Contains("Player(Clone)/Sprite (-4.5, -3.5) sprite=? anim=knockBack", shows[1]);
+		Assert.Contains("gravity (0, 9.81)", shows[2]); // the calibration (x -0.5) turns x -0.2 into a tilt upwards
+		Assert.Contains("gravity (9.81, 0)", shows[3]);
 
 		string drawn = Harness.Play(SavedPrefs("b\tcontrolMethod\t0"), Level1, "wait 3", "show", "drag 0 0 0 3", "show");
 		NoExceptions(drawn);
@@ -182,5 +183,23 @@ public class GameTests
 		Assert.Contains("sound Audio/getready on GetReady\n", music);
 		Assert.Contains("sound Audio/Music/level1 on Music (muted)\n", music);
 		Assert.Contains("on FreeDamsel1\n", music);
+	}
+
+	[Fact]
+	public void TheParBonusGrowsWithEachJumpUnderParAndNoneOverIt()
+	{
+		var bonus = new[] { 2, 1, 0 }.Select(jumps => { LevelUpdater.CalcAndSetScore(1000, jumps, 1); return LevelUpdater.WeightedBonusScore; });
+		Assert.Equal(new[] { 0, 200, 300 }, bonus);
+	}
+
+	[Fact]
+	public void TheLevelOptionRefusesAFloorNotPlayableOrALevelNotOnIt()
+	{
+		Harness.FreshEngine();
+		LevelCollectionManager.Instance.ReloadCollections();
+		Assert.Throws<ArgumentException>(() => Host.ChooseLevel("floor1:0"));
+		Assert.Throws<ArgumentException>(() => Host.ChooseLevel("liteFloor1:15"));
+		Host.ChooseLevel("liteFloor1:14");
+		Assert.Equal("Lite015.xml", LevelLoader._levelToLoad);
 	}
 }
