@@ -62,7 +62,7 @@ public static partial class Scenes
 		GameObject pauseDialog = Obj("PauseMenu", null, 0f, 0f, -7f);
 		Sprite(pauseDialog, "dialogPause")._drawLayer = 60;
 		TextMesh pauseHighScore = Text(pauseDialog.transform, "HighScore", "0", 0f, 1.5f);
-		UnpauseButton unpause = Button<UnpauseButton>(pauseDialog.transform, "Unpause", "buttonUnpause", -2f, -1f);
+		Button<UnpauseButton>(pauseDialog.transform, "Unpause", "buttonUnpause", -2f, -1f);
 		RetryButton pauseRetry = Button<RetryButton>(pauseDialog.transform, "Retry", "buttonRetry", 0f, -1f);
 		Button<LevelMenuExitButton>(pauseDialog.transform, "Exit", "buttonMenu", 2f, -1f)._useFading = true;
 		pauseDialog.SetActive(false);
