@@ -20,6 +20,7 @@ public class Host
 		Engine.Reset();
 		Engine.log = line => _out.WriteLine(line);
 		Engine.sceneLoaded = name => _out.WriteLine("scene " + name);
+		Engine.soundPlayed = (source, clip) => _out.WriteLine("sound " + clip.name + (source.mute ? " (muted)" : ""));
 		Application.persistentDataPath = dataFolder;
 		Directory.CreateDirectory(dataFolder);
 		WWW.webFolder = webFolder;
@@ -43,7 +44,7 @@ public class Host
 		switch (a[0])
 		{
 			case "click":
-				Click(Find(a[1]));
+				Click(Find(string.Join(" ", a, 1, a.Length - 1)));
 				break;
 			case "drag":
 				Drag(new Vector3(F(a[1]), F(a[2]), 0f), new Vector3(F(a[3]), F(a[4]), 0f));

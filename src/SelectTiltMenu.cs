@@ -11,8 +11,8 @@ public class SelectTiltMenu : MonoBehaviour {
     public float _outsidePosition = 15.0f;
     public float _insidePosition = 1.0f;
     public bool _useGreyOut = true;
-    private EasySprite _btnTilt;
-	private EasySprite _btnDraw;
+    public EasySprite _btnTilt;
+	public EasySprite _btnDraw;
     private float _lightUpTimer;
     private Transform _selectedTransform;
     private TextMesh _selectedCaption;
