@@ -91,8 +91,9 @@ public static partial class Scenes
 	}
 
 	/// <summary>What every scene holds: the camera, RealTime, the SpriteLoader with a SpriteManager per layer,
-	/// the fade transition and the button clicker.</summary>
-	public static void Common()
+	/// the fade transition and the button clicker. A scene with page sliders adds the clicker itself after them
+	/// (a slider's press clears the button pressed before it in the frame).</summary>
+	public static void Common(bool clicker = true)
 	{
 		MainCamera();
 		Add<RealTime>(Obj("RealTime"));
@@ -108,7 +109,8 @@ public static partial class Scenes
 			t._sprite = fadeSprite;
 			t._fadeTime = 0.3f;
 		});
-		Add<ButtonClicker>(Obj("ButtonClicker"));
+		if (clicker)
+			Add<ButtonClicker>(Obj("ButtonClicker"));
 	}
 
 	// ---- what `show` prints of an object's sprites ----
