@@ -13,6 +13,7 @@ public static partial class Scenes
 		Add<TouchInput>(Obj("TouchInput"));
 		Add<GUISound>(Obj("GUISound"));
 		Add<ExitOnBack>(Obj("ExitOnBack"));
+		Add<AudioMuter>(Obj("AudioMuter"), m => m._muteThesePrefabs = new AudioSource[0]);
 		foreach (string theme in MenuThemes)
 		{
 			GameObject backdrop = Asset("CollectionFloor" + theme);
@@ -65,7 +66,6 @@ public static partial class Scenes
 		Add<TwitterOpener>(MenuButton(items.transform, "TwitterButton", "buttonTwitter", -5f, -4f));
 
 		LevelSelectMenu levelSelect = LevelSelect();
-		Options(items);
 
 		GameObject music = Obj("MenuMusic");
 		AudioSource musicSource = Add<AudioSource>(music, s =>
@@ -101,6 +101,7 @@ public static partial class Scenes
 		Add<Rate>(Obj("Rate"), r => r._menu = collectionMenu);
 		AddOtherTitlesMenu();
 		Add<ButtonClicker>(Obj("ButtonClicker"));
+		Options(items);
 	}
 
 	/// <summary>A tappable menu object with a sprite and a box.</summary>
@@ -222,7 +223,8 @@ public static partial class Scenes
 		return menu;
 	}
 
-	/// <summary>The options (opened by the options button among the menu items), the credits and the calibrate screen.</summary>
+	/// <summary>The options (opened by the options button among the menu items), the credits and the calibrate screen,
+	/// after the clicker: a tap that closes the credits is not also a tap on what lies beneath.</summary>
 	static void Options(GameObject items)
 	{
 		GameObject options = Obj("Options", null, 0f, 0f, -3f);
@@ -253,11 +255,13 @@ public static partial class Scenes
 
 		GameObject credits = Obj("Credits", null, 0f, 0f, -3f);
 		Sprite(credits, "dialogCredits");
+		Box(credits, 15f, 10f);
 		Text(credits.transform, "Text", "Made by the game's team. Tap to go back.");
 		credits.active = false;
 
 		GameObject calibrateScreen = Obj("CalibrateScreen", null, 0f, 0f, -4f);
 		Sprite(calibrateScreen, "dialogCalibrate");
+		Box(calibrateScreen, 15f, 10f);
 		Text(calibrateScreen.transform, "Caption", "Hold the device steady", 0f, 1f);
 		GameObject progress = Obj("ProgressBar", calibrateScreen.transform, 0f, -0.5f, -0.1f);
 		Sprite(progress, "transition");

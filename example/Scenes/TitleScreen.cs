@@ -9,6 +9,7 @@ public static partial class Scenes
 		Common();
 		Add<GUISound>(Obj("GUISound"));
 		Add<ExitOnBack>(Obj("ExitOnBack"));
+		Add<AudioMuter>(Obj("AudioMuter"), m => m._muteThesePrefabs = new AudioSource[0]);
 		AddSocialHookup();
 
 		GameObject background = Obj("Background", null, 0f, 0f, 5f);

@@ -178,11 +178,11 @@ namespace UnityEngine
 			}
 		}
 
-		/// <summary>Runs frames for the given simulated seconds (real time, whatever the time scale).</summary>
+		/// <summary>Runs frames for the given simulated seconds (real time, whatever the time scale); none after a quit.</summary>
 		public static void Run(float seconds)
 		{
 			int frames = Mathf.Max(1, Mathf.RoundToInt(seconds / frameStep));
-			for (int i = 0; i < frames; i++)
+			for (int i = 0; i < frames && !quitRequested; i++)
 				Step();
 		}
 
