@@ -38,10 +38,12 @@ public class Leaderboards : MonoBehaviour
 
     private static void RegisterToGamecenter(string leaderboardsId, int record)
     {
+        Social.ReportScore(record, leaderboardsId, null);
     }
 
     private static void RegisterToOpenfeint(string leaderboardsId, int record)
     {
+        PiecesSocial.Instance.ReportScore(record, leaderboardsId, null);
     }
 
     private static void CheckInstantiation()
@@ -72,6 +74,6 @@ public class Leaderboards : MonoBehaviour
 
 	private static void Setup()
 	{
-		Add(LeaderboardsId.TotalScore);
+		Add(LeaderboardsId.TotalScore, "grp.totalscore_g", "grp.totalscore_g");
 	}
 }
