@@ -20,6 +20,7 @@ public class Host
 		Engine.Reset();
 		Engine.log = line => _out.WriteLine(line);
 		Engine.sceneLoaded = name => _out.WriteLine("scene " + name);
+		Engine.soundPlayed = (source, clip) => _out.WriteLine("sound " + clip.name + " on " + Engine.PathOf(source.gameObject) + (source.mute ? " (muted)" : ""));
 		Application.persistentDataPath = dataFolder;
 		Directory.CreateDirectory(dataFolder);
 		WWW.webFolder = webFolder;
@@ -32,6 +33,20 @@ public class Host
 	{
 		Engine.LoadScene(scene);
 		Engine.Step();
+	}
+
+	/// <summary>Chooses the level the game scene plays, "FLOOR:INDEX" (a floor key and a level index), as the level
+	/// select does when a level is picked.</summary>
+	public static void ChooseLevel(string spec)
+	{
+		string[] a = spec.Split(':');
+		int index;
+		LevelCollection floor = LevelCollectionManager.Instance.GetLoadedFloors().FirstOrDefault(f => f.fileName == a[0]);
+		if (floor == null || a.Length != 2 || !int.TryParse(a[1], out index) || index < 0 || index >= floor.levelsCount)
+			throw new ArgumentException("no level " + spec);
+		LevelUpdater.currentLevel = index;
+		LevelUpdater._currentLevelCollectionKey = floor.fileName;
+		LevelLoader._levelToLoad = floor.getLevelName(index) + ".xml";
 	}
 
 	/// <summary>Runs one typed command; false when the program should end.</summary>

@@ -2,6 +2,8 @@
 //   --data DIR   the data folder (Application.persistentDataPath; default ./data)
 //   --web DIR    the web folder that WWW reads as the network (default: none, no network)
 //   --scene NAME the scene to start at (default: the first scene, the intro movies)
+//   --level FLOOR:INDEX the level the game scene plays (a floor key and a level index, e.g. liteFloor1:0),
+//                as the level select chooses it; used with --scene game
 // Then it reads typed commands on stdin (see README.md).
 using System;
 using System.IO;
@@ -10,7 +12,7 @@ public static class Program
 {
 	public static int Main(string[] args)
 	{
-		string data = Path.Combine(Directory.GetCurrentDirectory(), "data"), web = null, scene = Host.FirstScene;
+		string data = Path.Combine(Directory.GetCurrentDirectory(), "data"), web = null, scene = Host.FirstScene, level = null;
 		for (int i = 0; i + 1 < args.Length; i += 2)
 		{
 			if (args[i] == "--data")
@@ -19,8 +21,12 @@ public static class Program
 				web = args[i + 1];
 			else if (args[i] == "--scene")
 				scene = args[i + 1];
+			else if (args[i] == "--level")
+				level = args[i + 1];
 		}
 		var host = new Host(Console.Out, data, web);
+		if (level != null)
+			Host.ChooseLevel(level);
 		host.Start(scene);
 		string line;
 		while ((line = Console.ReadLine()) != null)

@@ -69,7 +69,8 @@ public class GeneratedSpriteXml
 			"getReady,tauntBubble 256 64",
 			"cutsceneDoctor,cutsceneObject 96 96",
 			"transition,blackBorder,solidBlack 8 8",
-			"pauseSymbol 18 18"
+			"pauseSymbol 18 18",
+			"getReadyGo 256 64 show:0:4"
 		},
 		new string[]{ // MENU: title screen, floors menu, level select
 			"wallSide1,wallSide2 64 256",

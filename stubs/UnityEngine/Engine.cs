@@ -130,9 +130,10 @@ namespace UnityEngine
 		{
 			Time.Advance(frameStep);
 			Input.BeginFrame();
+			ForLive(StartOnce);
 			if (Time.timeScale > 0f)
 			{
-				ForLive(b => Call(b, "FixedUpdate", null));
+				ForLive(b => { if (b.started) Call(b, "FixedUpdate", null); });
 				foreach (Contact c in contacts.ToArray())
 				{
 					if (!c.a || !c.b)
@@ -145,14 +146,7 @@ namespace UnityEngine
 				}
 				Resume(r => r.wait is WaitForFixedUpdate);
 			}
-			ForLive(b =>
-			{
-				if (!b.started)
-				{
-					b.started = true;
-					Call(b, "Start", null);
-				}
-			});
+			ForLive(StartOnce);
 			ForLive(b => { if (b.started) Call(b, "Update", null); });
 			Resume(r => !(r.wait is WaitForFixedUpdate) && !(r.wait is WaitForEndOfFrame));
 			ForLive(b => { if (b.started) Call(b, "LateUpdate", null); });
@@ -173,6 +167,16 @@ namespace UnityEngine
 				string name = pendingScene;
 				pendingScene = null;
 				LoadScene(name);
+			}
+		}
+
+		/// <summary>Start runs once, before the behaviour's first FixedUpdate or Update.</summary>
+		static void StartOnce(MonoBehaviour b)
+		{
+			if (!b.started)
+			{
+				b.started = true;
+				Call(b, "Start", null);
 			}
 		}
 
