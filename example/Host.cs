@@ -44,6 +44,9 @@ public class Host
 		LevelCollection floor = LevelCollectionManager.Instance.GetLoadedFloors().FirstOrDefault(f => f.fileName == a[0]);
 		if (floor == null || a.Length != 2 || !int.TryParse(a[1], out index) || index < 0 || index >= floor.levelsCount)
 			throw new ArgumentException("no level " + spec);
+		for (int i = 0; i < floor.levelsCount; i++)
+			SaveSystem.getLevelIsCleared(floor.fileName, i); // the level select reads every item's status before one is picked
+		GravityTumbler.SetUseTiltControls(PreviewLabs.PlayerPrefs.GetBool("controlMethod", true)); // the title screen's choice
 		LevelUpdater.currentLevel = index;
 		LevelUpdater._currentLevelCollectionKey = floor.fileName;
 		LevelLoader._levelToLoad = floor.getLevelName(index) + ".xml";
@@ -157,5 +160,6 @@ public class Host
 			line += Scenes.SpriteInfo(go);
 			_out.WriteLine(line);
 		}
+		_out.WriteLine(string.Format(CultureInfo.InvariantCulture, "gravity ({0:0.##}, {1:0.##})", Physics.gravity.x, Physics.gravity.y));
 	}
 }
