@@ -78,8 +78,8 @@ public class MenuTests
 		Assert.DoesNotContain("Exception", output);
 
 		string again = Harness.Play(data, "--scene menu", "wait 1", "click OptionsButton");
-		Assert.Contains("sound Audio/Music/Menu (muted)", again);
-		Assert.Contains("sound Audio/GUI/Button_Default (muted)", again);
+		Assert.Contains("sound Audio/Music/Menu on MenuMusic (muted)", again);
+		Assert.Contains("sound Audio/GUI/Button_Default on GUISound (muted)", again);
 	}
 
 	[Fact]
