@@ -1,6 +1,7 @@
 // The scenes before a level (J1-J5, J16, J17): the intro movies, the title screen, the options, the floors
 // menu and the level select, the link buttons and the quit, run through the example as a player does.
 using System.IO;
+using System.Linq;
 using System.Text.RegularExpressions;
 using UnityEngine;
 using UnityEngine.SocialPlatforms;
@@ -103,24 +104,45 @@ public class MenuTests
 	}
 
 	[Fact]
-	public void TheLevelSelectShowsGradesUnlocksInTurnPagesAndLoadsTheGame()
+	public void TheLevelSelectShowsGradesUnlocksInTurnPagesAndGoesBack()
 	{
 		string output = Harness.Play(DataWith("s\tnonStandardCollections\tfloor1\n", "s\tfloor1\t%:#-\n"), "--scene menu", "wait 1",
 			"click UpButton", "wait 1", "click LevelCollectionFloor(Clone)#2", "wait 2", "show",
-			"click RightButton", "wait 1", "show", "click LeftButton", "wait 1", "key Escape", "wait 1", "show",
-			"click LevelCollectionFloor(Clone)#2", "wait 2", "click LevelSelectItem(Clone)#3", "wait 1");
+			"click RightButton", "wait 1", "show", "click LeftButton", "wait 1", "key Escape", "wait 1", "show");
 		string[] shows = output.Split("Main Camera (");
-		MatchCollection stars = Regex.Matches(shows[1], @"Grade/Star\d \(\S+, \S+\) sprite=gradeStar");
 
-		Assert.Equal(4, stars.Count);
+		Assert.Equal(4, Regex.Matches(shows[1], @"Grade/Star\d \(\S+, \S+\) sprite=gradeStar").Count);
 		Assert.Matches(@"LevelSelectItem\(Clone\)/Index \(0, 1\.\d+\) text=""3""", shows[1]);
 		Assert.DoesNotContain("text=\"4\"", shows[1]);
 		Assert.Equal(27, Regex.Matches(shows[1], "/Locked ").Count);
 		Assert.Contains("LevelSelectMenu/Pages (-9, 0)", shows[2]);
 		Assert.Contains("LevelCollectionMenu/MenuItems/OptionsButton", shows[3]);
 		Assert.DoesNotContain("LevelSelectMenu", shows[3]);
-		Assert.Contains("scene game", output);
-		Assert.DoesNotContain("Exception", output.Substring(0, output.IndexOf("scene game")));
+		Assert.DoesNotContain("Exception", output);
+	}
+
+	[Fact]
+	public void ALevelItemPlaysItsLevelThenTheNextOrBackToItsFloorAndTheLastEndsInTheFloorClear()
+	{
+		string output = Harness.Play(Harness.NewDataFolder(), "--scene menu", "wait 1",
+			"click LevelCollectionFloor(Clone)", "wait 2", "click LevelSelectItem(Clone)", "wait 3", "export",
+			"touch Player(Clone) Damsel(Clone)", "wait 8", "click Menu", "wait 3", "show",
+			"click LevelSelectItem(Clone)#2", "wait 3", "touch Player(Clone) Damsel(Clone)", "wait 8", "click Next", "wait 3", "export");
+		string[] shows = output.Split("Main Camera (");
+
+		InOrder(output, "scene game", "help:introduction;", "scene menu", "scene game", "ATTRIBUTE_SPRITE_NAME='STACHE'");
+		Assert.Matches(@"LevelSelectItem\(Clone\)/Index \(-1\.5, 1\.\d+\) text=""2""", shows[1]);
+		Assert.Equal(2, Regex.Matches(shows[1], @"Grade/Star\d \(\S+, \S+\) sprite=gradeStar").Count);
+		Assert.DoesNotContain("Exception", output);
+
+		string last = Harness.Play(DataWith("s\tliteFloor1\t" + string.Concat(Enumerable.Repeat("%+", 14)) + "\n"), "--scene menu", "wait 1",
+			"click LevelCollectionFloor(Clone)", "wait 2", "click LevelSelectItem(Clone)#15", "wait 3",
+			"touch Player(Clone) Damsel(Clone)", "wait 8", "click Next", "wait 3", "show", "wait 15", "show");
+		shows = last.Split("Main Camera (");
+		Assert.Contains("FloorClear(Clone)", shows[1]);
+		InOrder(last, "scene game", "scene menu", "Medal counter (0.4, -2.6) text=\"9");
+		Assert.DoesNotContain("LevelSelectMenu", shows[2]);
+		Assert.DoesNotContain("Exception", last);
 	}
 
 	[Fact]
