@@ -47,6 +47,7 @@ public class MenuTests
 		string output = Harness.Play(data, "--scene titleScreen", "wait 1", "click Draw button", "wait 0.5", "show", "wait 4");
 
 		InOrder(output, "sound Audio/GUI/Start", "Roby (", "scene menu");
+		Assert.True(float.Parse(Regex.Match(output, @"\nRoby \((\S+),").Groups[1].Value, System.Globalization.CultureInfo.InvariantCulture) > 1f, "the outro moves the figure right");
 		Assert.DoesNotContain("SelectTiltMenu/Dialog", output);
 		Assert.Contains("b\tcontrolMethod\t0", Harness.PrefsFile(data));
 		Assert.DoesNotContain("Exception", output);
