@@ -50,7 +50,30 @@ public static partial class Scenes
 		PulsatingScale scaler = Add<PulsatingScale>(shopSign, p => p._moveWithScale = false);
 		Add<LevelCollectionShop>(shopFloor, s => s._scaler = scaler);
 		GameObject glitter = Obj("Glitter", building.transform);
-		CachedParticleEmitter glitterEmitter = Add<CachedParticleEmitter>(glitter);
+		GameObject star = Asset("GlitterStar");
+		Sprite(star, "starParticle", SpriteLayer.MAIN);
+		Add<CachedParticle>(star, p =>
+		{
+			p._minLifeTime = 0.4f;
+			p._maxLifeTime = 0.8f;
+			p._minSpeed = new Vector2(-0.5f, 0.5f);
+			p._maxSpeed = new Vector2(0.5f, 1.5f);
+			p._minScale = 0.5f;
+			p._maxScale = 1f;
+			p._fadeOutTime = 0.3f;
+		});
+		ObjectCache glitterCache = Add<ObjectCache>(glitter, c =>
+		{
+			c._prefabToCache = star;
+			c._numberOfSlots = 6;
+		});
+		CachedParticleEmitter glitterEmitter = Add<CachedParticleEmitter>(glitter, e =>
+		{
+			e._objectCache = glitterCache;
+			e._numberOfParticlesPerEmission = 1;
+			e._emissionInterval = 0.3f;
+			e._activeOnStart = true;
+		});
 
 		GameObject items = Obj("MenuItems", menu.transform, 0f, 0f, -1f);
 		GameObject up = MenuButton(items.transform, "UpButton", "buttonRight", 6.5f, 3.8f);
