@@ -180,7 +180,7 @@ public static partial class Scenes
 			u._gravityTumbler = tumbler;
 			u._vectorDragger = vectorDragger;
 			u._successScreen = success.Item1;
-			u._pauseMenu = pauseDialog;
+			u._pauseMenu = pauseButton;
 			u._scoreCounter = scoreCounter;
 			u._failureScreen = failure.Item1;
 			u._readyObject = ready;
@@ -258,10 +258,12 @@ public static partial class Scenes
 		GameObject go = Asset("FloorClear");
 		go.transform.position = new Vector3(0f, 0f, -8f);
 		Sprite(go, "floorClearBackground")._drawLayer = 80;
-		GameObject star = WithSprite(Obj("Star", go.transform), "starParticle");
+		GameObject star = WithSprite(Obj("Star", go.transform), "cutsceneObject");
 		GameObject floorCaption = Label(go.transform, "FloorCaption", "FLOOR", 0f, 1f).gameObject;
 		GameObject clearCaption = Label(go.transform, "ClearCaption", "CLEAR", 0f, -1f).gameObject;
-		Add<CutsceneMovingObject>(WithSprite(Obj("Doctor", go.transform), "cutsceneDoctor"), c => c._keyframes = new[]
+		GameObject doctor = WithSprite(Obj("Doctor", go.transform), "cutsceneDoctor");
+		doctor.GetComponent<EasySprite>()._initSpriteAtStart = false;
+		Add<CutsceneMovingObject>(doctor, c => c._keyframes = new[]
 		{
 			new CutSceneObjectInfo { _targetPosition = new Vector2(-8f, 3f) },
 			new CutSceneObjectInfo { _targetPosition = new Vector2(0f, 0f), _rotationSpeed = 90f },
