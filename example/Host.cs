@@ -44,9 +44,12 @@ public class Host
 		LevelCollection floor = LevelCollectionManager.Instance.GetLoadedFloors().FirstOrDefault(f => f.fileName == a[0]);
 		if (floor == null || a.Length != 2 || !int.TryParse(a[1], out index) || index < 0 || index >= floor.levelsCount)
 			throw new ArgumentException("no level " + spec);
+		// What the floors menu and the level select do before a level is picked: the floor's saves are loaded and
+		// every item's status is read; the title screen has told GravityTumbler the control method.
+		SaveSystem.loadFromDisk(floor.fileName);
 		for (int i = 0; i < floor.levelsCount; i++)
-			SaveSystem.getLevelIsCleared(floor.fileName, i); // the level select reads every item's status before one is picked
-		GravityTumbler.SetUseTiltControls(PreviewLabs.PlayerPrefs.GetBool("controlMethod", true)); // the title screen's choice
+			SaveSystem.getLevelIsCleared(floor.fileName, i);
+		GravityTumbler.SetUseTiltControls(PreviewLabs.PlayerPrefs.GetBool("controlMethod", true));
 		LevelUpdater.currentLevel = index;
 		LevelUpdater._currentLevelCollectionKey = floor.fileName;
 		LevelLoader._levelToLoad = floor.getLevelName(index) + ".xml";
