@@ -64,7 +64,7 @@ public class Host
 		switch (a[0])
 		{
 			case "click":
-				Click(Find(a[1]));
+				Click(Find(string.Join(" ", a, 1, a.Length - 1)));
 				break;
 			case "drag":
 				Drag(new Vector3(F(a[1]), F(a[2]), 0f), new Vector3(F(a[3]), F(a[4]), 0f));

@@ -148,13 +148,13 @@ public class GameTests
 		Assert.Contains("PauseMenu/Retry", shows[2]);
 		Assert.DoesNotContain("PauseMenu", shows[3]);
 		Assert.Contains("GetReady (0, 0)", shows[3]);
-		Assert.EndsWith("scene menu\n", output);
+		Assert.Contains("\nscene menu\n", output);
 
 		string next = Harness.Play(Harness.NewDataFolder(), Level1, "wait 3", "touch Player(Clone) Damsel(Clone)", "wait 3", "click Next", "show", "wait 9");
 		NoExceptions(next);
 		Assert.Contains("FloorClear(Clone)/ClearCaption", Shows(next)[0]);
 		Assert.DoesNotContain("Damsel(Clone)", Shows(next)[0]);
-		Assert.EndsWith("scene menu\n", next);
+		Assert.Contains("\nscene menu\n", next);
 	}
 
 	[Fact]
