@@ -27,24 +27,21 @@ public static partial class Scenes
 			t._numTreasures = 50;
 			t._coinCost = 100;
 			t._displayName = "Treasure\npack";
-			t.IconSpriteName = "treasurePack";
-			t.IconSpriteManagerIndex = (int)SpriteLayer.GUI;
 		});
 
 		GameObject counter = Obj("TreasureCounter", null, 6f, 3f, -1f);
 		Sprite(counter, "treasureIcon");
-		TreasureCounter treasureCounter = Add<TreasureCounter>(counter, c =>
-		{
-			c._text = Text(counter.transform, "Count");
-			c._slideTime = 0.3f;
-			c._countInterval = 0.05f;
-		});
+		TreasureCounter treasureCounter = Add<TreasureCounter>(counter, c => c._text = Text(counter.transform, "Count"));
 
 		GameObject coins = Obj("BuyCoins", null, 0f, 0f, -3f);
 		Sprite(coins, "dialogCoins");
 		ShopButton("BuySmall", coins.transform, "OnBuyCoinsSmall", "coinsFew", -2.5f, 0f);
 		ShopButton("BuyBig", coins.transform, "OnBuyCoinsBig", "coinsMany", 2.5f, 0f);
 		ShopButton("Back", coins.transform, "ClickedBack", "buttonClose", 5f, 3f);
+		TextMesh smallCoin = Text(coins.transform, "txtSmallCoin", "", -2.5f, -1.5f);
+		TextMesh bigCoin = Text(coins.transform, "txtBigCoin", "", 2.5f, -1.5f);
+		TextMesh smallCoinPrice = Text(coins.transform, "txtSmallCoinPrice", "", -2.5f, -2f);
+		TextMesh bigCoinPrice = Text(coins.transform, "txtBigCoinPrice", "", 2.5f, -2f);
 		BuyCoinsMenu coinsMenu = Add<BuyCoinsMenu>(coins, m => m._gameObjectsToDeActivateOnShow = new[] { counter });
 
 		GameObject popup = Obj("ItemPopup", null, 0f, 0f, -3f);
@@ -58,7 +55,7 @@ public static partial class Scenes
 		GameObject bought = Obj("boughtOverlay", dialog.transform, -3f, 0.5f, -0.2f);
 		Sprite(bought, "boughtOverlay")._drawLayer = 2;
 		Text(bought.transform, "Caption", "Bought");
-		Camera thumbnailCamera = Add<Camera>(Obj("ThumbnailCamera", popup.transform, -3f, 0.5f, -10f), c => c.orthographicSize = 1.5f);
+		Camera thumbnailCamera = Add<Camera>(Obj("ThumbnailCamera", popup.transform, -3f, 0.5f, -10f));
 
 		GameObject wait = Obj("WaitDialog", null, 0f, 3f, -4f);
 		Sprite(Obj("Background", wait.transform), "dialogWait")._drawLayer = 3;
@@ -75,7 +72,7 @@ public static partial class Scenes
 			p._thumbnailCamera = thumbnailCamera;
 			p._thumbnailCameraViewport = new Rect(0.3f, 0.3f, 0.4f, 0.4f);
 		});
-		coinsMenu._shopMenu = Add<ShopMenu>(shop, s =>
+		ShopMenu shopMenu = Add<ShopMenu>(shop, s =>
 		{
 			s._pages = pages.transform;
 			s._horizontalSliding = true;
@@ -85,17 +82,18 @@ public static partial class Scenes
 			s._shopItemPrefab = ShopItemPrefab();
 			s._txtCurrentCredits = credits;
 			s._buyCoinsMenu = coinsMenu;
-			s._txtSmallCoin = Text(coins.transform, "txtSmallCoin", "", -2.5f, -1.5f);
-			s._txtBigCoin = Text(coins.transform, "txtBigCoin", "", 2.5f, -1.5f);
-			s._txtSmallCoinPrice = Text(coins.transform, "txtSmallCoinPrice", "", -2.5f, -2f);
-			s._txtBigCoinPrice = Text(coins.transform, "txtBigCoinPrice", "", 2.5f, -2f);
+			s._txtSmallCoin = smallCoin;
+			s._txtBigCoin = bigCoin;
+			s._txtSmallCoinPrice = smallCoinPrice;
+			s._txtBigCoinPrice = bigCoinPrice;
 			s._itemsPerPage = 3;
 			s._firstItemPosition = new Vector2(-4.5f, 0f);
 			s._spacing = 4.5f;
 			s._popUp = itemPopup;
 			s._waitDialog = waitDialog;
 		});
-		itemPopup._shopMenu = coinsMenu._shopMenu;
+		coinsMenu._shopMenu = shopMenu;
+		itemPopup._shopMenu = shopMenu;
 	}
 
 	static GameObject ShopButton(string name, Transform parent, string message, string sprite, float x, float y)
