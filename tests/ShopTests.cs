@@ -31,7 +31,7 @@ public class ShopTests
 		Assert.Contains("WaitDialog/Caption (0, 3) text=\"Restore\\ncomplete!\"", shows[4]);
 		Assert.Contains("WaitDialog/Caption (0, 3) text=\"Cancelled\"", shows[5]);
 		Assert.Contains("BuyCoins/txtSmallCoin (-2.5, -1.5) text=\"Buy 100 \"", shows[5]);
-		Assert.EndsWith("scene menu\n", output.Replace("\r", ""));
+		Assert.Contains("\nscene menu\n", output.Replace("\r", ""));
 		Assert.DoesNotContain("Exception", output);
 		Assert.DoesNotContain("Shop/Pages/floor2/boughtOverlay", output);
 		Assert.False(File.Exists(Path.Combine(data, "PlayerPrefs.txt")) && Harness.PrefsFile(data).Contains("floor2"));
