@@ -168,6 +168,7 @@ namespace UnityEngine
 						if (percent > record.percent)
 							record.percent = percent;
 						record.lastReported = DateTime.Now;
+						Debug.Log("Social.ReportProgress: " + achievementID + " kept at " + record.percent.ToString(CultureInfo.InvariantCulture) + "%.");
 					}
 					ok = true;
 				}
@@ -227,6 +228,7 @@ namespace UnityEngine
 							record.value = score;
 							record.date = DateTime.Now;
 						}
+						Debug.Log("Social.ReportScore: " + board + " kept at " + record.value.ToString(CultureInfo.InvariantCulture) + ".");
 					}
 					ok = true;
 				}
