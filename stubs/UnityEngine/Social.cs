@@ -2,9 +2,10 @@
 // (ISocialPlatform, ILocalUser, IUserProfile, IAchievement, IAchievementDescription, IScore, ILeaderboard).
 // There is no sign-in service behind it, only a local one: the local user (id "local", user name
 // "Player") always authenticates successfully. While it is signed in, reported achievement progress
-// and leaderboard scores are kept in memory for the run and loaded back from there; while it is
-// signed out, reports answer false and loads answer nothing. Callbacks are invoked synchronously,
-// before the call returns. Social.Reset() drops the kept data and signs the user out.
+// and leaderboard scores are kept in memory for the run (each report logs what is kept) and loaded
+// back from there; while it is signed out, reports answer false and loads answer nothing. Callbacks
+// are invoked synchronously, before the call returns. Social.Reset() drops the kept data and signs
+// the user out.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
