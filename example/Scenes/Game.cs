@@ -507,6 +507,7 @@ public static partial class Scenes
 			d._growHalfTime = 0.3f;
 			d._scaleOffset = 0.2f;
 			d._offsetWhenShowing = 0f;
+			d._totalDisplayTime = 8f;
 		});
 	}
 }

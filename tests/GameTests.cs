@@ -1,0 +1,186 @@
+// Job tests of the game scene (J6, J7, J9, J10, J11, J12, J19), played through the example's commands on
+// the lite floor: level 0 opens with the introduction help screen, level 1 has none. Both hold walls, a
+// block, a treasure, the damsel and the player; par 1.
+using System;
+using System.IO;
+using System.Linq;
+using Xunit;
+
+public class GameTests
+{
+	const string Level0 = "--scene game --level liteFloor1:0", Level1 = "--scene game --level liteFloor1:1";
+
+	/// <summary>What each `show` printed, in order (each block ends with its gravity line), with the log lines between.</summary>
+	static string[] Shows(string output)
+	{
+		var shows = new System.Collections.Generic.List<string>();
+		string block = "";
+		foreach (string line in output.Split('\n'))
+		{
+			block += line + "\n";
+			if (line.StartsWith("gravity ("))
+			{
+				shows.Add(block);
+				block = "";
+			}
+		}
+		return shows.ToArray();
+	}
+
+	/// <summary>A fresh data folder holding saved prefs, as an earlier run would leave them.</summary>
+	static string SavedPrefs(params string[] lines)
+	{
+		string data = Harness.NewDataFolder();
+		File.WriteAllText(Path.Combine(data, "PlayerPrefs.txt"), string.Join("\n", lines) + "\n");
+		return data;
+	}
+
+	static void NoExceptions(string output)
+	{
+		Assert.DoesNotContain("Exception", output);
+	}
+
+	[Fact]
+	public void J6_TheLevelIsCreatedThenHelpGetReadyAndTauntAndThePlayerIsEnabledAtTheStart()
+	{
+		string output = Harness.Play(Harness.NewDataFolder(), Level0, "wait 1", "show", "click HelpScreen_introduction(Clone)",
+			"click Damsel(Clone)", "wait 1", "show", "wait 0.6", "show", "wait 1", "show", "click Damsel(Clone)", "show");
+		NoExceptions(output);
+		string[] shows = Shows(output);
+		Assert.Equal(5, shows.Length);
+		foreach (string line in new[] { "Player(Clone) (-4.5, -3.5)", "Damsel(Clone) (4.5, -3.5)", "Block(Clone) (-6, -3.5) sprite=squareBlock",
+			"Treasure(Clone) (0, -3.5)", "Solid(Clone) (7, 0)", "LevelGraphics(Clone) (0, 0) sprite=solidEverdear",
+			"Wallpaper(Clone) (0, 0) sprite=wallpaperBack sprite=wallpaperEverdear", "HelpScreen_introduction(Clone)/Topic (0, 0) text=\"introduction\"" })
+			Assert.Contains(line, shows[0]);
+		Assert.Contains("sound Audio/getready on GetReady", shows[1]);
+		Assert.Contains("GetReady (0, 0)", shows[1]);
+		Assert.Contains("Taunt/Text (0, 2.5) text=\"Only 0 levels left until next floor!\"", shows[2]);
+		Assert.DoesNotContain("PauseButton", shows[2]);
+		Assert.Contains("PauseButton (6.7, 4.3)", shows[3]);
+		Assert.Contains("ParDisplay/Par (0.5, 4.38) text=\"1\"", shows[3]);
+		Assert.DoesNotContain("Audio/Player/Jump", string.Concat(shows.Take(4)));
+		Assert.Contains("sound Audio/Player/Jump", shows[4]);
+		Assert.Contains("ParDisplay/Jumps (-0.5, 4.38) text=\"1\"", shows[4]);
+	}
+
+	[Fact]
+	public void J7_ATapJumpsAWallKnocksBackTiltIsCalibratedASwipeJumpsAndADrawnDragSetsGravity()
+	{
+		string output = Harness.Play(Harness.NewDataFolder(), Level1,
+			"tilt -0.5 0 -0.8", "wait 3", "click Block(Clone)", "wait 0.1", "touch Player(Clone) Solid(Clone)#3", "show",
+			"tilt -0.2 0 -0.8", "show", "tilt -0.5 -0.8 -0.6", "show", "wait 0.5", "drag -4.5 -3.5 2 0", "show");
+		NoExceptions(output);
+		string[] shows = Shows(output);
+		Assert.Contains("ParDisplay/Jumps (-0.5, 4.38) text=\"1\"", shows[0]);
+		Assert.Contains("Player(Clone)/Sprite (-4.5, -3.5) sprite=? anim=knockBack", shows[0]);
+		Assert.Contains("sound Audio/Player/HitWall01 on Player(Clone)", output);
+		Assert.Contains("gravity (0, 9.81)", shows[1]);
+		Assert.Contains("gravity (9.81, 0)", shows[2]);
+		Assert.Contains("ParDisplay/Jumps (-0.5, 4.38) text=\"2\"", shows[3]);
+
+		string drawn = Harness.Play(SavedPrefs("b\tcontrolMethod\t0"), Level1, "wait 3", "show", "drag 0 0 0 3", "show");
+		NoExceptions(drawn);
+		Assert.Contains("gravity (0, -9.81)", Shows(drawn)[0]);
+		Assert.Contains("gravity (0, 9.81)", Shows(drawn)[1]);
+		Assert.Contains("ParDisplay/Jumps (-0.5, 4.38) text=\"0\"", Shows(drawn)[1]);
+	}
+
+	[Fact]
+	public void J9_FreeingTheDamselClearsTheLevelWithParBonusGradeAndHighScoreSavedAndTreasuresAdded()
+	{
+		string data = Harness.NewDataFolder();
+		string output = Harness.Play(data, Level1, "wait 3", "touch Player(Clone) Pickup", "touch Player(Clone) Damsel(Clone)", "show", "wait 4", "show",
+			"click Retry", "wait 1");
+		NoExceptions(output);
+		string[] shows = Shows(output);
+		Assert.Contains("sound Audio/Treasure/Collected01 on Treasure(Clone)/Pickup", shows[0]);
+		Assert.Contains("sound Audio/Damsel/Free0", shows[0]);
+		Assert.Contains("Score_500(Clone)", shows[0]);
+		Assert.Contains("Score_1000(Clone)", shows[0]);
+		string shown = shows[1];
+		foreach (string line in new[] { "Score (0, 1) text=\"1950\"", "HighScore (0, 0.5) text=\"1950\"",
+			"Special/OneJumpSpecial (-2, 1) sprite=? anim=beatThePar", "New high score (2, 1) sprite=? anim=newHighScoreGlimmer",
+			"Grade/Star1 (-1, 2) sprite=gradeStar", "Grade/Star2 (0, 2) sprite=gradeStar", "Grade/Star3 (1, 2)\n" })
+			Assert.Contains("SuccessScreen/Dialog/" + line, shown);
+		Assert.Contains("JumpsDisplay/Jumps (-0.5, -3) text=\"0\"", shown);
+		Assert.Contains("TreasureCounter/Count (5.26, 3.5) text=\"1\"", shown);
+		string prefs = Harness.PrefsFile(data);
+		Assert.Contains("s\tliteFloor1\t!!.4!!", prefs); // level 1: cleared, par met, 2 stars; high score 1900 (kept in hundreds)
+		Assert.Contains("i\ttreasures\t1\n", prefs);
+	}
+
+	[Fact]
+	public void J10_ACrushedDamselFailsRetryReloadsAndSkipCosts50TreasuresOrRefuses()
+	{
+		string output = Harness.Play(Harness.NewDataFolder(), Level1, "wait 3", "touch Block(Clone) Damsel(Clone)", "wait 4", "show",
+			"click Skip", "show", "click Retry", "wait 1", "show");
+		NoExceptions(output);
+		string[] shows = Shows(output);
+		Assert.Contains("Damsel(Clone) (4.5, -3.5) sprite=? anim=crushed", shows[0]);
+		Assert.Contains("FailureScreen/Dialog/Caption", shows[0]);
+		Assert.Contains("FailureScreen/Dialog/Skip/PriceTag/Price (0, -0.8) text=\"50\"", shows[0]);
+		Assert.DoesNotContain("BuyTreasures", shows[0]);
+		Assert.Contains("FailureScreen/Dialog/BuyTreasures", shows[1]);
+		Assert.DoesNotContain("FailureScreen", shows[2]);
+		Assert.Contains("Damsel(Clone) (4.5, -3.5) sprite=? anim=idle", shows[2]);
+
+		string data = SavedPrefs("i\ttreasures\t60");
+		string skipped = Harness.Play(data, Level1, "wait 3", "touch Block(Clone) Damsel(Clone)", "wait 4", "click Skip", "wait 2");
+		NoExceptions(skipped);
+		Assert.Contains("scene menu", skipped);
+		string prefs = Harness.PrefsFile(data);
+		Assert.Contains("i\ttreasures\t10\n", prefs);
+		Assert.Contains("s\tliteFloor1\t!!\"!", prefs); // level 1 cleared by the skip, no grade
+	}
+
+	[Fact]
+	public void J11_PauseUnpauseBackKeyRetryExitAndNextLevelToTheFloorClear()
+	{
+		string output = Harness.Play(Harness.NewDataFolder(), Level1, "wait 3", "click PauseButton", "show", "click Unpause", "show",
+			"key Escape", "show", "click Retry", "wait 1", "show", "wait 2", "click PauseButton", "click Exit", "wait 1");
+		NoExceptions(output);
+		string[] shows = Shows(output);
+		Assert.Contains("PauseMenu/Unpause", shows[0]);
+		Assert.DoesNotContain("PauseButton", shows[0]);
+		Assert.DoesNotContain("PauseMenu", shows[1]);
+		Assert.Contains("PauseButton (6.7, 4.3)", shows[1]);
+		Assert.Contains("PauseMenu/Retry", shows[2]);
+		Assert.DoesNotContain("PauseMenu", shows[3]);
+		Assert.Contains("GetReady (0, 0)", shows[3]);
+		Assert.EndsWith("scene menu\n", output);
+
+		string next = Harness.Play(Harness.NewDataFolder(), Level1, "wait 3", "touch Player(Clone) Damsel(Clone)", "wait 3", "click Next", "show", "wait 9");
+		NoExceptions(next);
+		Assert.Contains("FloorClear(Clone)/ClearCaption", Shows(next)[0]);
+		Assert.DoesNotContain("Damsel(Clone)", Shows(next)[0]);
+		Assert.EndsWith("scene menu\n", next);
+	}
+
+	[Fact]
+	public void J12_ARestartReadsTheLevelSaveBack()
+	{
+		string data = Harness.NewDataFolder();
+		Harness.Play(data, Level1, "wait 3", "touch Player(Clone) Damsel(Clone)", "wait 1");
+		string output = Harness.Play(data, Level1, "wait 3", "click PauseButton", "show");
+		NoExceptions(output);
+		Assert.Contains("PauseMenu/HighScore (0, 1.5) text=\"1300\"", Shows(output)[0]);
+	}
+
+	[Fact]
+	public void J19_EventsPlayTheirClipsAndTheOptionsMuteThem()
+	{
+		string[] play = { "wait 3", "click Damsel(Clone)", "touch Player(Clone) Damsel(Clone)", "wait 1" };
+		string output = Harness.Play(SavedPrefs("b\tsoundMuteOption\t1"), Level1, play);
+		NoExceptions(output);
+		Assert.Contains("sound Audio/getready on GetReady (muted)\n", output);
+		Assert.Contains("sound Audio/Music/level1 on Music\n", output);
+		Assert.Contains("sound Audio/Player/Jump", output);
+		Assert.Contains("on Player(Clone) (muted)\n", output);
+		Assert.Contains("on FreeDamsel1 (muted)\n", output);
+
+		string music = Harness.Play(SavedPrefs("b\tmusicMuteOption\t1"), Level1, play);
+		Assert.Contains("sound Audio/getready on GetReady\n", music);
+		Assert.Contains("sound Audio/Music/level1 on Music (muted)\n", music);
+		Assert.Contains("on FreeDamsel1\n", music);
+	}
+}
