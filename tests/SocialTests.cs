@@ -107,7 +107,7 @@ public class SocialTests
 		Assert.Contains("OtherTitlesButton (9.5, -2.3)", output);
 
 		output = Harness.Play(data, "--scene menu --web \"" + Web + "\"", "wait 2", "click OtherTitlesButton", "wait 1", "show",
-			"click OtherTitlesItem(Clone)#2", "click BackButton", "wait 1", "show");
+			"click OtherTitlesItem(Clone)#2", "click OtherTitlesMenu/BackButton", "wait 1", "show");
 		string[] shows = output.Split("Main Camera (");
 		InOrder(shows[1], "ContentAnchor/OtherTitlesItem(Clone) (-4.6, 1.5)", "text=\"racer\"", "OtherTitlesItem(Clone) (-2.3, 1.5)", "text=\"stacker\"");
 		Assert.DoesNotContain("text=\"thisgame\"", shows[1]);

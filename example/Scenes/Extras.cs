@@ -50,8 +50,8 @@ public static partial class Scenes
 		return a;
 	}
 
-	/// <summary>The other-titles button that slides in once the titles are loaded, the menu it opens (hidden until
-	/// then) and the item each title is copied from.</summary>
+	/// <summary>The other-titles button that slides in once the titles are loaded, the menu it opens (hidden with
+	/// all its children until then) and the item each title is copied from.</summary>
 	static void AddOtherTitlesMenu()
 	{
 		GameObject item = Asset("OtherTitlesItem");
@@ -80,7 +80,7 @@ public static partial class Scenes
 			m._scrollSeconds = 0.5f;
 			m._liteFilter = new[] { "thisgame" };
 		});
-		menu.SetActive(false);
+		menu.SetActiveRecursively(false);
 
 		Add<ActivationButton>(button, b =>
 		{
