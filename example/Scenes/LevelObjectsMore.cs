@@ -1,5 +1,5 @@
 // The level objects' prefabs: the other types, with the components, tags, layers and children their
-// scripts look up. Each is also served at its LevelLoader path under Assets/_LevelObjects/.
+// scripts look up.
 using UnityEngine;
 
 public static partial class Scenes
@@ -13,24 +13,20 @@ public static partial class Scenes
 	{
 		public static Transform Prefab(LevelObjectType type)
 		{
-			GameObject go;
-			string path;
 			switch (type)
 			{
-				case LevelObjectType.BREAKABLE: go = BreakablePrefab(); path = "Breakable.prefab"; break;
-				case LevelObjectType.HINGE: go = HingePrefab(); path = "Hinge.prefab"; break;
-				case LevelObjectType.FIRE: go = FirePrefab(); path = "Fire.prefab"; break;
-				case LevelObjectType.KEY: go = KeyPrefab(); path = "Key.prefab"; break;
-				case LevelObjectType.CAGE: go = CagePrefab(); path = "Cage.prefab"; break;
-				case LevelObjectType.LASER: go = LaserPrefab(); path = "Laser.prefab"; break;
-				case LevelObjectType.PANEL_SWITCH: go = PanelSwitchPrefab(); path = "PanelSwitch.prefab"; break;
-				case LevelObjectType.MOTOR: go = MotorPrefab(); path = "Motor.prefab"; break;
-				case LevelObjectType.BUBBLE: go = BubblePrefab(); path = "Bubble.prefab"; break;
-				case LevelObjectType.BACKGROUND_OBJECT: go = BackgroundObjectPrefab(); path = "_Graphics/BackgroundObject.prefab"; break;
-				default: return null;
+				case LevelObjectType.BREAKABLE: return BreakablePrefab().transform;
+				case LevelObjectType.HINGE: return HingePrefab().transform;
+				case LevelObjectType.FIRE: return FirePrefab().transform;
+				case LevelObjectType.KEY: return KeyPrefab().transform;
+				case LevelObjectType.CAGE: return CagePrefab().transform;
+				case LevelObjectType.LASER: return LaserPrefab().transform;
+				case LevelObjectType.PANEL_SWITCH: return PanelSwitchPrefab().transform;
+				case LevelObjectType.MOTOR: return MotorPrefab().transform;
+				case LevelObjectType.BUBBLE: return BubblePrefab().transform;
+				case LevelObjectType.BACKGROUND_OBJECT: return BackgroundObjectPrefab().transform;
 			}
-			Resources.Register("Assets/_LevelObjects/" + path, go);
-			return go.transform;
+			return null;
 		}
 
 		static T Typed<T>(GameObject go, LevelObjectType type, params LevelObjectAttribute[] attributes) where T : LevelObject
