@@ -85,7 +85,7 @@ public class LevelObjectTests
 	}
 
 	[Fact]
-	public void Bubble_SpawnsMinesAndProjectilesPushesAndThreeLaserBeamsKillItAndClearTheLevel()
+	public void Bubble_PushesSpawnsMinesAndProjectilesThatBurstAndBurnAndThreeLaserBeamsKillItAndClearTheLevel()
 	{
 		string[] shows = Play("loadfile bubble.xml", "wait 3", "show", "wait 2", "show", "touch Bubble(Clone) Beam", "show",
 			"touch Bubble(Clone) Beam", "touch Bubble(Clone) Beam", "wait 1", "show");
@@ -105,6 +105,15 @@ public class LevelObjectTests
 		Assert.Contains("Bubble(Clone)/Doctor (-0.26, 0.18) sprite=? anim=idle:0 sprite=? anim=outro", shows[3]);
 		Assert.DoesNotContain("Laser(Clone)", shows[3]);
 		Assert.Contains("SuccessScreen (0, 0)", shows[3]);
+
+		string hit = Play("loadfile bubble.xml", "wait 5", "touch BubbleMine(Clone) Block(Clone)", "touch BubbleProjectile(Clone) Player(Clone)",
+			"wait 0.1", "show")[0];
+		Assert.Contains("sound Audio/BubbleMine/BubbleMineDeath on BubbleMine(Clone)", hit);
+		Assert.Contains("BubbleMine(Clone)/BurstSprite (-0.92, -1.06) sprite=? anim=burst", hit);
+		Assert.Contains("sound Audio/BubbleProjectile/BubbleProjectileDeath0", hit);
+		Assert.Contains("BubbleProjectile(Clone)/HitFireEmitter (3.08, -3.09)", hit);
+		Assert.Contains("sound Audio/PlayerDiesByFire on LevelUpdater", hit);
+		Assert.Contains("FailureScreen (0, 0)", hit);
 	}
 
 	[Fact]
@@ -215,29 +224,60 @@ public class LevelObjectTests
 		Assert.Equal(exports, Exports(again));
 	}
 
-	[Fact]
-	public void Editor_LoadLevelOutsideTheBuildReadsAssetsLevels()
+	/// <summary>The example's host in this process, in the game scene with the test levels in its working folder, for
+	/// what the typed commands cannot reach; returns what it printed.</summary>
+	static string InProcess(Action<Host> play)
 	{
-		string data = Harness.NewDataFolder();
+		string data = Harness.NewDataFolder(), cwd = Directory.GetCurrentDirectory();
 		Directory.CreateDirectory(Path.Combine(data, "Assets", "Levels"));
-		File.Copy(Path.Combine(AppContext.BaseDirectory, "data", "cage.xml"), Path.Combine(data, "Assets", "Levels", "cage.xml"));
+		foreach (string file in Directory.GetFiles(Path.Combine(AppContext.BaseDirectory, "data")))
+			File.Copy(file, Path.Combine(data, "Assets", "Levels", Path.GetFileName(file)));
 		var log = new StringWriter();
 		var host = new Host(log, data, null);
-		string cwd = Directory.GetCurrentDirectory();
 		try
 		{
-			host.Start("game");
 			Directory.SetCurrentDirectory(data);
-			LevelLoader.loadLevel("cage.xml", false);
-			host.Execute("wait 0.1");
+			host.Start("game");
+			play(host);
 		}
 		finally
 		{
+			// Leaving the game scene destroys its objects, so their event listeners go with them.
+			Engine.LoadScene(Host.FirstScene);
 			Directory.SetCurrentDirectory(cwd);
 		}
-		Assert.Equal("cage.xml", LevelLoader.CurrentlyLoadedLevelFileName);
-		Assert.Equal(new[] { "Solid(Clone)", "Player(Clone)", "Cage(Clone)", "Key(Clone)" },
-			UnityEngine.Object.FindObjectsOfType(typeof(LevelObject)).Select(o => o.name));
 		Assert.DoesNotContain("Exception", log.ToString());
+		return log.ToString();
+	}
+
+	[Fact]
+	public void Fire_ItsHurtColliderBurnsThePlayer()
+	{
+		// The hurt collider's name holds a space, which a typed command cannot name.
+		string output = InProcess(host =>
+		{
+			host.Execute("loadfile Assets/Levels/fire.xml");
+			host.Execute("wait 3");
+			Engine.Touch(Host.Find("Player(Clone)"), Host.Find("Fire(Clone)/Hurt collider"));
+			host.Execute("wait 0.1");
+			host.Execute("show");
+		});
+		Assert.Contains("sound Audio/PlayerDiesByFire on LevelUpdater", output);
+		Assert.Contains("FailureScreen (0, 0)", output);
+		Assert.DoesNotContain("Player(Clone) (", output.Substring(output.LastIndexOf("PlayerDiesByFire")));
+	}
+
+	[Fact]
+	public void Editor_LoadLevelOutsideTheBuildReadsAssetsLevels()
+	{
+		string[] names = null;
+		InProcess(host =>
+		{
+			LevelLoader.loadLevel("cage.xml", false);
+			host.Execute("wait 0.1");
+			names = UnityEngine.Object.FindObjectsOfType(typeof(LevelObject)).Select(o => o.name).ToArray();
+		});
+		Assert.Equal("cage.xml", LevelLoader.CurrentlyLoadedLevelFileName);
+		Assert.Equal(new[] { "Solid(Clone)", "Player(Clone)", "Cage(Clone)", "Key(Clone)" }, names);
 	}
 }

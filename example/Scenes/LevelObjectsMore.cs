@@ -29,15 +29,6 @@ public static partial class Scenes
 			return null;
 		}
 
-		static T Typed<T>(GameObject go, LevelObjectType type, params LevelObjectAttribute[] attributes) where T : LevelObject
-		{
-			return Add<T>(go, lo =>
-			{
-				lo._type = type;
-				lo._attributes = attributes;
-			});
-		}
-
 		static readonly LevelObjectAttribute[] Placed = { LevelObjectAttribute.X, LevelObjectAttribute.Y, LevelObjectAttribute.ROTATION_Z };
 		static readonly LevelObjectAttribute[] Sized = { LevelObjectAttribute.X, LevelObjectAttribute.Y, LevelObjectAttribute.SCALE_X, LevelObjectAttribute.SCALE_Y, LevelObjectAttribute.ROTATION_Z, LevelObjectAttribute.MASS, LevelObjectAttribute.SPRITE_NAME };
 		static readonly LevelObjectAttribute[] Configured = { LevelObjectAttribute.X, LevelObjectAttribute.Y, LevelObjectAttribute.OTHER };
@@ -86,7 +77,7 @@ public static partial class Scenes
 		static GameObject BreakablePrefab()
 		{
 			GameObject go = Body("Breakable", "breakable", "Block", SolidLayer);
-			Typed<LevelObject>(go, LevelObjectType.BREAKABLE, Sized);
+			Level<LevelObject>(go, LevelObjectType.BREAKABLE, Sized);
 			Add<Breakable>(go, b =>
 			{
 				b._crackSpriteNames = new[] { "crack1", "crack2", "crack3" };
@@ -99,7 +90,7 @@ public static partial class Scenes
 		static GameObject HingePrefab()
 		{
 			GameObject go = Asset("Hinge");
-			Typed<LevelObject>(go, LevelObjectType.HINGE, LevelObjectAttribute.X, LevelObjectAttribute.Y);
+			Level<LevelObject>(go, LevelObjectType.HINGE, LevelObjectAttribute.X, LevelObjectAttribute.Y);
 			Sprite(go, "hinge", SpriteLayer.MAIN)._drawLayer = 10;
 			return go;
 		}
@@ -108,7 +99,7 @@ public static partial class Scenes
 		{
 			GameObject go = Asset("Fire");
 			Box(go, 1f, 1f, true);
-			Typed<LevelObject>(go, LevelObjectType.FIRE, Placed);
+			Level<LevelObject>(go, LevelObjectType.FIRE, Placed);
 			Sprite(go, "fire", SpriteLayer.MAIN, "burn");
 			GameObject hurt = Obj("Hurt collider", go.transform, 0f, 0.25f);
 			Box(hurt, 0.8f, 0.5f, true);
@@ -121,14 +112,14 @@ public static partial class Scenes
 		static GameObject KeyPrefab()
 		{
 			GameObject go = Body("Key", "key", "Key", SolidLayer);
-			Typed<LevelObject>(go, LevelObjectType.KEY, Placed);
+			Level<LevelObject>(go, LevelObjectType.KEY, Placed);
 			return go;
 		}
 
 		static GameObject CagePrefab()
 		{
 			GameObject go = Body("Cage", "cage", "Cage", SolidLayer);
-			Typed<LevelObject>(go, LevelObjectType.CAGE, Placed);
+			Level<LevelObject>(go, LevelObjectType.CAGE, Placed);
 			Add<Cage>(go);
 			SpeechBubbleChild(go.transform);
 			return go;
@@ -148,7 +139,7 @@ public static partial class Scenes
 		{
 			GameObject go = Asset("Laser");
 			Box(go, 1f, 1f, true);
-			Typed<LevelObject>(go, LevelObjectType.LASER, Placed);
+			Level<LevelObject>(go, LevelObjectType.LASER, Placed);
 			Sprite(go, "laserCannon", SpriteLayer.MAIN);
 			Add<PlaysSoundsAdvanced>(go, p => p._shared = true);
 			GameObject beam = Obj("Beam", go.transform);
@@ -169,7 +160,7 @@ public static partial class Scenes
 		{
 			GameObject go = Asset("PanelSwitch");
 			Box(go, 1f, 0.5f, true);
-			Typed<LevelObject>(go, LevelObjectType.PANEL_SWITCH, Placed);
+			Level<LevelObject>(go, LevelObjectType.PANEL_SWITCH, Placed);
 			Sprite(go, "panelSwitch", SpriteLayer.MAIN);
 			Add<PlaysSounds>(go, p => p._soundCategory = "switches");
 			Add<PanelSwitch>(go);
@@ -186,7 +177,7 @@ public static partial class Scenes
 			});
 			Sprite(Obj("motorSprite", go.transform), "motor", SpriteLayer.MAIN)._drawLayer = 10;
 			Sprite(Obj("motorIndicatorSprite", go.transform), "motorIndicator", SpriteLayer.MAIN)._drawLayer = 11;
-			Typed<Motor>(go, LevelObjectType.MOTOR, Configured);
+			Level<Motor>(go, LevelObjectType.MOTOR, Configured);
 			return go;
 		}
 
@@ -194,7 +185,7 @@ public static partial class Scenes
 		{
 			GameObject go = Asset("BackgroundObject");
 			Sprite(go, "bird", SpriteLayer.BACKGROUND);
-			Typed<BackgroundObject>(go, LevelObjectType.BACKGROUND_OBJECT, LevelObjectAttribute.X, LevelObjectAttribute.Y, LevelObjectAttribute.SCALE_X,
+			Level<BackgroundObject>(go, LevelObjectType.BACKGROUND_OBJECT, LevelObjectAttribute.X, LevelObjectAttribute.Y, LevelObjectAttribute.SCALE_X,
 				LevelObjectAttribute.SCALE_Y, LevelObjectAttribute.ROTATION_Z, LevelObjectAttribute.SPRITE_NAME, LevelObjectAttribute.OTHER);
 			return go;
 		}
@@ -247,7 +238,7 @@ public static partial class Scenes
 				d._pauseBeforeEscape = 2f;
 			});
 			GameObject mine = MinePrefab(), projectile = ProjectilePrefab();
-			Bubble bubble = Typed<Bubble>(go, LevelObjectType.BUBBLE, Configured);
+			Bubble bubble = Level<Bubble>(go, LevelObjectType.BUBBLE, Configured);
 			bubble._doctor = dr;
 			bubble._wallCorrectionForce = 1f;
 			bubble._isAffectedByGravity = true;
@@ -264,7 +255,7 @@ public static partial class Scenes
 			ChildSprite(go.transform, "MineBubbleSprite", "mineBubble", 7);
 			ChildSprite(go.transform, "BurstSprite", "mineBurst", 8);
 			Emitter(go.transform, "SmearParticleSystem", "gumSmear", 3, false);
-			Typed<BubbleMine>(go, LevelObjectType.BUBBLE);
+			Level<BubbleMine>(go, LevelObjectType.BUBBLE);
 			return go;
 		}
 
@@ -277,7 +268,7 @@ public static partial class Scenes
 			Emitter(go.transform, "HitFireEmitter", "fireParticle", 2, false);
 			Emitter(go.transform, "HitSmokeEmitter", "smokeParticle", 2, false);
 			Emitter(go.transform, "SmearParticleSystem", "gumSmear", 3, false);
-			Typed<BubbleProjectile>(go, LevelObjectType.BUBBLE);
+			Level<BubbleProjectile>(go, LevelObjectType.BUBBLE);
 			return go;
 		}
 	}
