@@ -110,7 +110,7 @@ public class LevelObjectTests
 			"wait 0.1", "show")[0];
 		Assert.Contains("sound Audio/BubbleMine/BubbleMineDeath on BubbleMine(Clone)", hit);
 		Assert.Contains("BubbleMine(Clone)/BurstSprite (-0.92, -1.06) sprite=? anim=burst", hit);
-		Assert.Contains("sound Audio/BubbleProjectile/BubbleProjectileDeath0", hit);
+		Assert.Contains("sound Audio/BubbleProjectile/BubbleProjectileDeath", hit);
 		Assert.Contains("BubbleProjectile(Clone)/HitFireEmitter (3.08, -3.09)", hit);
 		Assert.Contains("sound Audio/PlayerDiesByFire on LevelUpdater", hit);
 		Assert.Contains("FailureScreen (0, 0)", hit);
@@ -156,11 +156,11 @@ public class LevelObjectTests
 		string[] shows = Play("loadfile fire.xml", "wait 3", "show", "touch Block(Clone) Fire(Clone)", "show", "wait 2.5", "show");
 		Assert.Contains("Fire(Clone) (2, -3.5) sprite=? anim=burn", shows[0]);
 		Assert.Contains("Fire(Clone)/Hurt collider (2, -3.25)", shows[0]);
-		Assert.Contains("fireParticleParticle(Clone)", shows[0]);
+		Assert.Contains("FireEmitterParticle(Clone)", shows[0]);
 		Assert.Contains("sound Audio/Fire/Extinguished01 on Fire(Clone)", shows[1]);
 		Assert.Contains("Score_200(Clone) (1.99, -3.5) sprite=score200", shows[1]);
 		Assert.DoesNotContain("Hurt collider", shows[1]);
-		Assert.DoesNotContain("fireParticleParticle(Clone)", shows[1]);
+		Assert.DoesNotContain("FireEmitterParticle(Clone)", shows[1]);
 		Assert.DoesNotContain("Fire(Clone)", shows[2]);
 		Assert.DoesNotContain("FailureScreen", shows[2]);
 	}

@@ -30,13 +30,14 @@ public static partial class Scenes
 		}
 
 		static readonly LevelObjectAttribute[] Placed = { LevelObjectAttribute.X, LevelObjectAttribute.Y, LevelObjectAttribute.ROTATION_Z };
-		static readonly LevelObjectAttribute[] Sized = { LevelObjectAttribute.X, LevelObjectAttribute.Y, LevelObjectAttribute.SCALE_X, LevelObjectAttribute.SCALE_Y, LevelObjectAttribute.ROTATION_Z, LevelObjectAttribute.MASS, LevelObjectAttribute.SPRITE_NAME };
+		static readonly LevelObjectAttribute[] Sized = { LevelObjectAttribute.X, LevelObjectAttribute.Y, LevelObjectAttribute.SCALE_X, LevelObjectAttribute.SCALE_Y,
+			LevelObjectAttribute.ROTATION_Z, LevelObjectAttribute.MASS, LevelObjectAttribute.SPRITE_NAME };
 		static readonly LevelObjectAttribute[] Configured = { LevelObjectAttribute.X, LevelObjectAttribute.Y, LevelObjectAttribute.OTHER };
 
 		/// <summary>A child that emits pooled sprite particles (its pool holds the given number).</summary>
 		static CachedParticleEmitter Emitter(Transform parent, string name, string spriteName, int slots, bool activeOnStart)
 		{
-			GameObject particle = Asset(spriteName + "Particle");
+			GameObject particle = Asset(name + "Particle");
 			EasySprite sprite = Sprite(particle, spriteName, SpriteLayer.MAIN);
 			Add<SpriteAlphaFadeCachedParticle>(particle, p =>
 			{
@@ -63,13 +64,13 @@ public static partial class Scenes
 			});
 		}
 
-		static GameObject Body(string name, string spriteName, string tag, int layer, bool trigger = false)
+		static GameObject Body(string name, string spriteName, string tag, int layer)
 		{
 			GameObject go = Asset(name);
 			go.tag = tag;
 			go.layer = layer;
 			Add<Rigidbody>(go);
-			Box(go, 1f, 1f, trigger);
+			Box(go);
 			Sprite(go, spriteName, SpriteLayer.MAIN);
 			return go;
 		}
@@ -121,18 +122,13 @@ public static partial class Scenes
 			GameObject go = Body("Cage", "cage", "Cage", SolidLayer);
 			Level<LevelObject>(go, LevelObjectType.CAGE, Placed);
 			Add<Cage>(go);
-			SpeechBubbleChild(go.transform);
-			return go;
-		}
-
-		static void SpeechBubbleChild(Transform parent)
-		{
-			Add<SpeeachBubble>(Obj(SpeeachBubble.NameOfTransform, parent), s =>
+			Add<SpeeachBubble>(Obj(SpeeachBubble.NameOfTransform, go.transform), s =>
 			{
 				s._spriteLayer = SpriteLayer.MAIN;
 				s._spriteName = "speechBubble";
 				s._soundCategory = "damsel_help";
 			});
+			return go;
 		}
 
 		static GameObject LaserPrefab()
