@@ -1,5 +1,5 @@
 // Job tests of the level objects (J8) and the level editor's load and export (J18): small level files from
-// tests/data loaded with the example's `loadfile` into the game scene and played with its commands.
+// tests/data/levels loaded with the example's `loadfile` into the game scene and played with its commands.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -9,12 +9,14 @@ using Xunit;
 
 public class LevelObjectTests
 {
+	static readonly string Levels = Path.Combine(AppContext.BaseDirectory, "data", "levels");
+
 	/// <summary>Plays the game scene with the test levels in the working folder; returns each `show` (it ends
 	/// with its gravity line) with the log lines printed before it.</summary>
 	static string[] Play(out string output, params string[] commands)
 	{
 		string data = Harness.NewDataFolder();
-		foreach (string file in Directory.GetFiles(Path.Combine(AppContext.BaseDirectory, "data")))
+		foreach (string file in Directory.GetFiles(Levels))
 			File.Copy(file, Path.Combine(data, Path.GetFileName(file)));
 		output = Harness.Play(data, "--scene game", commands);
 		Assert.DoesNotContain("Exception", output);
@@ -230,7 +232,7 @@ public class LevelObjectTests
 	{
 		string data = Harness.NewDataFolder(), cwd = Directory.GetCurrentDirectory();
 		Directory.CreateDirectory(Path.Combine(data, "Assets", "Levels"));
-		foreach (string file in Directory.GetFiles(Path.Combine(AppContext.BaseDirectory, "data")))
+		foreach (string file in Directory.GetFiles(Levels))
 			File.Copy(file, Path.Combine(data, "Assets", "Levels", Path.GetFileName(file)));
 		var log = new StringWriter();
 		var host = new Host(log, data, null);
