@@ -5,6 +5,7 @@ using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
 using System.Linq;
+using System.Text.RegularExpressions;
 using UnityEngine;
 
 public class Host
@@ -58,7 +59,8 @@ public class Host
 	/// <summary>Runs one typed command; false when the program should end.</summary>
 	public bool Execute(string line)
 	{
-		string[] a = line.Trim().Split((char[])null, StringSplitOptions.RemoveEmptyEntries);
+		// Words split at spaces; a name holding spaces is quoted ("Fire(Clone)/Hurt collider").
+		string[] a = Regex.Matches(line, "\"([^\"]*)\"|(\\S+)").Select(m => m.Groups[1].Success ? m.Groups[1].Value : m.Groups[2].Value).ToArray();
 		if (a.Length == 0 || a[0].StartsWith("#"))
 			return true;
 		switch (a[0])

@@ -255,15 +255,8 @@ public class LevelObjectTests
 	[Fact]
 	public void Fire_ItsHurtColliderBurnsThePlayer()
 	{
-		// The hurt collider's name holds a space, which a typed command cannot name.
-		string output = InProcess(host =>
-		{
-			host.Execute("loadfile Assets/Levels/fire.xml");
-			host.Execute("wait 3");
-			Engine.Touch(Host.Find("Player(Clone)"), Host.Find("Fire(Clone)/Hurt collider"));
-			host.Execute("wait 0.1");
-			host.Execute("show");
-		});
+		string output;
+		Play(out output, "loadfile fire.xml", "wait 3", "touch Player(Clone) \"Fire(Clone)/Hurt collider\"", "wait 0.1", "show");
 		Assert.Contains("sound Audio/PlayerDiesByFire on LevelUpdater", output);
 		Assert.Contains("FailureScreen (0, 0)", output);
 		Assert.DoesNotContain("Player(Clone) (", output.Substring(output.LastIndexOf("PlayerDiesByFire")));
