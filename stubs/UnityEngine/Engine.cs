@@ -52,7 +52,6 @@ namespace UnityEngine
 		// ---- the host's API ----
 
 		public static void RegisterScene(string name, Action build) { scenes[name] = build; }
-		public static IEnumerable<string> SceneNames { get { return scenes.Keys; } }
 
 		/// <summary>Loads a scene at once (the host's first scene); the scripts' loads happen at the end of a frame.</summary>
 		public static void LoadScene(string name)
@@ -102,9 +101,6 @@ namespace UnityEngine
 			SendContact(b, a, true);
 			contacts.Add(new Contact { a = a, b = b });
 		}
-		/// <summary>Ends the contacts between two objects.</summary>
-		public static void Separate(GameObject a, GameObject b) { contacts.RemoveAll(c => (c.a == a && c.b == b) || (c.a == b && c.b == a)); }
-
 		static void SendContact(GameObject self, GameObject other, bool enter)
 		{
 			if (!self || !other || !self.activeInHierarchy || !other.activeInHierarchy)
@@ -219,8 +215,6 @@ namespace UnityEngine
 
 		/// <summary>The live objects in creation order.</summary>
 		public static IEnumerable<GameObject> LiveObjects { get { return objects.Where(g => g.activeInHierarchy).ToArray(); } }
-		/// <summary>Every object of the scene, live or not.</summary>
-		public static IEnumerable<GameObject> AllObjects { get { return objects.Where(g => !g.destroyed && !IsAssetTree(g)).ToArray(); } }
 
 		public static string PathOf(GameObject go)
 		{
@@ -229,21 +223,13 @@ namespace UnityEngine
 
 		// ---- the scripts' side ----
 
-		internal static void Played(AudioSource source, AudioClip clip = null)
+		internal static void Played(AudioSource source)
 		{
 			if (soundPlayed != null)
-				soundPlayed(source, clip ?? source.clip);
+				soundPlayed(source, source.clip);
 		}
 
 		internal static void Register(GameObject go) { objects.Add(go); }
-
-		static bool IsAssetTree(GameObject go)
-		{
-			for (Transform t = go.transform; t != null; t = t.parentInternal)
-				if (t.gameObject.isAsset)
-					return true;
-			return false;
-		}
 
 		internal static Type FindType(string name)
 		{
@@ -458,17 +444,6 @@ namespace UnityEngine
 		internal static void StopRoutines(MonoBehaviour owner, string name)
 		{
 			routines.RemoveAll(r => r.owner == (object)owner && (name == null || r.name == name));
-		}
-
-		internal static IEnumerator InvokeLater(MonoBehaviour b, string name, float time, float repeat)
-		{
-			yield return new WaitForSeconds(time);
-			do
-			{
-				Call(b, name, null);
-				if (repeat >= 0f)
-					yield return new WaitForSeconds(repeat);
-			} while (repeat >= 0f);
 		}
 
 		// ---- destruction ----

@@ -44,13 +44,7 @@ namespace UnityEngine
 				textures[pair.Key] = pair.Value;
 			name = source.name;
 		}
-		public Texture mainTexture { get { return GetTexture("_MainTex"); } set { SetTexture("_MainTex", value); } }
 		public void SetTexture(string property, Texture texture) { textures[property] = texture; }
-		public Texture GetTexture(string property)
-		{
-			Texture t;
-			return textures.TryGetValue(property, out t) ? t : null;
-		}
 	}
 
 	public class Renderer : Component
@@ -84,15 +78,9 @@ namespace UnityEngine
 		public float time = 5f;
 	}
 
-	public enum TextAnchor { UpperLeft, UpperCenter, UpperRight, MiddleLeft, MiddleCenter, MiddleRight, LowerLeft, LowerCenter, LowerRight }
-	public enum TextAlignment { Left, Center, Right }
-
 	public class TextMesh : Component
 	{
 		public string text = "";
-		public TextAnchor anchor;
-		public TextAlignment alignment;
-		public float characterSize = 1f;
 	}
 
 	public class GUIElement : Behaviour { }
@@ -159,8 +147,6 @@ namespace UnityEngine
 			pausedLeft = -1f;
 			Engine.Played(this);
 		}
-		public void PlayOneShot(AudioClip c) { PlayOneShot(c, 1f); }
-		public void PlayOneShot(AudioClip c, float volumeScale) { Engine.Played(this, c); }
 		public void Stop()
 		{
 			endTime = float.NegativeInfinity;
@@ -179,14 +165,9 @@ namespace UnityEngine
 	{
 		public float cutoffFrequency = 5000f;
 	}
-	public class AudioListener : Behaviour
-	{
-		public static float volume = 1f;
-		public static bool pause;
-	}
 
 	/// <summary>The network: a URL is read from the web folder (a setting: host/path under it); no folder or no file is an error.</summary>
-	public class WWW : IDisposable
+	public class WWW
 	{
 		/// <summary>The web folder that stands in for the network; null means no network.</summary>
 		public static string webFolder;
@@ -233,6 +214,5 @@ namespace UnityEngine
 		}
 		public void LoadImageIntoTexture(Texture2D tex) { tex.LoadImage(bytes); }
 		public static string EscapeURL(string s) { return Uri.EscapeDataString(s).Replace("%20", "+"); }
-		public void Dispose() { }
 	}
 }

@@ -28,7 +28,6 @@ namespace UnityEngine
 		public override bool Equals(object o) { return o is Object ob ? this == ob : (o == null && destroyed); }
 		public override int GetHashCode() { return System.Runtime.CompilerServices.RuntimeHelpers.GetHashCode(this); }
 		public override string ToString() { return name + " (" + GetType().Name + ")"; }
-		public int GetInstanceID() { return GetHashCode(); }
 
 		public static void Destroy(Object obj) { Destroy(obj, 0f); }
 		public static void Destroy(Object obj, float t)
@@ -75,8 +74,6 @@ namespace UnityEngine
 		public static Object[] FindSceneObjectsOfType(Type type) { return FindObjectsOfType(type); }
 	}
 
-	public enum HideFlags { None }
-
 	public class GameObject : Object
 	{
 		internal readonly List<Component> components = new List<Component>();
@@ -110,7 +107,6 @@ namespace UnityEngine
 			get { return activeSelfFlag; }
 			set { SetActive(value); }
 		}
-		public bool activeSelf { get { return activeSelfFlag; } }
 		public bool activeInHierarchy
 		{
 			get
@@ -218,11 +214,6 @@ namespace UnityEngine
 			for (Transform t = _transform; t != null; t = t.parentInternal)
 				Engine.Send(t.gameObject, methodName, value == null ? null : new[] { value });
 		}
-		public void BroadcastMessage(string methodName, object value = null)
-		{
-			foreach (var go in Engine.Hierarchy(this))
-				Engine.Send(go, methodName, value == null ? null : new[] { value });
-		}
 
 		public static GameObject Find(string name)
 		{
@@ -241,7 +232,6 @@ namespace UnityEngine
 			return null;
 		}
 		public static GameObject[] FindGameObjectsWithTag(string tag) { return Engine.objects.Where(g => g.activeInHierarchy && g.tag == tag).ToArray(); }
-		public static GameObject FindWithTag(string tag) { return FindGameObjectsWithTag(tag).FirstOrDefault(); }
 
 		public Rigidbody rigidbody { get { return GetComponent<Rigidbody>(); } }
 		public Collider collider { get { return GetComponent<Collider>(); } }
@@ -249,8 +239,6 @@ namespace UnityEngine
 		public AudioSource audio { get { return GetComponent<AudioSource>(); } }
 		public HingeJoint hingeJoint { get { return GetComponent<HingeJoint>(); } }
 		public Camera camera { get { return GetComponent<Camera>(); } }
-		public GUIText guiText { get { return GetComponent<GUIText>(); } }
-		public GUITexture guiTexture { get { return GetComponent<GUITexture>(); } }
 	}
 
 	public enum SendMessageOptions { RequireReceiver, DontRequireReceiver }
@@ -281,7 +269,6 @@ namespace UnityEngine
 		public void SendMessageUpwards(string methodName, object value) { _gameObject.SendMessageUpwards(methodName, value); }
 		public void SendMessageUpwards(string methodName, SendMessageOptions options) { _gameObject.SendMessageUpwards(methodName, options); }
 		public void SendMessageUpwards(string methodName, object value, SendMessageOptions options) { _gameObject.SendMessageUpwards(methodName, value, options); }
-		public void BroadcastMessage(string methodName, object value = null) { _gameObject.BroadcastMessage(methodName, value); }
 
 		public Rigidbody rigidbody { get { return _gameObject.rigidbody; } }
 		public Collider collider { get { return _gameObject.collider; } }
@@ -289,8 +276,6 @@ namespace UnityEngine
 		public AudioSource audio { get { return _gameObject.audio; } }
 		public HingeJoint hingeJoint { get { return _gameObject.hingeJoint; } }
 		public Camera camera { get { return _gameObject.camera; } }
-		public GUIText guiText { get { return _gameObject.guiText; } }
-		public GUITexture guiTexture { get { return _gameObject.guiTexture; } }
 	}
 
 	public class Behaviour : Component
@@ -330,12 +315,7 @@ namespace UnityEngine
 			return Engine.StartRoutine(this, (IEnumerator)result, methodName);
 		}
 		public void StopCoroutine(string methodName) { Engine.StopRoutines(this, methodName); }
-		public void StopAllCoroutines() { Engine.StopRoutines(this, null); }
 
-		public void Invoke(string methodName, float time) { StartCoroutine(Engine.InvokeLater(this, methodName, time, -1)); }
-		public void InvokeRepeating(string methodName, float time, float repeatRate) { StartCoroutine(Engine.InvokeLater(this, methodName, time, repeatRate)); }
-		public void CancelInvoke() { StopAllCoroutines(); }
 
-		public static void print(object message) { Debug.Log(message); }
 	}
 }

@@ -25,7 +25,6 @@ namespace UnityEngine
 			else
 				ignored.Remove(key);
 		}
-		public static bool GetIgnoreLayerCollision(int a, int b) { return ignored.Contains(Math.Min(a, b) * 64 + Math.Max(a, b)); }
 
 		public static bool Raycast(Ray ray, out RaycastHit hit) { return Raycast(ray.origin, ray.direction, out hit, float.PositiveInfinity, DefaultRaycastLayers); }
 		public static bool Raycast(Ray ray, out RaycastHit hit, float distance) { return Raycast(ray.origin, ray.direction, out hit, distance, DefaultRaycastLayers); }
@@ -81,7 +80,6 @@ namespace UnityEngine
 		public float drag;
 		public float angularDrag = 0.05f;
 		public bool useGravity = true;
-		public bool isKinematic;
 		public bool detectCollisions = true;
 		public float sleepVelocity = 0.14f;
 		public RigidbodyConstraints constraints;
@@ -228,12 +226,10 @@ namespace UnityEngine
 	{
 		public float targetVelocity;
 		public float force;
-		public bool freeSpin;
 	}
 
 	public class Joint : Component
 	{
-		public Rigidbody connectedBody;
 		public Vector3 anchor;
 		public Vector3 axis = Vector3.right;
 	}

@@ -48,7 +48,7 @@ namespace UnityEngine
 	public static class Input
 	{
 		static readonly bool[] buttons = new bool[3], down = new bool[3], up = new bool[3];
-		static readonly HashSet<KeyCode> keys = new HashSet<KeyCode>(), keysDown = new HashSet<KeyCode>(), keysUp = new HashSet<KeyCode>();
+		static readonly HashSet<KeyCode> keys = new HashSet<KeyCode>(), keysDown = new HashSet<KeyCode>();
 		public static Vector3 mousePosition;
 		public static Vector3 acceleration = new Vector3(0f, -1f, 0f);
 
@@ -66,15 +66,14 @@ namespace UnityEngine
 		{
 			if (pressed && keys.Add(key))
 				keysDown.Add(key);
-			if (!pressed && keys.Remove(key))
-				keysUp.Add(key);
+			if (!pressed)
+				keys.Remove(key);
 		}
 		internal static void EndFrame()
 		{
 			Array.Clear(down, 0, 3);
 			Array.Clear(up, 0, 3);
 			keysDown.Clear();
-			keysUp.Clear();
 		}
 		internal static void Reset()
 		{
@@ -91,8 +90,6 @@ namespace UnityEngine
 		public static bool GetMouseButtonUp(int button) { return up[button]; }
 		public static bool GetKey(KeyCode key) { return keys.Contains(key); }
 		public static bool GetKeyDown(KeyCode key) { return keysDown.Contains(key); }
-		public static bool GetKeyUp(KeyCode key) { return keysUp.Contains(key); }
-		public static int accelerationEventCount { get { return 1; } }
 		public static AccelerationEvent GetAccelerationEvent(int index) { return new AccelerationEvent { acceleration = acceleration, deltaTime = Time.deltaTime }; }
 	}
 
@@ -117,8 +114,6 @@ namespace UnityEngine
 		public float orthographicSize = 5f;
 		public Color backgroundColor = Color.black;
 		public Rect rect = new Rect(0f, 0f, 1f, 1f);
-		public float depth;
-		public int cullingMask = -1;
 
 		public static Camera main
 		{
@@ -157,7 +152,6 @@ namespace UnityEngine
 	}
 
 	public enum NetworkReachability { NotReachable, ReachableViaCarrierDataNetwork, ReachableViaLocalAreaNetwork }
-	public enum RuntimePlatform { Android = 11 }
 
 	public class AsyncOperation : YieldInstruction
 	{
@@ -170,8 +164,6 @@ namespace UnityEngine
 	{
 		public static string loadedLevelName { get; internal set; }
 		public static bool isPlaying { get { return true; } }
-		public static bool isEditor { get { return false; } }
-		public static RuntimePlatform platform { get { return RuntimePlatform.Android; } }
 		/// <summary>The data folder: set by the host (a setting); the current folder's "data" by default.</summary>
 		public static string persistentDataPath = Path.Combine(Directory.GetCurrentDirectory(), "data");
 		public static NetworkReachability internetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
@@ -248,12 +240,10 @@ namespace UnityEngine
 	/// <summary>The device: a movie "plays" (it is reported) and returns once played.</summary>
 	public static class Handheld
 	{
-		public static readonly List<string> moviesPlayed = new List<string>();
 		/// <summary>How long a movie plays: the real clock runs on while the engine's frames wait.</summary>
 		public static float movieLength = 3f;
 		public static bool PlayFullScreenMovie(string path, Color bgColor, FullScreenMovieControlMode controlMode, FullScreenMovieScalingMode scalingMode)
 		{
-			moviesPlayed.Add(path);
 			Engine.log("Movie " + path);
 			Time.MovieShown(movieLength);
 			return true;
@@ -300,5 +290,4 @@ namespace UnityEngine
 	[AttributeUsage(AttributeTargets.Field | AttributeTargets.Property)] public class HideInInspector : Attribute { }
 	[AttributeUsage(AttributeTargets.Field)] public class SerializeField : Attribute { }
 	[AttributeUsage(AttributeTargets.Class)] public class ExecuteInEditMode : Attribute { }
-	[AttributeUsage(AttributeTargets.Class)] public class AddComponentMenu : Attribute { public AddComponentMenu(string menu) { } }
 }
