@@ -52,6 +52,18 @@ public static class Harness
 		return data;
 	}
 
+	/// <summary>Asserts that the output holds the lines in this order.</summary>
+	public static void InOrder(string output, params string[] lines)
+	{
+		int at = 0;
+		foreach (string line in lines)
+		{
+			int found = output.IndexOf(line, at);
+			Assert.True(found >= 0, "missing in order: " + line + "\n" + output);
+			at = found + line.Length;
+		}
+	}
+
 	/// <summary>The saved prefs as the file holds them.</summary>
 	public static string PrefsFile(string data) { return File.ReadAllText(Path.Combine(data, "PlayerPrefs.txt")); }
 }

@@ -20,23 +20,12 @@ public class MenuTests
 	// Two cleared levels on the lite floor: grade 3 with 2500 points, grade 1 with 1200 points.
 	const string LiteSave = "s\tliteFloor1\t%:#-\n";
 
-	static void InOrder(string output, params string[] lines)
-	{
-		int at = 0;
-		foreach (string line in lines)
-		{
-			int found = output.IndexOf(line, at);
-			Assert.True(found >= 0, "missing in order: " + line + "\n" + output);
-			at = found + line.Length;
-		}
-	}
-
 	[Fact]
 	public void TheMoviesPlayThenTheTitleScreenLoadsWithItsMusic()
 	{
 		string output = Harness.Play(Harness.NewDataFolder(), "", "wait 10");
 
-		InOrder(output, "scene intro", "Movie Video/Logo.mp4", "Movie Video/Intro.mp4", "scene titleScreen", "sound Audio/Music/Title");
+		Harness.InOrder(output, "scene intro", "Movie Video/Logo.mp4", "Movie Video/Intro.mp4", "scene titleScreen", "sound Audio/Music/Title");
 		Assert.DoesNotContain("Exception", output);
 	}
 
@@ -46,7 +35,7 @@ public class MenuTests
 		string data = Harness.NewDataFolder();
 		string output = Harness.Play(data, "--scene titleScreen", "wait 1", "click Draw button", "wait 0.5", "show", "wait 4");
 
-		InOrder(output, "sound Audio/GUI/Start", "Roby (", "scene menu");
+		Harness.InOrder(output, "sound Audio/GUI/Start", "Roby (", "scene menu");
 		Assert.True(float.Parse(Regex.Match(output, @"\nRoby \((\S+),").Groups[1].Value, System.Globalization.CultureInfo.InvariantCulture) > 1f, "the outro moves the figure right");
 		Assert.DoesNotContain("SelectTiltMenu/Dialog", output);
 		Assert.Contains("b\tcontrolMethod\t0", Harness.PrefsFile(data));
@@ -92,7 +81,7 @@ public class MenuTests
 			"click DownButton", "wait 1", "click DownButton", "wait 1", "click LevelCollectionFloor(Clone)#2", "wait 2", "show");
 		string[] shows = output.Split("Main Camera (");
 
-		InOrder(shows[1], "FloorCaption (0, 3) text=\"Floor 0\"", "FloorName (0, 2.6) text=\"Lite\"", "Medal counter (0.4, -2.6) text=\"8%\"",
+		Harness.InOrder(shows[1], "FloorCaption (0, 3) text=\"Floor 0\"", "FloorName (0, 2.6) text=\"Lite\"", "Medal counter (0.4, -2.6) text=\"8%\"",
 			"text=\"Floor 1\"", "text=\"Tumble Beginnings\"", "text=\"0%\"", "text=\"Floor 2\"", "text=\"Fire in da house\"");
 		Assert.Contains("MenuItems/Score/TotalScore (-5, 4.3) text=\"3700\"", shows[1]);
 		Assert.DoesNotContain("DownButton", shows[1]);
@@ -131,7 +120,7 @@ public class MenuTests
 			"click LevelSelectItem(Clone)#2", "wait 3", "touch Player(Clone) Damsel(Clone)", "wait 8", "click Next", "wait 3", "export");
 		string[] shows = output.Split("Main Camera (");
 
-		InOrder(output, "scene game", "help:introduction;", "scene menu", "scene game", "ATTRIBUTE_SPRITE_NAME='STACHE'");
+		Harness.InOrder(output, "scene game", "help:introduction;", "scene menu", "scene game", "ATTRIBUTE_SPRITE_NAME='STACHE'");
 		Assert.Matches(@"LevelSelectItem\(Clone\)/Index \(-1\.5, 1\.\d+\) text=""2""", shows[1]);
 		Assert.Equal(2, Regex.Matches(shows[1], @"Grade/Star\d \(\S+, \S+\) sprite=gradeStar").Count);
 		Assert.DoesNotContain("Exception", output);
@@ -141,7 +130,7 @@ public class MenuTests
 			"touch Player(Clone) Damsel(Clone)", "wait 8", "click Next", "wait 3", "show", "wait 15", "show");
 		shows = last.Split("Main Camera (");
 		Assert.Contains("FloorClear(Clone)", shows[1]);
-		InOrder(last, "scene game", "scene menu", "Medal counter (0.4, -2.6) text=\"9");
+		Harness.InOrder(last, "scene game", "scene menu", "Medal counter (0.4, -2.6) text=\"9");
 		Assert.DoesNotContain("LevelSelectMenu", shows[2]);
 		Assert.DoesNotContain("Exception", last);
 	}
@@ -151,7 +140,7 @@ public class MenuTests
 	{
 		string output = Harness.Play(Harness.NewDataFolder(), "--scene menu", "wait 1", "click BrowserButton", "click TwitterButton", "click Tweet(Clone)");
 
-		InOrder(output, "OpenURL http://fanpage.example/game", "OpenURL http://mobile.twitter.com/home?status=Dear+%40",
+		Harness.InOrder(output, "OpenURL http://fanpage.example/game", "OpenURL http://mobile.twitter.com/home?status=Dear+%40",
 			"OpenURL http://mobile.twitter.com/home?status=Did+you+know");
 		Assert.Contains("+http%3A%2F%2Ffanpage.example%2Fgame\n", output.Replace("\r", ""));
 	}

@@ -13,17 +13,6 @@ public class SocialTests
 {
 	static readonly string Web = Path.Combine(System.AppContext.BaseDirectory, "data", "web");
 
-	static void InOrder(string output, params string[] lines)
-	{
-		int at = 0;
-		foreach (string line in lines)
-		{
-			int found = output.IndexOf(line, at);
-			Assert.True(found >= 0, "missing in order: " + line + "\n" + output);
-			at = found + line.Length;
-		}
-	}
-
 	// From the title screen to the first lite level: a treasure, the damsel, then back to the menu.
 	static readonly string[] PlayFirstLevel = { "wait 1", "click Draw button", "wait 5", "click LevelCollectionFloor(Clone)", "wait 2",
 		"click LevelSelectItem(Clone)", "wait 3", "touch Player(Clone) Treasure(Clone)/Pickup", "wait 1", "touch Player(Clone) Damsel(Clone)",
@@ -35,7 +24,7 @@ public class SocialTests
 		string data = Harness.NewDataFolder();
 		string output = Harness.Play(data, "--scene titleScreen", PlayFirstLevel);
 
-		InOrder(output, "scene titleScreen", "Social.ReportProgress: grp.points100k kept at 0%.", "scene game",
+		Harness.InOrder(output, "scene titleScreen", "Social.ReportProgress: grp.points100k kept at 0%.", "scene game",
 			"Social.ReportProgress: grp.earn50stars kept at 4%.", "Social.ReportProgress: grp.points100k kept at 1.95%.",
 			"Social.ReportScore: grp.totalscore_g kept at 1950.", "scene menu");
 		Assert.DoesNotContain("collect1ktreasures kept", output);
@@ -109,7 +98,7 @@ public class SocialTests
 		output = Harness.Play(data, "--scene menu --web \"" + Web + "\"", "wait 2", "click OtherTitlesButton", "wait 1", "show",
 			"click OtherTitlesItem(Clone)#2", "click OtherTitlesMenu/BackButton", "wait 1", "show");
 		string[] shows = output.Split("Main Camera (");
-		InOrder(shows[1], "ContentAnchor/OtherTitlesItem(Clone) (-4.6, 1.5)", "text=\"racer\"", "OtherTitlesItem(Clone) (-2.3, 1.5)", "text=\"stacker\"");
+		Harness.InOrder(shows[1], "ContentAnchor/OtherTitlesItem(Clone) (-4.6, 1.5)", "text=\"racer\"", "OtherTitlesItem(Clone) (-2.3, 1.5)", "text=\"stacker\"");
 		Assert.DoesNotContain("text=\"thisgame\"", shows[1]);
 		Assert.Contains("OpenURL http://store.example/android/stacker", output);
 		Assert.Contains("OtherTitlesButton (6.5, -2.3)", shows[2]);
@@ -122,6 +111,6 @@ public class SocialTests
 		File.WriteAllText(cache, Regex.Replace(File.ReadAllText(cache), "lastUpdate=\"[^\"]*\"", "lastUpdate=\"01/01/2000 00:00:00\""));
 		output = Harness.Play(data, "--scene menu", "wait 32", "click OtherTitlesButton", "wait 1", "show");
 		Assert.Contains("StatusText (0, -3.5) text=\"OtherTitlesMenu => There was an error communicating with the server, will try to use local data instead.\\nMessage: Could not resolve host: no network\"", output);
-		InOrder(output, "text=\"racer\"", "text=\"stacker\"");
+		Harness.InOrder(output, "text=\"racer\"", "text=\"stacker\"");
 	}
 }

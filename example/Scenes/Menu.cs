@@ -91,11 +91,7 @@ public static partial class Scenes
 		LevelSelectMenu levelSelect = LevelSelect();
 
 		GameObject music = Obj("MenuMusic");
-		AudioSource musicSource = Add<AudioSource>(music, s =>
-		{
-			s.clip = Resources.Load("Audio/Music/Menu") as AudioClip;
-			s.loop = true;
-		});
+		AudioSource musicSource = Music(music, "Audio/Music/Menu");
 		PlaysSoundsAdvanced musicPlayer = Add<PlaysSoundsAdvanced>(music, p =>
 		{
 			p._soundType = PlaysSounds.SoundType.MUSIC;

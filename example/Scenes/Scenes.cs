@@ -76,6 +76,16 @@ public static partial class Scenes
 		});
 	}
 
+	/// <summary>The looping music clip a scene's music player is handed.</summary>
+	public static AudioSource Music(GameObject go, string clip)
+	{
+		return Add<AudioSource>(go, s =>
+		{
+			s.clip = Resources.Load(clip) as AudioClip;
+			s.loop = true;
+		});
+	}
+
 	/// <summary>A TextMesh child named as the scripts look it up.</summary>
 	public static TextMesh Text(Transform parent, string name, string text = "", float x = 0f, float y = 0f)
 	{

@@ -28,11 +28,7 @@ public static partial class Scenes
 		Sprite(Obj("Title", null, 0f, 3.5f, 1f), "titleText", SpriteLayer.MENU);
 
 		GameObject music = Obj("TitleScreen");
-		AudioSource musicSource = Add<AudioSource>(music, s =>
-		{
-			s.clip = Resources.Load("Audio/Music/Title") as AudioClip;
-			s.loop = true;
-		});
+		AudioSource musicSource = Music(music, "Audio/Music/Title");
 		TitleScreen title = Add<TitleScreen>(music, t =>
 		{
 			t._soundType = PlaysSounds.SoundType.MUSIC;
