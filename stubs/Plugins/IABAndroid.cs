@@ -65,15 +65,7 @@ public static class IABAndroidManager
 	/// <summary>Raised with the product id.</summary>
 	public static event Action<string> purchaseCancelledEvent;
 	/// <summary>The stand-in verifies no signatures, so this is never raised.</summary>
-	public static event Action<string, string> purchaseSignatureVerifiedEvent
-	{
-		add
-		{
-		}
-		remove
-		{
-		}
-	}
+	public static event Action<string, string> purchaseSignatureVerifiedEvent;
 
 	public static event Action transactionsRestoredEvent;
 	public static event Action<string> transactionRestoreFailedEvent;

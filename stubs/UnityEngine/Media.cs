@@ -17,7 +17,6 @@ namespace UnityEngine
 	public class Texture2D : Texture
 	{
 		internal byte[] data;
-		public Texture2D(int width, int height) : this(width, height, TextureFormat.RGBA32, false) { }
 		public Texture2D(int width, int height, TextureFormat format, bool mipmap)
 		{
 			this.width = width;
