@@ -87,11 +87,7 @@ namespace UnityEngine
 	{
 		public string text = "";
 	}
-	public class GUITexture : GUIElement
-	{
-		public Texture texture;
-		public Color color = Color.gray;
-	}
+	public class GUITexture : GUIElement { }
 
 	public static class GUI
 	{
@@ -202,15 +198,6 @@ namespace UnityEngine
 			return Path.Combine(webFolder, rest.Replace('/', Path.DirectorySeparatorChar));
 		}
 
-		public Texture2D texture
-		{
-			get
-			{
-				var t = new Texture2D(2, 2);
-				LoadImageIntoTexture(t);
-				return t;
-			}
-		}
 		public void LoadImageIntoTexture(Texture2D tex) { tex.LoadImage(bytes); }
 		public static string EscapeURL(string s) { return Uri.EscapeDataString(s).Replace("%20", "+"); }
 	}
