@@ -90,14 +90,7 @@ public static partial class Scenes
 
 		LevelSelectMenu levelSelect = LevelSelect();
 
-		GameObject music = Obj("MenuMusic");
-		AudioSource musicSource = Music(music, "Audio/Music/Menu");
-		PlaysSoundsAdvanced musicPlayer = Add<PlaysSoundsAdvanced>(music, p =>
-		{
-			p._soundType = PlaysSounds.SoundType.MUSIC;
-			p._createAudioSource = false;
-			p._audioSource = musicSource;
-		});
+		PlaysSoundsAdvanced musicPlayer = Music<PlaysSoundsAdvanced>("MenuMusic", "Audio/Music/Menu");
 
 		LevelCollectionMenu collectionMenu = Add<LevelCollectionMenu>(menu, m =>
 		{

@@ -76,13 +76,20 @@ public static partial class Scenes
 		});
 	}
 
-	/// <summary>The looping music clip a scene's music player is handed.</summary>
-	public static AudioSource Music(GameObject go, string clip)
+	/// <summary>A scene's music player, handed its looping clip's source.</summary>
+	public static T Music<T>(string name, string clip) where T : PlaysSoundsAdvanced
 	{
-		return Add<AudioSource>(go, s =>
+		GameObject go = Obj(name);
+		AudioSource source = Add<AudioSource>(go, s =>
 		{
 			s.clip = Resources.Load(clip) as AudioClip;
 			s.loop = true;
+		});
+		return Add<T>(go, p =>
+		{
+			p._soundType = PlaysSounds.SoundType.MUSIC;
+			p._createAudioSource = false;
+			p._audioSource = source;
 		});
 	}
 

@@ -27,15 +27,8 @@ public static partial class Scenes
 		Sprite(backgroundRoby, "player", SpriteLayer.MAIN);
 		Sprite(Obj("Title", null, 0f, 3.5f, 1f), "titleText", SpriteLayer.MENU);
 
-		GameObject music = Obj("TitleScreen");
-		AudioSource musicSource = Music(music, "Audio/Music/Title");
-		TitleScreen title = Add<TitleScreen>(music, t =>
-		{
-			t._soundType = PlaysSounds.SoundType.MUSIC;
-			t._createAudioSource = false;
-			t._audioSource = musicSource;
-			t._activateOnAwake = new GameObject[0];
-		});
+		TitleScreen title = Music<TitleScreen>("TitleScreen", "Audio/Music/Title");
+		title._activateOnAwake = new GameObject[0];
 
 		GameObject roby = Obj("Roby", null, -1f, 0.5f, 1f);
 		Sprite(roby, "player", SpriteLayer.MAIN, "idle");
