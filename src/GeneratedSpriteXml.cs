@@ -15,7 +15,7 @@ public class GeneratedSpriteXml
 	// Missing art is blank: the sprites are laid out row by row in a notional sheet, an animation's
 	// frames side by side from the sprite's own rectangle onwards.
 	private static string[] _shopThumbnails = new string[]{
-		"thumbEverdear,thumbEverdearHard,thumbEverdearLite,thumbRetro,thumbSewer,thumbSewerHard,thumbTreasures 256 160"
+		"thumbEverdear,thumbEverdearHard,thumbRetro,thumbSewer,thumbSewerHard,thumbTreasures 256 160"
 	};
 
 	private static string[][] _sheets = new string[][]{
@@ -52,23 +52,22 @@ public class GeneratedSpriteXml
 			"drBubble 96 96 idle:0:4 laugh:0:4 hurt:0:4 outro:-1:4",
 			"propeller 96 32 idle:-1:3",
 			"gum,smoke,gumSmear 32 32",
-			"mineBubble,bubbleSticky 64 64",
+			"mineBubble 64 64",
 			"score200,score500,score1000,score2000 64 32",
 			"dustParticle,smokeParticle,fireParticle,hit,treasureCollectedParticle,treasureDestroyedParticle,breakableDestroyedParticle,cageOpenParticle,damselCrushedParticle,damselSplashParticle,laserDestroyedParticle,bubbleBurstParticle,savedDamselParticle,starParticle 32 32 once:0:4"
 		},
 		null, // BACKGROUND: GeneratedBackgroundSpriteXml.xmlDocument
 		new string[]{ // GUI: in-game screens, dialogs and buttons
 			"shopBox,shopRestorePurchases,boughtOverlay,coinsFew,coinsMany,treasurePack 128 128",
-			"buttonPause,buttonUnpause,buttonRetry,buttonNext,buttonMenu,buttonSkip,buttonBack,buttonLeft,buttonRight,buttonShop,buttonOptions,buttonCredits,buttonCalibrate,buttonTwitter,buttonBrowser,buttonOtherTitles,buttonBuy,buttonRestore,buttonClose,buttonPlay,buttonTilt,buttonDraw,buttonSound,buttonMusic,disabledCross 96 96",
-			"checkboxOn,checkboxOff,gradeStar,gradeStarEmpty,treasureIcon,jumpsIcon,parIcon,specialCondition 48 48",
+			"buttonPause,buttonUnpause,buttonRetry,buttonNext,buttonMenu,buttonSkip,buttonBack,buttonLeft,buttonRight,buttonShop,buttonOptions,buttonCredits,buttonCalibrate,buttonTwitter,buttonBrowser,buttonOtherTitles,buttonBuy,buttonClose,buttonTilt,buttonDraw,buttonSound,buttonMusic,disabledCross 96 96",
+			"checkboxOn,checkboxOff,gradeStar,treasureIcon,specialCondition 48 48",
 			"levelSelectItem,levelSelectItemLocked 96 96",
 			"dialogSuccess,dialogFailure,dialogPause,dialogOptions,dialogShopPopup,dialogCoins,dialogWait,dialogCalibrate,dialogCredits,helpScreen,floorClearBackground 512 320",
 			"oneJumpSpecial 128 64 beatThePar:0:6",
 			"newHighScore 128 64 newHighScoreGlimmer:0:6",
 			"failMarker 64 64 show:0:4",
-			"getReady,tauntBubble 256 64",
 			"cutsceneDoctor,cutsceneObject 96 96",
-			"transition,blackBorder,solidBlack 8 8",
+			"transition,blackBorder 8 8",
 			"pauseSymbol 18 18",
 			"getReadyGo 256 64 show:0:4"
 		},
@@ -79,11 +78,10 @@ public class GeneratedSpriteXml
 			"cloud 128 64",
 			"scraper 128 256",
 			"floorSign,statsBackground 256 96",
-			"lockedFloor 128 128",
 			"medal 48 48",
 			"tweet 64 48",
 			"titleText 373 124",
-			"titleBackground,menuBackground 512 320"
+			"menuBackground 512 320"
 		},
 		_shopThumbnails, // SHOP_VANILLA
 		_shopThumbnails  // SHOP_DLC1
