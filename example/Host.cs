@@ -36,24 +36,24 @@ public class Host
 		Engine.Step();
 	}
 
-	/// <summary>Chooses the level the game scene plays, "FLOOR:INDEX" (a floor key and a level index), as the level
-	/// select does when a level is picked.</summary>
-	public static void ChooseLevel(string spec)
+	/// <summary>Starts at the menu and has it choose a level, "FLOOR:INDEX" (a floor key and a level index): once the
+	/// menu's transition has ended, the level select opens that floor and picks the level's item; runs until the game
+	/// scene has loaded.</summary>
+	public void StartAtLevel(string spec)
 	{
 		string[] a = spec.Split(':');
 		int index;
 		LevelCollection floor = LevelCollectionManager.Instance.GetLoadedFloors().FirstOrDefault(f => f.fileName == a[0]);
 		if (floor == null || a.Length != 2 || !int.TryParse(a[1], out index) || index < 0 || index >= floor.levelsCount)
 			throw new ArgumentException("no level " + spec);
-		// What the floors menu and the level select do before a level is picked: the floor's saves are loaded and
-		// every item's status is read; the title screen has told GravityTumbler the control method.
-		SaveSystem.loadFromDisk(floor.fileName);
-		for (int i = 0; i < floor.levelsCount; i++)
-			SaveSystem.getLevelIsCleared(floor.fileName, i);
-		GravityTumbler.SetUseTiltControls(PreviewLabs.PlayerPrefs.GetBool("controlMethod", true));
-		LevelUpdater.currentLevel = index;
-		LevelUpdater._currentLevelCollectionKey = floor.fileName;
-		LevelLoader._levelToLoad = floor.getLevelName(index) + ".xml";
+		Start("menu");
+		for (int i = 0; i < 600 && Transition.isFading; i++)
+			Engine.Step();
+		var levelSelect = ((LevelCollectionMenu)UnityEngine.Object.FindObjectOfType(typeof(LevelCollectionMenu)))._levelSelectMenu;
+		levelSelect.open(floor);
+		levelSelect.itemSelected(UnityEngine.Object.FindObjectsOfType(typeof(LevelSelectItem)).Cast<LevelSelectItem>().First(item => item.index == index));
+		for (int i = 0; i < 600 && Application.loadedLevelName != "game"; i++)
+			Engine.Step();
 	}
 
 	/// <summary>Runs one typed command; false when the program should end.</summary>

@@ -2,8 +2,8 @@
 //   --data DIR   the data folder (Application.persistentDataPath; default ./data)
 //   --web DIR    the web folder that WWW reads as the network (default: none, no network)
 //   --scene NAME the scene to start at (default: the first scene, the intro movies)
-//   --level FLOOR:INDEX the level the game scene plays (a floor key and a level index, e.g. liteFloor1:0),
-//                as the level select chooses it; used with --scene game
+//   --level FLOOR:INDEX the level to play (a floor key and a level index, e.g. liteFloor1:0): it starts at the
+//                menu, whose level select opens that floor and picks the level
 // Then it reads typed commands on stdin (see README.md).
 using System;
 using System.IO;
@@ -25,11 +25,13 @@ public static class Program
 				level = args[i + 1];
 		}
 		var host = new Host(Console.Out, data, web);
-		if (level != null)
+		if (level == null)
+			host.Start(scene);
+		else
 		{
 			try
 			{
-				Host.ChooseLevel(level);
+				host.StartAtLevel(level);
 			}
 			catch (ArgumentException e)
 			{
@@ -37,7 +39,6 @@ public static class Program
 				return 1;
 			}
 		}
-		host.Start(scene);
 		string line;
 		while ((line = Console.ReadLine()) != null)
 		{
@@ -46,9 +47,10 @@ public static class Program
 				if (!host.Execute(line))
 					break;
 			}
-			catch (ArgumentException e)
+			catch (Exception e)
 			{
-				Console.WriteLine("error: " + e.Message);
+				// As the engine logs an exception thrown by a script, and goes on.
+				Console.WriteLine("Exception: " + e.GetType().Name + ": " + e.Message);
 			}
 		}
 		return 0;

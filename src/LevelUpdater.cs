@@ -200,6 +200,8 @@ public sealed class LevelUpdater : MonoBehaviour
 		
 		foreach (Motor motor in _motors)
 		{
+			if (motor == null)
+				continue;
 			motor.setOn(allPanelsPushed);
 		}
 	}
@@ -993,6 +995,8 @@ public sealed class LevelUpdater : MonoBehaviour
 		{
 			foreach(Motor m in _motors)
 			{
+				if (m == null)
+					continue;
 				m.setOn(false);
 			}
 		}

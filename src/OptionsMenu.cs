@@ -174,6 +174,7 @@ public class OptionsMenu : MonoBehaviour {
             foreach(PlaysSounds ps in objectsToMute) {
                 switch(ps._soundType) {
                     case PlaysSounds.SoundType.SFX:
+                    case PlaysSounds.SoundType.LOOPING:
                         ps._audioSource.mute = isSFXMuted;
                     break;
                     
@@ -189,6 +190,7 @@ public class OptionsMenu : MonoBehaviour {
             foreach(PlaysSoundsAdvanced ps in objectsToMuteAdv) {
                 switch(ps._soundType) {
                     case PlaysSounds.SoundType.SFX:
+                    case PlaysSounds.SoundType.LOOPING:
                         ps._audioSource.mute = isSFXMuted;
                     break;
                     

@@ -152,6 +152,7 @@ public class PlaysSounds : MonoBehaviour {
 		switch(_soundType)
 		{
 			case SoundType.SFX:
+			case SoundType.LOOPING:
 			{
 				_audioSource.mute = soundMute;
 			}break;

@@ -233,6 +233,7 @@ public class PlaysSoundsAdvanced : MonoBehaviour {
 		switch(_soundType)
 		{
 			case PlaysSounds.SoundType.SFX:
+			case PlaysSounds.SoundType.LOOPING:
 			{
 				_audioSource.mute = soundMute;
 			}break;

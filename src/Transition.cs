@@ -44,6 +44,7 @@ public class Transition : MonoBehaviour
 	{
 		if(isFading)
 			return;
+		TransitionSound.Play();
 
 		_currentFadeType = FadeType.OUT;
 		_fadeToLevel = level;

@@ -209,6 +209,7 @@ public class TreasureCounter : PositionPixelsFromEdge
 		_value = PreviewLabs.PlayerPrefs.GetInt(TREASURE_COUNT_SAVE_KEY, 0);
 		_value += _latestAdd;
 		PreviewLabs.PlayerPrefs.SetInt(TREASURE_COUNT_SAVE_KEY, _value);
+		PreviewLabs.PlayerPrefs.Flush();
 		
 		_currentCountingAmount = instant ? _value : (int)Mathf.Sign(treasures);
 		

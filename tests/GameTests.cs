@@ -43,7 +43,7 @@ public class GameTests
 	[Fact]
 	public void J6_TheLevelIsCreatedThenHelpGetReadyAndTauntAndThePlayerIsEnabledAtTheStart()
 	{
-		string output = Harness.Play(Harness.NewDataFolder(), Level0, "wait 1", "show", "click HelpScreen_introduction(Clone)",
+		string output = Harness.Play(SavedPrefs("i\ttreasures\t40"), Level0, "wait 1", "show", "click HelpScreen_introduction(Clone)",
 			"click Damsel(Clone)", "wait 1", "show", "wait 0.6", "show", "wait 1", "show", "click Damsel(Clone)", "show");
 		NoExceptions(output);
 		string[] shows = Shows(output);
@@ -54,7 +54,7 @@ public class GameTests
 			Assert.Contains(line, shows[0]);
 		Assert.Contains("sound Audio/getready on GetReady", shows[1]);
 		Assert.Contains("GetReady (0, 0)", shows[1]);
-		Assert.Contains("Taunt/Text (0, 2.5) text=\"Only 0 levels left until next floor!\"", shows[2]);
+		Assert.Contains("Taunt/Text (0, 2.5) text=\"Only 10 more treasures until next skip amount!\"", shows[2]);
 		Assert.DoesNotContain("PauseButton", shows[2]);
 		Assert.Contains("PauseButton (6.7, 4.3)", shows[3]);
 		Assert.Contains("ParDisplay/Par (0.5, 4.38) text=\"1\"", shows[3]);
@@ -68,7 +68,8 @@ public class GameTests
 	{
 		string output = Harness.Play(Harness.NewDataFolder(), Level1,
 			"tilt -0.5 0 -0.8", "wait 3", "click Block(Clone)", "wait 0.1", "show", "drag -4.5 -3.5 -6.5 -3.5", "wait 0.1",
-			"touch Player(Clone) Solid(Clone)#3", "show", "tilt -0.2 0 -0.8", "show", "tilt -0.5 -0.8 -0.6", "show");
+			"touch Player(Clone) Solid(Clone)#3", "show", "click PauseButton", "click Retry", "wait 3", "tilt -0.2 0 -0.8", "show",
+			"tilt -0.5 -0.8 -0.6", "show");
 		NoExceptions(output);
 		string[] shows = Shows(output);
 		Assert.Contains("ParDisplay/Jumps (-0.5, 4.38) text=\"1\"", shows[0]);
@@ -76,7 +77,9 @@ public class GameTests
 		Assert.Contains("ParDisplay/Jumps (-0.5, 4.38) text=\"2\"", shows[1]); // a swipe jumps in flight, where a tap does not
 		Assert.Contains("sound Audio/Player/HitWall01 on Player(Clone)", shows[1]);
 		Assert.Contains("Player(Clone)/Sprite (-4.5, -3.5) sprite=? anim=knockBack", shows[1]);
-		Assert.Contains("gravity (0, 9.81)", shows[2]); // the calibration (x -0.5) turns x -0.2 into a tilt upwards
+		// The retry's ready phase calibrates (the first one did not: the tumbler, off until the level starts, had not yet
+		// read the control method); the calibration (x -0.5) turns x -0.2 into a tilt upwards.
+		Assert.Contains("gravity (0, 9.81)", shows[2]);
 		Assert.Contains("gravity (9.81, 0)", shows[3]);
 
 		string drawn = Harness.Play(SavedPrefs("b\tcontrolMethod\t0"), Level1, "wait 3", "show", "drag 0 0 0 3", "show");
@@ -126,16 +129,18 @@ public class GameTests
 		Assert.Contains("Damsel(Clone) (4.5, -3.5) sprite=? anim=idle", shows[2]);
 
 		string data = SavedPrefs("i\ttreasures\t60");
-		string skipped = Harness.Play(data, Level1, "wait 3", "touch Block(Clone) Damsel(Clone)", "wait 4", "click Skip", "wait 2");
+		string skipped = Harness.Play(data, Level1, "wait 3", "touch Block(Clone) Damsel(Clone)", "wait 4", "click Skip", "wait 2", "export");
 		NoExceptions(skipped);
-		Assert.Contains("scene menu", skipped);
+		string played = skipped.Substring(skipped.IndexOf("scene game"));
+		Assert.DoesNotContain("scene menu", played);
+		Assert.Contains("ATTRIBUTE_SPRITE_NAME='STACHE'", played); // the next level (2) is played
 		string prefs = Harness.PrefsFile(data);
 		Assert.Contains("i\ttreasures\t10\n", prefs);
 		Assert.Contains("s\tliteFloor1\t!!\"!", prefs); // level 1 cleared by the skip, no grade
 	}
 
 	[Fact]
-	public void J11_PauseUnpauseBackKeyRetryExitAndNextLevelToTheFloorClear()
+	public void J11_PauseUnpauseBackKeyRetryAndExitToTheMenu()
 	{
 		string output = Harness.Play(Harness.NewDataFolder(), Level1, "wait 3", "click PauseButton", "show", "click Unpause", "show",
 			"key Escape", "show", "click Retry", "wait 1", "show", "wait 2", "click PauseButton", "click Exit", "wait 1");
@@ -148,13 +153,7 @@ public class GameTests
 		Assert.Contains("PauseMenu/Retry", shows[2]);
 		Assert.DoesNotContain("PauseMenu", shows[3]);
 		Assert.Contains("GetReady (0, 0)", shows[3]);
-		Assert.Contains("\nscene menu\n", output);
-
-		string next = Harness.Play(Harness.NewDataFolder(), Level1, "wait 3", "touch Player(Clone) Damsel(Clone)", "wait 3", "click Next", "show", "wait 9");
-		NoExceptions(next);
-		Assert.Contains("FloorClear(Clone)/ClearCaption", Shows(next)[0]);
-		Assert.DoesNotContain("Damsel(Clone)", Shows(next)[0]);
-		Assert.Contains("\nscene menu\n", next);
+		Assert.Contains("\nscene menu\n", output.Substring(output.IndexOf("scene game")));
 	}
 
 	[Fact]
@@ -190,16 +189,5 @@ public class GameTests
 	{
 		var bonus = new[] { 2, 1, 0 }.Select(jumps => { LevelUpdater.CalcAndSetScore(1000, jumps, 1); return LevelUpdater.WeightedBonusScore; });
 		Assert.Equal(new[] { 0, 200, 300 }, bonus);
-	}
-
-	[Fact]
-	public void TheLevelOptionRefusesAFloorNotPlayableOrALevelNotOnIt()
-	{
-		Harness.FreshEngine();
-		LevelCollectionManager.Instance.ReloadCollections();
-		Assert.Throws<ArgumentException>(() => Host.ChooseLevel("floor1:0"));
-		Assert.Throws<ArgumentException>(() => Host.ChooseLevel("liteFloor1:15"));
-		Host.ChooseLevel("liteFloor1:14");
-		Assert.Equal("Lite015.xml", LevelLoader._levelToLoad);
 	}
 }

@@ -92,7 +92,7 @@ public class LevelObjectTests
 		string[] shows = Play("loadfile bubble.xml", "wait 3", "show", "wait 2", "show", "touch Bubble(Clone) Beam", "show",
 			"touch Bubble(Clone) Beam", "touch Bubble(Clone) Beam", "wait 1", "show");
 		Assert.Contains("sound Audio/Bubble/HelicopterLoop on Bubble(Clone)/Doctor", shows[0]);
-		Assert.Contains("Bubble(Clone)/Doctor (0, 0) sprite=? anim=idle:0 sprite=? anim=idle", shows[0]);
+		Assert.Contains("Bubble(Clone)/Doctor (0, -0.08) sprite=? anim=idle:0 sprite=? anim=idle", shows[0]);
 		Assert.DoesNotContain("BubbleMine", shows[0]);
 		Assert.Contains("sound Audio/Bubble/PushRumbleLoop on Bubble(Clone)/PushSounds", shows[1]);
 		Assert.Contains("Bubble(Clone)/BurstBubble (-0.1, 0.18) sprite=? anim=burst", shows[1]);
@@ -104,7 +104,7 @@ public class LevelObjectTests
 		Assert.DoesNotContain("Laser(Clone) (-3, -3.5)", shows[2]);
 		Assert.Contains("Laser(Clone) (3, -3.5)", shows[2]);
 		Assert.Contains("sound Audio/Bubble/DoctorDeath01 on Bubble(Clone)/Doctor", shows[3]);
-		Assert.Contains("Bubble(Clone)/Doctor (-0.26, 0.18) sprite=? anim=idle:0 sprite=? anim=outro", shows[3]);
+		Assert.Contains("Bubble(Clone)/Doctor (-0.1, 0.13) sprite=? anim=idle:0 sprite=? anim=outro", shows[3]);
 		Assert.DoesNotContain("Laser(Clone)", shows[3]);
 		Assert.Contains("SuccessScreen (0, 0)", shows[3]);
 

@@ -247,9 +247,11 @@ public static partial class Scenes
 		GameObject sfx = MenuButton(dialog.transform, "SoundButton", "buttonSound", -2.7f, 0.8f, -0.5f);
 		Add<SendMessageButton>(sfx, b => b._message = "ClickedSfx");
 		EasySprite sfxDisabler = Sprite(Obj("Disabled", sfx.transform, 0f, 0f, -0.1f), "disabledCross");
+		sfxDisabler._initSpriteAtStart = false;
 		GameObject musicButton = MenuButton(dialog.transform, "MusicButton", "buttonMusic", -1.2f, 0.8f, -0.5f);
 		Add<SendMessageButton>(musicButton, b => b._message = "ClickedMusic");
 		EasySprite musicDisabler = Sprite(Obj("Disabled", musicButton.transform, 0f, 0f, -0.1f), "disabledCross");
+		musicDisabler._initSpriteAtStart = false;
 		Add<SendMessageButton>(MenuButton(dialog.transform, "Tilt button", "buttonTilt", 1.2f, 0.8f, -0.5f), b => b._message = "ClickedTilt");
 		Add<SendMessageButton>(MenuButton(dialog.transform, "Draw button", "buttonDraw", 2.7f, 0.8f, -0.5f), b => b._message = "ClickedDraw");
 		GameObject calibrate = MenuButton(dialog.transform, "Calibrate button", "buttonCalibrate", -1.5f, -1f, -0.5f);

@@ -128,17 +128,16 @@ namespace UnityEngine
 			Engine.ActivationChanged(before, Engine.LiveBehaviours(this));
 		}
 
+		/// <summary>One object at a time: this object is set and woken before its children are (what lies below an
+		/// object that wakes is off until its turn).</summary>
 		public void SetActiveRecursively(bool value)
 		{
-			var before = Engine.LiveBehaviours(this);
-			SetFlagRecursively(value);
-			Engine.ActivationChanged(before, Engine.LiveBehaviours(this));
-		}
-		void SetFlagRecursively(bool value)
-		{
-			activeSelfFlag = value;
+			if (value && !activeInHierarchy)
+				foreach (GameObject go in Engine.Hierarchy(this).Skip(1))
+					go.activeSelfFlag = false;
+			SetActive(value);
 			foreach (Transform child in _transform.children.ToArray())
-				child.gameObject.SetFlagRecursively(value);
+				child.gameObject.SetActiveRecursively(value);
 		}
 
 		public bool CompareTag(string t) { return tag == t; }

@@ -50,7 +50,7 @@ namespace UnityEngine
 		static readonly bool[] buttons = new bool[3], down = new bool[3], up = new bool[3];
 		static readonly HashSet<KeyCode> keys = new HashSet<KeyCode>(), keysDown = new HashSet<KeyCode>();
 		public static Vector3 mousePosition;
-		public static Vector3 acceleration = new Vector3(0f, -1f, 0f);
+		public static Vector3 acceleration = new Vector3(0f, 0f, -1f);
 
 		// ---- the host's side ----
 		/// <summary>Presses or releases a mouse button (the down/up edges show in the next frame).</summary>
@@ -81,7 +81,7 @@ namespace UnityEngine
 			Array.Clear(buttons, 0, 3);
 			keys.Clear();
 			mousePosition = Vector3.zero;
-			acceleration = new Vector3(0f, -1f, 0f);
+			acceleration = new Vector3(0f, 0f, -1f);
 		}
 
 		// ---- the scripts' side ----
