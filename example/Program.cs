@@ -50,7 +50,7 @@ public static class Program
 			catch (Exception e)
 			{
 				// As the engine logs an exception thrown by a script, and goes on.
-				Console.WriteLine("Exception: " + e.GetType().Name + ": " + e.Message);
+				Console.WriteLine("Exception: " + e.GetType().Name + ": " + e.Message + "\n" + e.StackTrace);
 			}
 		}
 		return 0;

@@ -8,7 +8,7 @@ using Xunit;
 
 public class GameTests
 {
-	const string Level0 = "--scene game --level liteFloor1:0", Level1 = "--scene game --level liteFloor1:1";
+	const string Level0 = "--level liteFloor1:0", Level1 = "--level liteFloor1:1";
 
 	/// <summary>What each `show` printed, in order (each block ends with its gravity line), with the log lines between.</summary>
 	static string[] Shows(string output)
@@ -116,9 +116,11 @@ public class GameTests
 	[Fact]
 	public void J10_ACrushedDamselFailsRetryReloadsAndSkipCosts50TreasuresOrRefuses()
 	{
-		string output = Harness.Play(Harness.NewDataFolder(), Level1, "wait 3", "touch Block(Clone) Damsel(Clone)", "wait 4", "show",
+		string failed = Harness.NewDataFolder();
+		string output = Harness.Play(failed, Level1, "wait 3", "touch Player(Clone) Pickup", "touch Block(Clone) Damsel(Clone)", "wait 4", "show",
 			"click Skip", "show", "click Retry", "wait 1", "show");
 		NoExceptions(output);
+		Assert.Contains("i\ttreasures\t1\n", Harness.PrefsFile(failed)); // the failure screen adds the treasure and saves it
 		string[] shows = Shows(output);
 		Assert.Contains("Damsel(Clone) (4.5, -3.5) sprite=? anim=crushed", shows[0]);
 		Assert.Contains("FailureScreen/Dialog/Caption", shows[0]);
@@ -177,11 +179,17 @@ public class GameTests
 		Assert.Contains("sound Audio/Player/Jump", output);
 		Assert.Contains("on Player(Clone) (muted)\n", output);
 		Assert.Contains("on FreeDamsel1 (muted)\n", output);
+		Assert.Contains("sound Audio/GUI/transition on TransitionSound (muted)\n", output); // the fade from the menu to the level
+
+		string looping = SavedPrefs("b\tsoundMuteOption\t1");
+		File.Copy(Path.Combine(AppContext.BaseDirectory, "data", "levels", "bubble.xml"), Path.Combine(looping, "bubble.xml"));
+		Assert.Contains("sound Audio/Bubble/HelicopterLoop on Bubble(Clone)/Doctor (muted)\n", Harness.Play(looping, "--scene game", "loadfile bubble.xml", "wait 1"));
 
 		string music = Harness.Play(SavedPrefs("b\tmusicMuteOption\t1"), Level1, play);
 		Assert.Contains("sound Audio/getready on GetReady\n", music);
 		Assert.Contains("sound Audio/Music/level1 on Music (muted)\n", music);
 		Assert.Contains("on FreeDamsel1\n", music);
+		Assert.Contains("sound Audio/Ambient/City on AmbientSound (muted)\n", music);
 	}
 
 	[Fact]

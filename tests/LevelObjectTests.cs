@@ -95,23 +95,24 @@ public class LevelObjectTests
 		Assert.Contains("Bubble(Clone)/Doctor (0, -0.08) sprite=? anim=idle:0 sprite=? anim=idle", shows[0]);
 		Assert.DoesNotContain("BubbleMine", shows[0]);
 		Assert.Contains("sound Audio/Bubble/PushRumbleLoop on Bubble(Clone)/PushSounds", shows[1]);
-		Assert.Contains("Bubble(Clone)/BurstBubble (-0.1, 0.18) sprite=? anim=burst", shows[1]);
-		Assert.Contains("BubbleMine(Clone)/MineBubbleSprite (-0.92, -1.06) sprite=mineBubble", shows[1]);
-		Assert.Contains("BubbleProjectile(Clone)/GumSprite (3.03, -3.05) sprite=gum", shows[1]);
+		Assert.Contains("Bubble(Clone)/BurstBubble (-0.07, 0.03) sprite=? anim=burst", shows[1]);
+		Assert.Contains("BubbleMine(Clone)/MineBubbleSprite (-1.15, -0.93) sprite=mineBubble", shows[1]);
+		Assert.Contains("BubbleProjectile(Clone)/GumSprite (3.04, -3.05) sprite=gum", shows[1]);
 		Assert.Contains("sound Audio/Bubble/DoctorHurt01 on Bubble(Clone)/Doctor", shows[2]);
 		Assert.Contains("anim=hurt:0", shows[2]);
 		Assert.Contains("Score_2000(Clone)", shows[2]);
 		Assert.DoesNotContain("Laser(Clone) (-3, -3.5)", shows[2]);
 		Assert.Contains("Laser(Clone) (3, -3.5)", shows[2]);
 		Assert.Contains("sound Audio/Bubble/DoctorDeath01 on Bubble(Clone)/Doctor", shows[3]);
-		Assert.Contains("Bubble(Clone)/Doctor (-0.1, 0.13) sprite=? anim=idle:0 sprite=? anim=outro", shows[3]);
+		Assert.Contains("Bubble(Clone)/Doctor (-0.07, -0.03) sprite=? anim=idle:0 sprite=? anim=outro", shows[3]);
 		Assert.DoesNotContain("Laser(Clone)", shows[3]);
 		Assert.Contains("SuccessScreen (0, 0)", shows[3]);
 
 		string hit = Play("loadfile bubble.xml", "wait 5", "touch BubbleMine(Clone) Block(Clone)", "touch BubbleProjectile(Clone) Player(Clone)",
-			"wait 0.1", "show")[0];
+			"touch Bubble(Clone) Pickup", "wait 0.1", "show")[0];
+		Assert.Contains("sound Audio/Treasure/Breaks01 on Treasure(Clone)/Pickup", hit); // the bubble breaks a treasure it meets
 		Assert.Contains("sound Audio/BubbleMine/BubbleMineDeath on BubbleMine(Clone)", hit);
-		Assert.Contains("BubbleMine(Clone)/BurstSprite (-0.92, -1.06) sprite=? anim=burst", hit);
+		Assert.Contains("BubbleMine(Clone)/BurstSprite (-1.15, -0.93) sprite=? anim=burst", hit);
 		Assert.Contains("sound Audio/BubbleProjectile/BubbleProjectileDeath", hit);
 		Assert.Contains("BubbleProjectile(Clone)/HitFireEmitter (3.08, -3.09)", hit);
 		Assert.Contains("sound Audio/PlayerDiesByFire on LevelUpdater", hit);
@@ -121,7 +122,7 @@ public class LevelObjectTests
 	[Fact]
 	public void LasersSwitchesMotorsBreakablesAndHinges_TheChainFromPushedSwitchesToABurntPlayer()
 	{
-		string[] shows = Play("loadfile lasers.xml", "wait 3", "show", "touch Block(Clone) PanelSwitch(Clone)#1", "show",
+		string[] shows = Play("loadfile lasers.xml", "wait 3", "touch Pickup PanelSwitch(Clone)#1", "show", "touch Block(Clone) PanelSwitch(Clone)#1", "show",
 			"touch Breakable(Clone) PanelSwitch(Clone)#2", "show", "click Breakable(Clone)", "touch Breakable(Clone) Player(Clone)", "show",
 			"wait 3", "show");
 		// The beam stops at the breakable above it; the hinge on the breakable stays, the one on nothing goes.
@@ -131,6 +132,8 @@ public class LevelObjectTests
 		Assert.DoesNotContain("(5, 2)", shows[0]);
 		Assert.Contains("Motor(Clone)/motorSprite (-2, -3) sprite=? anim=on", shows[0]);
 		Assert.Contains("Motor(Clone)/motorIndicatorSprite (-2, -3) sprite=? anim=ccw", shows[0]);
+		Assert.DoesNotContain("(5, 3)", shows[0]); // the motor on no block goes (and the level still starts)
+		Assert.Contains("PanelSwitch(Clone) (-2, -3.75) sprite=panelSwitch\n", shows[0]); // a treasure presses no switch
 		// One switch of two pushed: the laser stays on.
 		Assert.Contains("sound Audio/PanelSwitchToggle on PanelSwitch(Clone)", shows[1]);
 		Assert.Contains("PanelSwitch(Clone) (-2, -3.75) sprite=? anim=down", shows[1]);
@@ -224,6 +227,11 @@ public class LevelObjectTests
 		string again = Harness.Play(data, "--scene game", files.SelectMany(f => new[] { "loadfile " + f, "export" }).ToArray());
 		Assert.DoesNotContain("Exception", again);
 		Assert.Equal(exports, Exports(again));
+
+		// A file that cannot be read is logged; the program goes on with the current level.
+		string missing = Harness.Play(data, "--scene game", "loadfile one.xml", "loadfile missing.xml", "export");
+		Assert.Contains("Exception: FileNotFoundException", missing);
+		Assert.Equal(new[] { exports[0] }, Exports(missing));
 	}
 
 	/// <summary>The example's host in this process, in the game scene with the test levels in its working folder, for

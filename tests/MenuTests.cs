@@ -35,8 +35,8 @@ public class MenuTests
 		string data = Harness.NewDataFolder();
 		string output = Harness.Play(data, "--scene titleScreen", "wait 1", "click Draw button", "wait 0.5", "show", "wait 4");
 
-		Harness.InOrder(output, "sound Audio/GUI/Start", "Roby (", "scene menu");
-		Assert.True(float.Parse(Regex.Match(output, @"\nRoby \((\S+),").Groups[1].Value, System.Globalization.CultureInfo.InvariantCulture) > 1f, "the outro moves the figure right");
+		Harness.InOrder(output, "sound Audio/GUI/Start", "Title figure (", "scene menu");
+		Assert.True(float.Parse(Regex.Match(output, @"\nTitle figure \((\S+),").Groups[1].Value, System.Globalization.CultureInfo.InvariantCulture) > 1f, "the outro moves the figure right");
 		Assert.DoesNotContain("SelectTiltMenu/Dialog", output);
 		Assert.Contains("b\tcontrolMethod\t0", Harness.PrefsFile(data));
 		Assert.DoesNotContain("Exception", output);
@@ -46,31 +46,40 @@ public class MenuTests
 	public void OptionsSaveTheSoundControlAndCalibrationChoices()
 	{
 		string data = Harness.NewDataFolder();
-		string output = Harness.Play(data, "--scene menu", "wait 1", "click OptionsButton", "wait 1.5",
+		string output = Harness.Play(data, "--scene menu", "wait 1", "click OptionsButton", "wait 1.5", "show",
 			"click SoundButton", "click MusicButton", "click Draw button", "click AutoCalibration", "click Tilt button", "click AutoCalibration", "show",
 			"click CreditsButton", "wait 0.5", "show", "click Credits", "wait 1",
 			"click Calibrate button", "tilt 0.25 -0.9 0.1", "wait 9", "show", "click BackButton", "wait 0.5", "show");
 		string[] shows = output.Split("Main Camera (");
 
-		Assert.Contains("SoundButton/Disabled (-2.7, 0.8) sprite=disabledCross", shows[1]);
-		Assert.Contains("MusicButton/Disabled (-1.2, 0.8) sprite=disabledCross", shows[1]);
-		Assert.Contains("AutoCalibration/CheckboxOff (1.5, -1) sprite=checkboxOff", shows[1]);
-		Assert.DoesNotContain("sprite=checkboxOn", shows[1]);
-		Assert.Contains("Credits/Text", shows[2]);
-		Assert.DoesNotContain("Options/Dialog", shows[2]);
-		Assert.Contains("Options/Dialog/Caption", shows[3]);
-		Assert.DoesNotContain("CalibrateScreen", shows[3]);
-		Assert.DoesNotContain("Options/", shows[4]);
-		Assert.Contains("MenuItems/OptionsButton", shows[4]);
+		// Opened on fresh data: the indicators show the defaults, no cross and auto calibration on.
+		Assert.DoesNotContain("sprite=disabledCross", shows[1]);
+		Assert.Contains("AutoCalibration/CheckboxOn (1.5, -1) sprite=checkboxOn", shows[1]);
+		Assert.DoesNotContain("sprite=checkboxOff", shows[1]);
+
+		Assert.Contains("SoundButton/Disabled (-2.7, 0.8) sprite=disabledCross", shows[2]);
+		Assert.Contains("MusicButton/Disabled (-1.2, 0.8) sprite=disabledCross", shows[2]);
+		Assert.Contains("AutoCalibration/CheckboxOff (1.5, -1) sprite=checkboxOff", shows[2]);
+		Assert.DoesNotContain("sprite=checkboxOn", shows[2]);
+		Assert.Contains("Credits/Text", shows[3]);
+		Assert.DoesNotContain("Options/Dialog", shows[3]);
+		Assert.Contains("Options/Dialog/Caption", shows[4]);
+		Assert.DoesNotContain("CalibrateScreen", shows[4]);
+		Assert.DoesNotContain("Options/", shows[5]);
+		Assert.Contains("MenuItems/OptionsButton", shows[5]);
 		string prefs = Harness.PrefsFile(data);
 		foreach (string saved in new[] { "b\tsoundMuteOption\t1", "b\tmusicMuteOption\t1", "b\tcontrolMethod\t1", "b\tautoCalibration\t0",
 			"f\tcalibratedGravityX\t0.25", "f\tcalibratedGravityY\t-0.9", "f\tcalibratedGravityZ\t0.1" })
 			Assert.Contains(saved, prefs);
 		Assert.DoesNotContain("Exception", output);
 
-		string again = Harness.Play(data, "--scene menu", "wait 1", "click OptionsButton");
+		string again = Harness.Play(data, "--scene menu", "wait 1", "click OptionsButton", "wait 1", "show");
 		Assert.Contains("sound Audio/Music/Menu on MenuMusic (muted)", again);
 		Assert.Contains("sound Audio/GUI/Button_Default on GUISound (muted)", again);
+		// After the restart the options show the saved state.
+		foreach (string shown in new[] { "SoundButton/Disabled (-2.7, 0.8) sprite=disabledCross", "MusicButton/Disabled (-1.2, 0.8) sprite=disabledCross",
+			"AutoCalibration/CheckboxOn (1.5, -1)\n", "AutoCalibration/CheckboxOff (1.5, -1) sprite=checkboxOff" })
+			Assert.Contains(shown, again);
 	}
 
 	[Fact]

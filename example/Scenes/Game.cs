@@ -442,8 +442,9 @@ public static partial class Scenes
 		{
 			Button<RetryButton>(dialog.transform, "Retry", "buttonRetry", -2f, -1.5f).gameObject,
 			Button<NextLevelButton>(dialog.transform, "Next", "buttonNext", 0f, -1.5f).gameObject,
-			MenuButton(dialog.transform),
+			Button<GotoSceneButton>(dialog.transform, "Menu", "buttonMenu", 2f, -1.5f).gameObject,
 		};
+		buttons[2].GetComponent<GotoSceneButton>()._sceneName = "menu";
 		PlaysSounds clearSound = Add<PlaysSounds>(go, s => s._soundCategory = "gui_sucess");
 		Add<PlaysSoundsAdvanced>(go);
 		SuccessScreen screen = Add<SuccessScreen>(go, s =>

@@ -83,6 +83,7 @@ public static partial class Scenes
 		Add<Rigidbody>(go);
 		Box(go, 0.5f, 0.5f);
 		GameObject pickup = Obj("Pickup", go.transform);
+		pickup.tag = "Treasure";
 		Box(pickup, 0.5f, 0.5f, true);
 		EasySprite sprite = Sprite(pickup, "treasure", SpriteLayer.MAIN);
 		sprite._initSpriteAtStart = false;

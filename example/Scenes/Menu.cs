@@ -91,6 +91,12 @@ public static partial class Scenes
 		LevelSelectMenu levelSelect = LevelSelect();
 
 		PlaysSoundsAdvanced musicPlayer = Music<PlaysSoundsAdvanced>("MenuMusic", "Audio/Music/Menu");
+		Add<AmbientSoundPlayer>(Obj("AmbientSound"), a =>
+		{
+			a._soundCategory = "Ambient";
+			a._soundName = "City";
+			a._volume = 0.5f;
+		});
 
 		LevelCollectionMenu collectionMenu = Add<LevelCollectionMenu>(menu, m =>
 		{

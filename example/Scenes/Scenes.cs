@@ -108,7 +108,7 @@ public static partial class Scenes
 	}
 
 	/// <summary>What every scene holds: the camera, RealTime, the SpriteLoader with a SpriteManager per layer,
-	/// the fade transition and the button clicker. A scene with page sliders adds the clicker itself after them
+	/// the fade transition with its sound and the button clicker. A scene with page sliders adds the clicker itself after them
 	/// (a slider's press clears the button pressed before it in the frame).</summary>
 	public static void Common(bool clicker = true)
 	{
@@ -126,6 +126,7 @@ public static partial class Scenes
 			t._sprite = fadeSprite;
 			t._fadeTime = 0.3f;
 		});
+		Add<TransitionSound>(Obj("TransitionSound"));
 		if (clicker)
 			Add<ButtonClicker>(Obj("ButtonClicker"));
 	}

@@ -23,27 +23,27 @@ public static partial class Scenes
 		});
 		GameObject scraper = Obj("Scraper", null, 4f, -1f, 4f);
 		Sprite(scraper, "scraper", SpriteLayer.MENU);
-		GameObject backgroundRoby = Obj("Background roby", null, -4f, 2f, 3f);
-		Sprite(backgroundRoby, "player", SpriteLayer.MAIN);
+		GameObject backgroundFigure = Obj("Background figure", null, -4f, 2f, 3f);
+		Sprite(backgroundFigure, "player", SpriteLayer.MAIN);
 		Sprite(Obj("Title", null, 0f, 3.5f, 1f), "titleText", SpriteLayer.MENU);
 
 		TitleScreen title = Music<TitleScreen>("TitleScreen", "Audio/Music/Title");
 		title._activateOnAwake = new GameObject[0];
 
-		GameObject roby = Obj("Roby", null, -1f, 0.5f, 1f);
-		Sprite(roby, "player", SpriteLayer.MAIN, "idle");
-		FloatingAnimation floating = Add<FloatingAnimation>(roby, f =>
+		GameObject figure = Obj("Title figure", null, -1f, 0.5f, 1f);
+		Sprite(figure, "player", SpriteLayer.MAIN, "idle");
+		FloatingAnimation floating = Add<FloatingAnimation>(figure, f =>
 		{
 			f._maxOffset = 0.2f;
 			f._speed = 0.5f;
 		});
-		Add<RobyTitleScreenOutro>(roby, o =>
+		Add<RobyTitleScreenOutro>(figure, o =>
 		{
 			o._defaultMovement = floating;
 			o._startSpeed = 2f;
 			o._acceleration = 20f;
 			o._outOfScreenDistance = 2f;
-			o._backgroundRoby = backgroundRoby.transform;
+			o._backgroundRoby = backgroundFigure.transform;
 			o._scraper = scraper.transform;
 			o._backgroundRobySpeed = 1f;
 			o._backgroundRobyEndOffset = new Vector3(0f, 1f, 0f);
