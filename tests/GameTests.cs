@@ -162,10 +162,16 @@ public class GameTests
 	public void J12_ARestartReadsTheLevelSaveBack()
 	{
 		string data = Harness.NewDataFolder();
-		Harness.Play(data, Level1, "wait 3", "touch Player(Clone) Damsel(Clone)", "wait 1");
-		string output = Harness.Play(data, Level1, "wait 3", "click PauseButton", "show");
+		Harness.Play(data, Level0, "wait 1", "click HelpScreen_introduction(Clone)", "wait 3", "touch Player(Clone) Damsel(Clone)", "wait 1");
+		string output = Harness.Play(data, "--scene menu", "wait 1", "click LevelCollectionFloor(Clone)", "wait 2", "show",
+			"click LevelSelectItem(Clone)", "wait 1", "click HelpScreen_introduction(Clone)", "wait 3", "click PauseButton", "show");
 		NoExceptions(output);
-		Assert.Contains("PauseMenu/HighScore (0, 1.5) text=\"1300\"", Shows(output)[0]);
+		string[] shows = Shows(output);
+		// Level 0 cleared with par met and two stars: its item shows them and the next item is open; its high score in the pause menu.
+		foreach (string item in new[] { "SpecialCondition (-2.6, 1.9) sprite=specialCondition", "Star1 (-3.3, 1.1) sprite=gradeStar",
+			"Star2 (-3, 1.1) sprite=gradeStar", "Star3 (-2.7, 1.1)\n", "LevelSelectItem(Clone)/Active (-1.5, 1.5)" })
+			Assert.Contains(item, shows[0]);
+		Assert.Contains("PauseMenu/HighScore (0, 1.5) text=\"1300\"", shows[1]);
 	}
 
 	[Fact]

@@ -67,27 +67,3 @@ public static class Harness
 	/// <summary>The saved prefs as the file holds them.</summary>
 	public static string PrefsFile(string data) { return File.ReadAllText(Path.Combine(data, "PlayerPrefs.txt")); }
 }
-
-/// <summary>A second start of the program in this process: the scripts and the stand-ins loaded afresh
-/// (their static state new), reading the same data folder.</summary>
-public class Restart : System.Runtime.Loader.AssemblyLoadContext
-{
-	readonly string _dir = Path.GetDirectoryName(typeof(SaveSystem).Assembly.Location);
-
-	public Restart(string data) : base(true)
-	{
-		Type app = LoadFromAssemblyName(new System.Reflection.AssemblyName("Stubs")).GetType("UnityEngine.Application");
-		app.GetField("persistentDataPath").SetValue(null, data);
-	}
-
-	protected override System.Reflection.Assembly Load(System.Reflection.AssemblyName name)
-	{
-		return name.Name == "Stubs" || name.Name == "Game" ? LoadFromAssemblyPath(Path.Combine(_dir, name.Name + ".dll")) : null;
-	}
-
-	/// <summary>Calls a static method of the scripts in the restarted program.</summary>
-	public object Call(string type, string method, params object[] args)
-	{
-		return LoadFromAssemblyName(new System.Reflection.AssemblyName("Game")).GetType(type).GetMethod(method).Invoke(null, args);
-	}
-}

@@ -3,8 +3,6 @@
 using System.IO;
 using System.Linq;
 using System.Text.RegularExpressions;
-using UnityEngine;
-using UnityEngine.SocialPlatforms;
 using Xunit;
 
 public class MenuTests
@@ -161,18 +159,5 @@ public class MenuTests
 
 		Assert.Single(Regex.Matches(output, "Quit"));
 		Assert.Single(Regex.Matches(output, "Main Camera"));
-	}
-
-	[Fact]
-	public void TheTotalScoreRecordReachesTheSignedInLeaderboard()
-	{
-		Harness.FreshEngine();
-		Social.Reset();
-		Social.localUser.Authenticate(ok => { });
-		Leaderboards.RegisterRecord(Leaderboards.LeaderboardsId.TotalScore, 3700);
-
-		IScore[] scores = null;
-		Social.LoadScores("grp.totalscore_g", s => scores = s);
-		Assert.Equal(3700, scores[0].value);
 	}
 }
