@@ -311,7 +311,6 @@ public static partial class Scenes
 	/// <summary>A cached particle emitter of a sprite, under the particle systems.</summary>
 	static CachedParticleEmitter Emitter(string sprite, Transform parent)
 	{
-		GameObject go = Obj(sprite, parent);
 		GameObject particle = Cached("particle " + sprite, () =>
 		{
 			GameObject p = Asset(sprite);
@@ -329,18 +328,9 @@ public static partial class Scenes
 			});
 			return p;
 		});
-		ObjectCache cache = Add<ObjectCache>(go, c =>
-		{
-			c._prefabToCache = particle;
-			c._numberOfSlots = 4;
-		});
-		return Add<CachedParticleEmitter>(go, e =>
-		{
-			e._objectCache = cache;
-			e._numberOfParticlesPerEmission = 3;
-			e._emissionInterval = 1f;
-			e._rotationWithEachEmit = 120f;
-		});
+		CachedParticleEmitter emitter = Emitter(parent, sprite, particle, 4, 3, 1f, false);
+		emitter._rotationWithEachEmit = 120f;
+		return emitter;
 	}
 
 	static string ParticleSprite(ParticleSystemType type)
@@ -363,13 +353,6 @@ public static partial class Scenes
 	}
 
 	/// <summary>A TextMesh with its renderer (for scripts that show, hide or colour it).</summary>
-	static TextMesh Label(Transform parent, string name, string text = "", float x = 0f, float y = 0f)
-	{
-		TextMesh t = Text(parent, name, text, x, y);
-		Add<MeshRenderer>(t.gameObject);
-		return t;
-	}
-
 	/// <summary>A clickable button: a box that ButtonClicker's rays hit, a sprite, and the button script.</summary>
 	static T Button<T>(Transform parent, string name, string sprite, float x, float y) where T : ClickableButton
 	{

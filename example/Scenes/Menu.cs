@@ -49,7 +49,6 @@ public static partial class Scenes
 		Sprite(shopSign, "buttonShop");
 		PulsatingScale scaler = Add<PulsatingScale>(shopSign, p => p._moveWithScale = false);
 		Add<LevelCollectionShop>(shopFloor, s => s._scaler = scaler);
-		GameObject glitter = Obj("Glitter", building.transform);
 		GameObject star = Asset("GlitterStar");
 		Sprite(star, "starParticle", SpriteLayer.MAIN);
 		Add<CachedParticle>(star, p =>
@@ -62,18 +61,7 @@ public static partial class Scenes
 			p._maxScale = 1f;
 			p._fadeOutTime = 0.3f;
 		});
-		ObjectCache glitterCache = Add<ObjectCache>(glitter, c =>
-		{
-			c._prefabToCache = star;
-			c._numberOfSlots = 6;
-		});
-		CachedParticleEmitter glitterEmitter = Add<CachedParticleEmitter>(glitter, e =>
-		{
-			e._objectCache = glitterCache;
-			e._numberOfParticlesPerEmission = 1;
-			e._emissionInterval = 0.3f;
-			e._activeOnStart = true;
-		});
+		CachedParticleEmitter glitterEmitter = Emitter(building.transform, "Glitter", star, 6, 1, 0.3f, true);
 
 		GameObject items = Obj("MenuItems", menu.transform, 0f, 0f, -1f);
 		GameObject up = MenuButton(items.transform, "UpButton", "buttonRight", 6.5f, 3.8f);
@@ -139,14 +127,14 @@ public static partial class Scenes
 		Transform t = floor.transform;
 		GameObject sign = Obj("FloorCaptionSign", t, 0f, 2.8f, -0.5f);
 		Sprite(sign, "floorSign", SpriteLayer.MENU);
-		TextMesh caption = RenderedText(sign.transform, "FloorCaption", 0f, 0.2f);
-		TextMesh floorName = RenderedText(sign.transform, "FloorName", 0f, -0.2f);
+		TextMesh caption = Label(sign.transform, "FloorCaption", "", 0f, 0.2f);
+		TextMesh floorName = Label(sign.transform, "FloorName", "", 0f, -0.2f);
 		GameObject statsBackground = Obj("StatsBackground", t, 0f, -2.6f, -0.5f);
 		Sprite(statsBackground, "statsBackground", SpriteLayer.MENU);
 		GameObject stats = Obj("Stats", t, -0.8f, -2.6f, -0.6f);
 		Sprite(stats, "medal", SpriteLayer.MENU);
-		TextMesh medals = RenderedText(t, "Medal counter", 0.4f, -2.6f);
-		TextMesh locked = RenderedText(t, "LockedIndicator", 0f, 0f);
+		TextMesh medals = Label(t, "Medal counter", "", 0.4f, -2.6f);
+		TextMesh locked = Label(t, "LockedIndicator", "", 0f, 0f);
 		Sprite(Obj("Wall_Left", t, -6.5f, 0f), "wallSide1", SpriteLayer.MENU);
 		Sprite(Obj("Wall_Right", t, 6.5f, 0f), "wallSide1", SpriteLayer.MENU);
 		GameObject extras = Obj("ExtraSprites", t);
@@ -175,14 +163,6 @@ public static partial class Scenes
 			f._outsideExtraSpritesOffsets = new Vector2[0];
 		});
 		return floor;
-	}
-
-	/// <summary>A TextMesh with the renderer the scripts show, hide or tint.</summary>
-	static TextMesh RenderedText(Transform parent, string name, float x, float y, string text = "")
-	{
-		TextMesh mesh = Text(parent, name, text, x, y);
-		Add<MeshRenderer>(mesh.gameObject);
-		return mesh;
 	}
 
 	/// <summary>The level select of a floor (hidden until a floor opens), with the item prefab it copies per level.</summary>
@@ -262,7 +242,7 @@ public static partial class Scenes
 		Add<SendMessageButton>(MenuButton(dialog.transform, "Draw button", "buttonDraw", 2.7f, 0.8f, -0.5f), b => b._message = "ClickedDraw");
 		GameObject calibrate = MenuButton(dialog.transform, "Calibrate button", "buttonCalibrate", -1.5f, -1f, -0.5f);
 		Add<SendMessageButton>(calibrate, b => b._message = "ActivateCalibration");
-		RenderedText(calibrate.transform, "calibrate text", 0f, -0.7f, "Calibrate");
+		Label(calibrate.transform, "calibrate text", "Calibrate", 0f, -0.7f);
 		GameObject auto = MenuButton(dialog.transform, "AutoCalibration", null, 1.5f, -1f, -0.5f);
 		Add<SendMessageButton>(auto, b => b._message = "ClickedCalibrate");
 		EasySprite checkOn = Sprite(Obj("CheckboxOn", auto.transform), "checkboxOn");

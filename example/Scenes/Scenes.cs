@@ -99,6 +99,32 @@ public static partial class Scenes
 		return Add<TextMesh>(Obj(name, parent, x, y), t => t.text = text);
 	}
 
+	/// <summary>A TextMesh with the renderer the scripts show, hide or tint.</summary>
+	public static TextMesh Label(Transform parent, string name, string text = "", float x = 0f, float y = 0f)
+	{
+		TextMesh t = Text(parent, name, text, x, y);
+		Add<MeshRenderer>(t.gameObject);
+		return t;
+	}
+
+	/// <summary>A particle emitter under a parent: its cache holds copies of the particle prefab.</summary>
+	static CachedParticleEmitter Emitter(Transform parent, string name, GameObject particle, int slots, int perEmission, float interval, bool activeOnStart)
+	{
+		GameObject go = Obj(name, parent);
+		ObjectCache cache = Add<ObjectCache>(go, c =>
+		{
+			c._prefabToCache = particle;
+			c._numberOfSlots = slots;
+		});
+		return Add<CachedParticleEmitter>(go, e =>
+		{
+			e._objectCache = cache;
+			e._numberOfParticlesPerEmission = perEmission;
+			e._emissionInterval = interval;
+			e._activeOnStart = activeOnStart;
+		});
+	}
+
 	/// <summary>The main camera: orthographic, 5 units up from the centre.</summary>
 	public static Camera MainCamera()
 	{
