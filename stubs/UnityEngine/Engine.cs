@@ -23,8 +23,6 @@ namespace UnityEngine
 
 		/// <summary>The simulated length of one frame (and of one physics step), in seconds.</summary>
 		public static float frameStep = 0.02f;
-		/// <summary>URLs the scripts opened, in order.</summary>
-		public static readonly List<string> openedUrls = new List<string>();
 		public static bool quitRequested;
 		/// <summary>Called for each scene that loads, with its name.</summary>
 		public static Action<string> sceneLoaded;
@@ -118,7 +116,7 @@ namespace UnityEngine
 			Vector3 point = (self.transform.position + other.transform.position) * 0.5f;
 			Vector3 normal = (self.transform.position - other.transform.position).normalized;
 			Vector3 relative = (body != null ? body.velocity : Vector3.zero) - (self.rigidbody != null ? self.rigidbody.velocity : Vector3.zero);
-			var collision = new Collision(other, theirs, body, new[] { new ContactPoint(point, normal, mine, theirs) }, relative);
+			var collision = new Collision(other, theirs, body, new[] { new ContactPoint(point, normal, theirs) }, relative);
 			Send(self, enter ? "OnCollisionEnter" : "OnCollisionStay", new object[] { collision });
 		}
 
@@ -201,7 +199,6 @@ namespace UnityEngine
 			routines.Clear();
 			contacts.Clear();
 			scenes.Clear();
-			openedUrls.Clear();
 			pendingScene = null;
 			fixedTime = 0f;
 			quitRequested = false;

@@ -68,8 +68,7 @@ namespace UnityEngine
 				ownMaterial = true;
 			}
 		}
-		public Material[] sharedMaterials { get { return new[] { sharedMaterial }; } set { sharedMaterial = value[0]; } }
-		public Bounds bounds { get { return new Bounds(transform.position, transform.lossyScale); } }
+		public Material[] sharedMaterials { get { return new[] { sharedMaterial }; } }
 	}
 	public class MeshRenderer : Renderer { }
 	public class TrailRenderer : Renderer
@@ -92,9 +91,8 @@ namespace UnityEngine
 	public static class GUI
 	{
 		public static Color color = Color.white;
-		/// <summary>The labels drawn (nothing is drawn: they are kept).</summary>
-		public static readonly List<string> labels = new List<string>();
-		public static void Label(Rect position, string text) { labels.Add(text); }
+		/// <summary>Nothing is drawn.</summary>
+		public static void Label(Rect position, string text) { }
 	}
 
 	public class AudioClip : Object
@@ -126,7 +124,6 @@ namespace UnityEngine
 				return loop || Time.realtimeSinceStartup < endTime;
 			}
 		}
-		public float time { get { return clip == null || !isPlaying ? 0f : clip.length - (endTime - Time.realtimeSinceStartup) * Mathf.Abs(pitch); } }
 
 		public void Play()
 		{
@@ -171,7 +168,6 @@ namespace UnityEngine
 		public byte[] bytes { get; private set; }
 		public string error { get; private set; }
 		public bool isDone { get { return true; } }
-		public float progress { get { return 1f; } }
 		public string text { get { return bytes == null ? "" : System.Text.Encoding.UTF8.GetString(bytes); } }
 
 		public WWW(string url)

@@ -28,9 +28,7 @@ namespace UnityEngine
 
 		public static bool Raycast(Ray ray, out RaycastHit hit) { return Raycast(ray.origin, ray.direction, out hit, float.PositiveInfinity, DefaultRaycastLayers); }
 		public static bool Raycast(Ray ray, out RaycastHit hit, float distance) { return Raycast(ray.origin, ray.direction, out hit, distance, DefaultRaycastLayers); }
-		public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hit) { return Raycast(origin, direction, out hit, float.PositiveInfinity, DefaultRaycastLayers); }
 		public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hit, float distance) { return Raycast(origin, direction, out hit, distance, DefaultRaycastLayers); }
-		public static bool Raycast(Vector3 origin, Vector3 direction, float distance) { RaycastHit hit; return Raycast(origin, direction, out hit, distance, DefaultRaycastLayers); }
 
 		/// <summary>The nearest enabled box on the mask that the ray enters within the distance (a ray starting inside a box does not hit it).</summary>
 		public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hit, float distance, int layerMask)
@@ -69,7 +67,6 @@ namespace UnityEngine
 		public Vector3 normal;
 		public float distance;
 		public Transform transform { get { return collider == null ? null : collider.transform; } }
-		public Rigidbody rigidbody { get { return collider == null ? null : collider.attachedRigidbody; } }
 	}
 
 	public class Rigidbody : Component
@@ -77,7 +74,6 @@ namespace UnityEngine
 		public Vector3 velocity;
 		public Vector3 angularVelocity;
 		public float mass = 1f;
-		public float drag;
 		public float angularDrag = 0.05f;
 		public bool useGravity = true;
 		public bool detectCollisions = true;
@@ -86,7 +82,6 @@ namespace UnityEngine
 		public CollisionDetectionMode collisionDetectionMode;
 		[NonSerialized] bool sleeping;
 
-		public void AddForce(Vector3 force) { AddForce(force, ForceMode.Force); }
 		public void AddForce(Vector3 force, ForceMode mode)
 		{
 			sleeping = false;
@@ -182,23 +177,17 @@ namespace UnityEngine
 			return true;
 		}
 	}
-	public class SphereCollider : Collider
-	{
-		public Vector3 center;
-		public float radius = 0.5f;
-	}
+	public class SphereCollider : Collider { }
 
 	public struct ContactPoint
 	{
 		public Vector3 point { get; private set; }
 		public Vector3 normal { get; private set; }
-		public Collider thisCollider { get; private set; }
 		public Collider otherCollider { get; private set; }
-		internal ContactPoint(Vector3 point, Vector3 normal, Collider mine, Collider other)
+		internal ContactPoint(Vector3 point, Vector3 normal, Collider other)
 		{
 			this.point = point;
 			this.normal = normal;
-			thisCollider = mine;
 			otherCollider = other;
 		}
 	}
@@ -208,7 +197,6 @@ namespace UnityEngine
 		public GameObject gameObject { get; private set; }
 		public Collider collider { get; private set; }
 		public Rigidbody rigidbody { get; private set; }
-		public Transform transform { get { return gameObject.transform; } }
 		public ContactPoint[] contacts { get; private set; }
 		public Vector3 relativeVelocity { get; private set; }
 		public Vector3 impactForceSum { get { return relativeVelocity * (rigidbody != null ? rigidbody.mass : 1f); } }

@@ -110,7 +110,6 @@ namespace UnityEngine
 
 	public class Camera : Behaviour
 	{
-		public bool orthographic = true;
 		public float orthographicSize = 5f;
 		public Color backgroundColor = Color.black;
 		public Rect rect = new Rect(0f, 0f, 1f, 1f);
@@ -129,7 +128,6 @@ namespace UnityEngine
 				return null;
 			}
 		}
-		public float aspect { get { return (Screen.width * rect.width) / (Screen.height * rect.height); } }
 		float UnitsPerPixel { get { return orthographicSize * 2f / (Screen.height * rect.height); } }
 
 		public Vector3 ScreenToWorldPoint(Vector3 p)
@@ -157,7 +155,6 @@ namespace UnityEngine
 	{
 		public bool isDone { get { return Application.loadedLevelName == scene; } }
 		internal string scene;
-		public float progress { get { return isDone ? 1f : 0f; } }
 	}
 
 	public static class Application
@@ -176,7 +173,6 @@ namespace UnityEngine
 		}
 		public static void OpenURL(string url)
 		{
-			Engine.openedUrls.Add(url);
 			Engine.log("OpenURL " + url);
 		}
 		public static void Quit()
@@ -222,11 +218,8 @@ namespace UnityEngine
 	public static class Debug
 	{
 		public static void Log(object message) { Engine.log(message == null ? "Null" : message.ToString()); }
-		public static void Log(object message, Object context) { Log(message); }
 		public static void LogWarning(object message) { Log("Warning: " + message); }
-		public static void LogWarning(object message, Object context) { LogWarning(message); }
 		public static void LogError(object message) { Log("Error: " + message); }
-		public static void LogError(object message, Object context) { LogError(message); }
 	}
 
 	public static class StackTraceUtility
@@ -282,10 +275,8 @@ namespace UnityEngine
 	[AttributeUsage(AttributeTargets.Class, AllowMultiple = true)]
 	public class RequireComponent : Attribute
 	{
-		public Type m_Type0, m_Type1, m_Type2;
+		public Type m_Type0;
 		public RequireComponent(Type t) { m_Type0 = t; }
-		public RequireComponent(Type t, Type t1) { m_Type0 = t; m_Type1 = t1; }
-		public RequireComponent(Type t, Type t1, Type t2) { m_Type0 = t; m_Type1 = t1; m_Type2 = t2; }
 	}
 	[AttributeUsage(AttributeTargets.Field | AttributeTargets.Property)] public class HideInInspector : Attribute { }
 	[AttributeUsage(AttributeTargets.Field)] public class SerializeField : Attribute { }

@@ -372,18 +372,15 @@ namespace UnityEngine
 
 			public string id { get; set; }
 			public IScore[] scores { get; private set; }
-			/// <summary>The local user's score after the last successful load, or null.</summary>
-			public IScore localUserScore { get; private set; }
 
 			/// <summary>
-			/// Fills scores and localUserScore from what was reported under this board's id. Answers
-			/// false, leaving both empty, when signed out or when the board has no id.
+			/// Fills scores from what was reported under this board's id. Answers false, leaving them
+			/// empty, when signed out or when the board has no id.
 			/// </summary>
 			public void LoadScores(Action<bool> callback)
 			{
 				bool ok = false;
 				scores = new IScore[0];
-				localUserScore = null;
 				if (SignedIn("ILeaderboard.LoadScores"))
 				{
 					if (string.IsNullOrEmpty(id))
@@ -396,7 +393,6 @@ namespace UnityEngine
 						if (own != null)
 						{
 							scores = new IScore[] { own };
-							localUserScore = own;
 						}
 						ok = true;
 					}

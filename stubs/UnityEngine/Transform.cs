@@ -35,7 +35,6 @@ namespace UnityEngine
 				Engine.ActivationChanged(before, Engine.LiveBehaviours(gameObject));
 			}
 		}
-		public Transform root { get { return parentInternal == null ? this : parentInternal.root; } }
 
 		static float Div(float a, float b) { return b == 0f ? a : a / b; }
 
@@ -57,9 +56,7 @@ namespace UnityEngine
 			get { return parentInternal == null ? localRotation : parentInternal.rotation * localRotation; }
 			set { localRotation = parentInternal == null ? value : Quaternion.Inverse(parentInternal.rotation) * value; }
 		}
-		public Vector3 eulerAngles { get { return rotation.eulerAngles; } set { rotation = Quaternion.Euler(value); } }
 		public Vector3 up { get { return rotation * Vector3.up; } }
-		public Vector3 right { get { return rotation * Vector3.right; } }
 		public Vector3 forward { get { return rotation * Vector3.forward; } }
 
 		public Vector3 TransformPoint(Vector3 p)
