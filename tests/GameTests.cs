@@ -1,7 +1,6 @@
 // Job tests of the game scene (J6, J7, J9, J10, J11, J12, J19), played through the example's commands on
 // the lite floor: level 0 opens with the introduction help screen, level 1 has none. Both hold walls, a
 // block, a treasure, the damsel and the player; par 1.
-using System;
 using System.IO;
 using System.Linq;
 using Xunit;
@@ -188,7 +187,7 @@ public class GameTests
 		Assert.Contains("sound Audio/GUI/transition on TransitionSound (muted)\n", output); // the fade from the menu to the level
 
 		string looping = SavedPrefs("b\tsoundMuteOption\t1");
-		File.Copy(Path.Combine(AppContext.BaseDirectory, "data", "levels", "bubble.xml"), Path.Combine(looping, "bubble.xml"));
+		File.Copy(Path.Combine(LevelObjectTests.Levels, "bubble.xml"), Path.Combine(looping, "bubble.xml"));
 		Assert.Contains("sound Audio/Bubble/HelicopterLoop on Bubble(Clone)/Doctor (muted)\n", Harness.Play(looping, "--scene game", "loadfile bubble.xml", "wait 1"));
 
 		string music = Harness.Play(SavedPrefs("b\tmusicMuteOption\t1"), Level1, play);

@@ -9,7 +9,7 @@ using Xunit;
 
 public class LevelObjectTests
 {
-	static readonly string Levels = Path.Combine(AppContext.BaseDirectory, "data", "levels");
+	internal static readonly string Levels = Path.Combine(AppContext.BaseDirectory, "data", "levels");
 
 	/// <summary>Plays the game scene with the test levels in the working folder; returns each `show` (it ends
 	/// with its gravity line) with the log lines printed before it.</summary>
