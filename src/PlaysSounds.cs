@@ -221,9 +221,8 @@ public class PlaysSounds : MonoBehaviour {
 		else
 		{
 			float pitch = GetPitchToUse();
-			// A 2 s clip at pitch 1 gives 2 × 1 + 1 = 3; at pitch 1.15 it gives 2 × 0.85 + 1.15 =
-			// 2.85.
-			soundLength = _audioSource.clip.length * (2f - pitch) + pitch;
+			// A 2 s clip at pitch 1 plays for 2 s; at pitch 1.25 it plays for 2 / 1.25 = 1.6 s.
+			soundLength = _audioSource.clip.length / pitch;
 
 			_audioSource.pitch = pitch;
 			_audioSource.volume = GetVolumeToUse();
@@ -283,7 +282,7 @@ public class PlaysSounds : MonoBehaviour {
 		else
 		{
 			float pitch = GetPitchToUse();
-			soundLength = _audioSource.clip.length * (2f - pitch) + pitch;
+			soundLength = _audioSource.clip.length / pitch;
 
 			_audioSource.pitch = pitch;
 			_audioSource.volume = GetVolumeToUse();
@@ -342,7 +341,7 @@ public class PlaysSounds : MonoBehaviour {
 		{
 			//Set the params
 			float pitch = GetPitchToUse();
-			soundLength = _audioSource.clip.length * (2f - pitch) + pitch;
+			soundLength = _audioSource.clip.length / pitch;
 
 			_audioSource.pitch = pitch;
 			_audioSource.volume = GetVolumeToUse();

@@ -444,8 +444,8 @@ public class PlaysSoundsAdvanced : MonoBehaviour {
 		{
 			//Set params
 			float pitch = GetPitchToUse();
-			// A 2 s clip at pitch 0.9 gives 2 × 1.1 + 0.9 = 3.1.
-			soundLength = _audioSource.clip.length * (2f - pitch) + pitch;
+			// A 2 s clip at pitch 0.8 plays for 2 / 0.8 = 2.5 s.
+			soundLength = _audioSource.clip.length / pitch;
 
 			_audioSource.pitch = pitch;
 			_audioSource.loop = looped;
@@ -546,7 +546,7 @@ public class PlaysSoundsAdvanced : MonoBehaviour {
 		{
 			//Set params
 			float pitch = GetPitchToUse();
-			soundLength = _audioSource.clip.length * (2f - pitch) + pitch;
+			soundLength = _audioSource.clip.length / pitch;
 			_audioSource.pitch = pitch;
 			_audioSource.loop = looped;
 			_audioSource.volume = GetVolumeToUse();

@@ -176,9 +176,10 @@ public class GameTests
 	[Fact]
 	public void J19_EventsPlayTheirClipsAndTheOptionsMuteThem()
 	{
-		string[] play = { "wait 3", "click Damsel(Clone)", "touch Player(Clone) Damsel(Clone)", "wait 1" };
+		string[] play = { "wait 3", "touch Player(Clone) Pickup", "wait 1.2", "show", "click Damsel(Clone)", "touch Player(Clone) Damsel(Clone)", "wait 1" };
 		string output = Harness.Play(SavedPrefs("b\tsoundMuteOption\t1"), Level1, play);
 		NoExceptions(output);
+		Assert.DoesNotContain("Treasure(Clone) (", Shows(output)[0]); // the collect sound's hook removes it as the 1 s clip ends
 		Assert.Contains("sound Audio/getready on GetReady (muted)\n", output);
 		Assert.Contains("sound Audio/Music/level1 on Music\n", output);
 		Assert.Contains("sound Audio/Player/Jump", output);
