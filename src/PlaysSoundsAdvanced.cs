@@ -328,7 +328,8 @@ public class PlaysSoundsAdvanced : MonoBehaviour {
 	/// Plays the clip without looping and uses the returned length as the hook time, scaled by
 	/// timePercentage: a 3 s result with 0.5 releases after 1.5 s. If nothing was started, the
 	/// length is 0 and whenDone runs at once. That happens when the player is disabled, the clip is
-	/// missing, or a clip is playing and stopIfPlaying is false.
+	/// missing, or a clip is playing and stopIfPlaying is false. A hook still running releases
+	/// first: its callback runs before this play.
 	/// </summary>
 	public void PlayHookedSound(bool updateThroughDisable, HookTimeUpdateFunc whenUpdate, Action whenDone, string soundName, string soundCategory, bool stopIfPlaying, float timePercentage = 1f)
 	{
@@ -337,7 +338,16 @@ public class PlaysSoundsAdvanced : MonoBehaviour {
 			Debug.LogWarning("PlaysSoundsAdvanced => Warning: No point in hooking a sound if you don't want to know when the hook releases !");
 		}
 		
+		//A hook still running is released first, so its callback is not lost
+		Action earlierAction = _isHooked ? _hookAction : null;
+		_isHooked = false;
+		if(earlierAction != null)
+			earlierAction();
+		
 		_hookAction = whenDone;
+		_hookThroughDisabled = updateThroughDisable;
+		_hookFunc = whenUpdate;
+		_hookTimer = 0f;
 		
 		PlaySound(soundName, soundCategory, stopIfPlaying, false, out _hookMaxTime);
 		if(_hookMaxTime > 0f)
@@ -464,7 +474,16 @@ public class PlaysSoundsAdvanced : MonoBehaviour {
 			Debug.LogWarning("PlaysSoundsAdvanced => Warning: No point in hooking a sound if you don't want to know when the hook releases !");
 		}
 		
+		//A hook still running is released first, so its callback is not lost
+		Action earlierAction = _isHooked ? _hookAction : null;
+		_isHooked = false;
+		if(earlierAction != null)
+			earlierAction();
+		
 		_hookAction = whenDone;
+		_hookThroughDisabled = updateThroughDisable;
+		_hookFunc = whenUpdate;
+		_hookTimer = 0f;
 		
 		PlayRandomSound(soundCategory, stopIfPlaying, false, out _hookMaxTime);
 		if(_hookMaxTime > 0f)
@@ -601,8 +620,8 @@ public class PlaysSoundsAdvanced : MonoBehaviour {
 	/// <summary>
 	/// While the player is disabled, the timer freezes unless a hook is active and
 	/// _hookThroughDisabled is set. On release, the timer, the time limit and the hook flag are
-	/// reset before the callback runs. The callback is cleared after it returns, so it fires only
-	/// once.
+	/// reset before the callback runs. The callback is cleared before it runs, so it fires only
+	/// once and a hooked play it starts keeps its own callback.
 	/// </summary>
 	private void UpdateHook(float deltaTime)
 	{
@@ -625,8 +644,9 @@ public class PlaysSoundsAdvanced : MonoBehaviour {
 			//Only call if wanted
 			if(_hookAction != null)
 			{
-				_hookAction();
+				Action hookAction = _hookAction;
 				_hookAction = null;
+				hookAction();
 			}
 		}
 	}

@@ -3,6 +3,7 @@
 // block, a treasure, the damsel and the player; par 1.
 using System.IO;
 using System.Linq;
+using UnityEngine;
 using Xunit;
 
 public class GameTests
@@ -196,6 +197,53 @@ public class GameTests
 		Assert.Contains("sound Audio/Music/level1 on Music (muted)\n", music);
 		Assert.Contains("on FreeDamsel1\n", music);
 		Assert.Contains("sound Audio/Ambient/City on AmbientSound (muted)\n", music);
+	}
+
+	[Fact]
+	public void J19_AHookedPlayCallsBackOnceAsItsSoundEndsOnItsOwnClock()
+	{
+		Harness.FreshEngine();
+		SoundManager.Instance.RegisterSound("test_hook", "one", AudioClip.Blank("one", 1f));
+		GameObject go = new GameObject("Sound");
+		go.AddComponent<RealTime>();
+		PlaysSoundsAdvanced player = go.AddComponent<PlaysSoundsAdvanced>();
+		Engine.Step();
+		var calls = new System.Collections.Generic.List<string>();
+		System.Func<string, System.Action> call = name => () => calls.Add(name);
+		var standard = PlaysSoundsAdvanced.HookTimeUpdateFunc.STANDARD;
+
+		// a callback that chains another hooked play; each fires as its 1 s clip ends
+		player.PlayHookedSound(true, standard, () => { calls.Add("first"); player.PlayHookedSound(true, standard, call("chained"), "one", "test_hook", true); }, "one", "test_hook", true);
+		Engine.Run(1.1f);
+		Assert.Equal(new[] { "first" }, calls);
+		Engine.Run(1.1f);
+		Assert.Equal(new[] { "first", "chained" }, calls);
+		// a new play stopping a hooked one releases it and times its own clip from zero
+		player.PlayHookedSound(true, standard, call("stopped"), "one", "test_hook", true);
+		Engine.Run(0.6f);
+		player.PlayHookedRandomSound(true, standard, call("next"), "test_hook", true);
+		Engine.Run(0.6f);
+		Assert.Equal(new[] { "first", "chained", "stopped" }, calls);
+		Engine.Run(0.5f);
+		Assert.Equal("next", calls.Last());
+		// a play that starts nothing calls back at once, and only once
+		player.PlayHookedSound(true, standard, call("playing"), "one", "test_hook", true);
+		player.PlayHookedSound(true, standard, call("nothing"), "one", "test_hook", false);
+		Engine.Run(1.5f);
+		Assert.Equal(new[] { "next", "playing", "nothing" }, calls.Skip(3));
+		// the REAL clock runs while the game is paused; a hook not run through disables waits while its player is off
+		Time.timeScale = 0f;
+		player.PlayHookedSound(true, PlaysSoundsAdvanced.HookTimeUpdateFunc.REAL, call("real"), "one", "test_hook", true);
+		Engine.Run(1.1f);
+		Assert.Equal("real", calls.Last());
+		Time.timeScale = 1f;
+		player.PlayHookedRandomSound(false, standard, call("held"), "test_hook", true);
+		player.SetEnabled(false);
+		Engine.Run(1.1f);
+		Assert.Equal("real", calls.Last());
+		player.SetEnabled(true);
+		Engine.Run(1.1f);
+		Assert.Equal("held", calls.Last());
 	}
 
 	[Fact]
