@@ -176,7 +176,7 @@ public class PlaysSoundsAdvanced : MonoBehaviour {
 		{
 			if(!e && _enabled)
 			{
-				_wasPlayingWhenDisabled = _audioSource.isPlaying;
+				_wasPlayingWhenDisabled = isPlaying;
 			}
 			else if(e && !_enabled)
 			{

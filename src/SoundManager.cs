@@ -257,7 +257,7 @@ public class SoundManager
 				return null;
 			}
 			
-			if(!registeredSounds.ContainsKey(categoryName))
+			if(!registeredSounds.ContainsKey(categoryName) || registeredSounds[categoryName].Count == 0)
 			{
 				return null;
 			}

@@ -200,7 +200,7 @@ public class GameTests
 	}
 
 	[Fact]
-	public void J19_AHookedPlayCallsBackOnceAsItsSoundEndsOnItsOwnClock()
+	public void J19_AHookedPlayCallsBackOnceAsItsSoundEndsOnItsOwnClockAndAnEmptiedCategoryOrUnplayedSharedMusicThrowsNothing()
 	{
 		Harness.FreshEngine();
 		SoundManager.Instance.RegisterSound("test_hook", "one", AudioClip.Blank("one", 1f));
@@ -244,6 +244,14 @@ public class GameTests
 		player.SetEnabled(true);
 		Engine.Run(1.1f);
 		Assert.Equal("held", calls.Last());
+
+		SoundManager.Instance.RegisterSound("test_cleared", "one", AudioClip.Blank("one", 1f));
+		SoundManager.Instance.ClearCategory("test_cleared", false);
+		Assert.Null(SoundManager.Instance.GetRandomFromCategory("test_cleared"));
+		PlaysSoundsAdvanced music = new GameObject("Music").AddComponent<PlaysSoundsAdvanced>();
+		music._soundType = PlaysSounds.SoundType.MUSIC;
+		music._shared = true;
+		music.SetEnabled(false);
 	}
 
 	[Fact]
