@@ -137,7 +137,7 @@ public class LevelGrade : MonoBehaviour
 	
 	public void appearDramatically()
 	{
-		_dramaticAppearanceOver = false;
+		_dramaticAppearanceOver = _currentGrade <= 0;
 		
 		_dramaticGradeProgress = 0;
 		_appearDramaticallyTimer = _dramaticGradeAppearInterval;

@@ -118,16 +118,17 @@ public class PositionPixelsFromEdge : MonoBehaviour
 			}break;
 		}
 		
+		Vector2 offset = this.Offset;
 		if(this.OffsetInPercent == true)
 		{
-			// Percentages are turned into pixels and stored back into Offset; for example, 10 on a
+			// Percentages are turned into pixels, leaving Offset as set; for example, 10 on a
 			// 1024-wide screen becomes 102.4.
-			this.Offset.x = screenwidth * (this.Offset.x/100);
-			this.Offset.y = screenHeight * (this.Offset.y/100);
+			offset.x = screenwidth * (this.Offset.x/100);
+			offset.y = screenHeight * (this.Offset.y/100);
 		}
 
-		xOffset += this.Offset.x;
-		yOffset += this.Offset.y;
+		xOffset += offset.x;
+		yOffset += offset.y;
 
 		// Determine the width of the screen in world units
 		Vector3 screenPos = Camera.main.ScreenToWorldPoint(new Vector3(xOffset, yOffset, 0.0f));

@@ -231,7 +231,7 @@ public class SuccessScreen : MonoBehaviour
 			if(_oneJumpSpecialSprite != null && _showSpecial && _timer >= _showSpecialTime)
 			{
 				_fadeTimer_oneJump = _timer - _showSpecialTime;
-				if(_fadeTimer_oneJump <= _fadeTimeSeconds)
+				if(prevTimer - _showSpecialTime <= _fadeTimeSeconds)
 				{
 					float lerpValue = Mathf.Clamp01(_fadeTimer_oneJump / _fadeTimeSeconds);
 					_oneJumpSpecialSprite.setColor(Color.Lerp(_transColor, _solidColor, lerpValue));
@@ -255,22 +255,22 @@ public class SuccessScreen : MonoBehaviour
 				_fadeTimer_highScore = _timer - _showNewTime;
 				
 				Debug.LogWarning("Show highscore function");
-				if(_fadeTimer_highScore <= _fadeTimeSeconds)
+				if(prevTimer - _showNewTime <= _fadeTimeSeconds)
 				{
 					float lerpValue = Mathf.Clamp01(_fadeTimer_highScore / _fadeTimeSeconds);
 					_newHighScoreSprite.setColor(Color.Lerp(_transColor, _solidColor, lerpValue));
 					float scaleVal = 1 + (1 - lerpValue);
 					_newHighScoreSprite.gameObject.transform.localScale
 					= new Vector3(scaleVal, scaleVal, 1);
+				}
+				
+				if(prevTimer < _showNewTime)
+				{
+					_newHighScoreSprite.playAnim("newHighScoreGlimmer");
+					_playsSoundsScript.PlaySound("gui_sucess_highscore", "gui_sucess_highscore", true, false);
 					
-					if(prevTimer < _showNewTime)
-					{
-						_newHighScoreSprite.playAnim("newHighScoreGlimmer");
-						_playsSoundsScript.PlaySound("gui_sucess_highscore", "gui_sucess_highscore", true, false);
-						
-						_highScoreCounter.text = _newHighScore;
-						_highScoreFlashingTimer = highScoreFlashTime;
-					}
+					_highScoreCounter.text = _newHighScore;
+					_highScoreFlashingTimer = highScoreFlashTime;
 				}
 			}
 			if(_timer >= _showGradeTime)

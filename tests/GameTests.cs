@@ -61,6 +61,15 @@ public class GameTests
 		Assert.DoesNotContain("Audio/Player/Jump", string.Concat(shows.Take(4)));
 		Assert.Contains("sound Audio/Player/Jump", shows[4]);
 		Assert.Contains("ParDisplay/Jumps (-0.5, 4.38) text=\"1\"", shows[4]);
+
+		// In-process, as the example sets no percent offset: 10% down from the top stays one unit down when placed again.
+		Harness.FreshEngine();
+		Engine.RegisterScene("edge", () => { Scenes.MainCamera(); Scenes.Add<PositionPixelsFromEdge>(Scenes.Obj("Edge"), p =>
+			{ p.YAlign = PositionPixelsFromEdge.YAlignment.TOP; p.OffsetInPercent = true; p.Offset = new Vector2(0f, -10f); }); });
+		Engine.LoadScene("edge");
+		Engine.Step();
+		((PositionPixelsFromEdge)Object.FindObjectOfType(typeof(PositionPixelsFromEdge))).SetToScreenPosition();
+		Assert.Equal(4f, GameObject.Find("Edge").transform.position.y, 3);
 	}
 
 	[Fact]
@@ -111,6 +120,16 @@ public class GameTests
 		string prefs = Harness.PrefsFile(data);
 		Assert.Contains("s\tliteFloor1\t!!.4!!", prefs); // level 1: cleared, par met, 2 stars; high score 1900 (kept in hundreds)
 		Assert.Contains("i\ttreasures\t1\n", prefs);
+
+		// In-process, as the fade time is the scene's: with none, the new high score still shows.
+		var host = new Host(TextWriter.Null, Harness.NewDataFolder(), null);
+		host.StartAtLevel("liteFloor1:1");
+		host.Execute("wait 3");
+		host.Execute("touch Player(Clone) Damsel(Clone)");
+		((SuccessScreen)Object.FindObjectOfType(typeof(SuccessScreen)))._fadeTimeSeconds = 0f;
+		host.Execute("wait 4");
+		Assert.Equal("1300", Host.Find("SuccessScreen/Dialog/HighScore").GetComponent<TextMesh>().text);
+		Engine.LoadScene(Host.FirstScene);
 	}
 
 	[Fact]
