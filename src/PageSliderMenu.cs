@@ -303,7 +303,7 @@ public class PageSliderMenu : MonoBehaviour
   {
     
     
-    float targetPositionAtAnyPage = -_targetPage*_pageSize;
+    float targetPositionAtAnyPage = _bottomPagePosition - _targetPage*_pageSize;
     float distanceToTarget =  targetPositionAtAnyPage - pagesPosition; 
     Vector3 scrollStep = distanceToTarget * (Time.smoothDeltaTime * _snapSlideSpeed) * _orientation;
     _pages.Translate(scrollStep);
@@ -312,8 +312,8 @@ public class PageSliderMenu : MonoBehaviour
   //return true if clamping was necessary
   protected bool ClampMenuPosition()
   {
-    if(pagesPosition < -(_topPagePosition + _scrollEdgeBuffer))
-      pagesPosition = -(_topPagePosition + _scrollEdgeBuffer);
+    if(pagesPosition < _bottomPagePosition - (_topPagePosition + _scrollEdgeBuffer))
+      pagesPosition = _bottomPagePosition - (_topPagePosition + _scrollEdgeBuffer);
     else if(pagesPosition > _bottomPagePosition + _scrollEdgeBuffer)
       pagesPosition = _bottomPagePosition + _scrollEdgeBuffer;
     else
@@ -324,7 +324,7 @@ public class PageSliderMenu : MonoBehaviour
 
   float DistanceToNearestPage()
     {
-        float dist = Mathf.Abs(pagesPosition % _pageSize);
+        float dist = Mathf.Abs((pagesPosition - _bottomPagePosition) % _pageSize);
 
         if(dist < 0)
             dist += _pageSize;

@@ -5,7 +5,7 @@ public class ScreenFade : Transition
 {
     private Material _mat;
     private MeshRenderer _renderer;
-    private Color _clearWhite = new Vector4(1,0,0,1);
+    private Color _clearWhite = new Vector4(1,1,1,0);
 
     protected override void onFadeStart() {
         _renderer.enabled = true;

@@ -3,6 +3,7 @@
 using System.IO;
 using System.Linq;
 using System.Text.RegularExpressions;
+using UnityEngine;
 using Xunit;
 
 public class MenuTests
@@ -38,6 +39,14 @@ public class MenuTests
 		Assert.DoesNotContain("SelectTiltMenu/Dialog", output);
 		Assert.Contains("b\tcontrolMethod\t0", Harness.PrefsFile(data));
 		Assert.DoesNotContain("Exception", output);
+
+		// In-process, as no scene here fades through a mesh: a screen fade starts from clear white.
+		Harness.FreshEngine();
+		Engine.RegisterScene("fade", () => { Scenes.Add<RealTime>(Scenes.Obj("RealTime")); Scenes.Add<ScreenFade>(Scenes.Obj("Fade"), f => f._fadeTime = 0.3f); });
+		Engine.LoadScene("fade");
+		Transition.fadeIn();
+		Assert.Equal(new Color(1f, 1f, 1f, 0f), GameObject.Find("Fade").renderer.material.color);
+		Engine.Run(1f);
 	}
 
 	[Fact]
@@ -98,6 +107,18 @@ public class MenuTests
 		Assert.Matches(@"LevelSelectMenu/Pages/LevelSelectItem\(Clone\)/Index \(-3, 1\.\d+\) text=""1""", shows[5]);
 		Assert.DoesNotContain("MenuItems", shows[5]);
 		Assert.DoesNotContain("Exception", output);
+
+		// In-process, as the example's menu sits at 0: placed a unit up, the next floor is a floor's height below that.
+		var host = new Host(TextWriter.Null, DataWith("s\tnonStandardCollections\tfloor2|floor1\n"), null);
+		host.Start("menu");
+		host.Execute("wait 1");
+		var menu = (LevelCollectionMenu)Object.FindObjectOfType(typeof(LevelCollectionMenu));
+		menu.transform.position = Vector3.up;
+		menu.Awake();
+		host.Execute("click UpButton");
+		host.Execute("wait 1");
+		Assert.Equal(-7.2f, menu._pages.position.y, 2);
+		Engine.LoadScene(Host.FirstScene);
 	}
 
 	[Fact]
