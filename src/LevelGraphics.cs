@@ -161,7 +161,7 @@ public class LevelGraphics : LevelObject
         if (activeHelpScreen != null)
         {
             activeHelpScreen.OnDestroy = null;
-            UnityEngine.Object.Destroy(activeHelpScreen);
+            UnityEngine.Object.Destroy(activeHelpScreen.gameObject);
         }
 
         if (_currentHelpScreen++ < _helpScreens.Length-1)

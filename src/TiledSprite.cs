@@ -37,18 +37,18 @@ public class TiledSprite : SpriteNameStorer
 				localSpaceOffset.x = gridTopLeft.x  + x * _tileSize.x;
 				localSpaceOffset.y = gridTopLeft.y  + y * _tileSize.y;
 
-				Vector2 localSpaceScaleTemp = Vector2.one;
+				Vector2 localSpaceScaleTemp = _tileSize;
 
 				if(x + 1 >= numberOfTiles.x) //if we are on the last column of sprites
 				{
-					localSpaceScaleTemp.x = numberOfTiles.x%_tileSize.x; // the percentage of the _tileSize width that fits the remaining object width.
+					localSpaceScaleTemp.x = objectOriginalScale.x - x * _tileSize.x; // the part of the _tileSize width that fits the remaining object width.
 					spriteMapSizeOffset.x = -(spriteMapSize.x - (localSpaceScaleTemp.x/_tileSize.x * spriteMapSize.x));
 					localSpaceOffset.x -= (_tileSize.x - localSpaceScaleTemp.x)* 0.5f;
 				}
 
 				if(y + 1 >= numberOfTiles.y) //if we are on the last row of sprites
 				{
-					localSpaceScaleTemp.y = numberOfTiles.y%_tileSize.y; // the percentage of the tile height that fits the remaining object height.
+					localSpaceScaleTemp.y = objectOriginalScale.y - y * _tileSize.y; // the part of the tile height that fits the remaining object height.
 					spriteMapSizeOffset.y = -(spriteMapSize.y - (localSpaceScaleTemp.y/_tileSize.y * spriteMapSize.y));
 					localSpaceOffset.y -= (_tileSize.y - localSpaceScaleTemp.y)* 0.5f;
 				}

@@ -199,6 +199,20 @@ public class LevelObjectTests
 		Assert.DoesNotContain("GetReady", shows[1]);
 		Assert.DoesNotContain("HelpScreen", shows[2]);
 		Assert.Contains("sound Audio/getready on GetReady", shows[2]);
+
+		// In-process, as the levels' wallpapers are not whole tiles: one two tiles wide shows two whole tiles.
+		Harness.FreshEngine();
+		Engine.RegisterScene("tiles", () =>
+		{
+			Scenes.Common(false);
+			GameObject wall = Scenes.Obj("Wall");
+			wall.transform.localScale = new Vector3(2f, 1f, 1f);
+			Scenes.Add<TiledSprite>(wall, t => { t._spriteName = "wallpaperSewer"; t._spriteLayer = SpriteLayer.BACKGROUND; });
+		});
+		Engine.LoadScene("tiles");
+		Engine.Run(1f);
+		var tiles = UnityEngine.Object.FindObjectsOfType(typeof(SpriteManager)).Cast<SpriteManager>().SelectMany(m => m.sprites).Where(s => s.client.name == "Wall");
+		Assert.Equal(new[] { 0.5f, 0.5f }, tiles.Select(s => s.width));
 	}
 
 	[Fact]
