@@ -140,6 +140,10 @@ public class ButtonClicker : MonoBehaviour
 				ClearCurrentButton();
 			}
 		}
+		else
+		{
+			ClearCurrentButton();
+		}
 	}
 	
 	private static void ClearCurrentButton()

@@ -119,7 +119,7 @@ public class FloorClearScreen : MonoBehaviour {
 
 	private void updateKeyframes() {
 		bool keyUpdated = false;
-		while (_timer > _keyframeTimes[_nextKeyframe] && _nextKeyframe < _keyframeTimes.Length - 1) {
+		if (_timer > _keyframeTimes[_nextKeyframe] && _nextKeyframe < _keyframeTimes.Length - 1) {
 			_lastKeyFrameTime = _keyframeTimes[_nextKeyframe];
 			nextKeyFrame();
 			keyUpdated = true;

@@ -116,7 +116,7 @@ public class OptionsMenu : MonoBehaviour {
             } else {
                 creditsTimer -= Time.deltaTime;
             }
-            if (Input.GetMouseButtonDown(0)) {
+            if (Input.GetMouseButtonDown(0) || creditsTimer <= 0) {
                 creditsTimer = 0;
                 isShowingCredits = false;
                 _credits.SetActiveRecursively(false);

@@ -34,7 +34,7 @@ public void Awake()
         enabled = false;
         return;
     }
-    if(Target_Scale.x <= 0 || Target_Scale.y <= 0 || Target_Scale.y <= 0)
+    if(Target_Scale.x <= 0 || Target_Scale.y <= 0 || Target_Scale.z <= 0)
     {
         enabled = false;
         return;

@@ -32,10 +32,10 @@ public class SpriteCertainOrderInitHax : MonoBehaviour
 			return;
 		
 		if(_first != null && _first.Count > 0)
-			_first.ForEach(s => s._initSpriteAtStart = false);
+			_first.ForEach(s => { if(s != null) s._initSpriteAtStart = false; });
 		
 		if(_second != null && _second.Count > 0)
-			_second.ForEach(s => s._initSpriteAtStart = false);
+			_second.ForEach(s => { if(s != null) s._initSpriteAtStart = false; });
 	}
 	
 	void LateUpdate()

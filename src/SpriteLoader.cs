@@ -109,6 +109,7 @@ public class SpriteLoader : MonoBehaviour
 		
 		if(exception)
 		{
+			Debug.LogError("Could not look up the sprite ( SpriteLoader index: " + (spriteLayer + forceSpriteLayerOffsetInLoading) +" ): " + name);
 			return null;
 		}
 		
