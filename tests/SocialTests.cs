@@ -1,6 +1,7 @@
 // Achievements and leaderboards (J14) and the other-titles menu (J15), run through the example as a player
 // does, and the achievement rules they rest on.
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Text.RegularExpressions;
@@ -79,10 +80,24 @@ public class SocialTests
 		PiecesSocial.Instance.ReportBufferedAchivements();
 		Assert.Contains("test.counted#1.0000#2.0000#", Harness.PrefsFile(data));
 		Assert.Equal(-1, Kept("test.counted"));
+		CultureInfo culture = CultureInfo.CurrentCulture;
+		CultureInfo.CurrentCulture = new CultureInfo("de-DE"); // a device that writes a decimal comma
+		try
+		{
+			counted.SaveToPlayerPrefs();
+			Assert.Equal(1, PiecesAchivement.LoadFromPlayerPrefs(counted).Current);
+		}
+		finally
+		{
+			CultureInfo.CurrentCulture = culture;
+		}
 
 		PiecesSocial.Instance.UpdateAndReport("test.counted", 1);
 		PiecesSocial.Instance.ReportBufferedAchivements();
 		Assert.Equal(100, Kept("test.counted"));
+		int answers = 0;
+		counted.ReportProgress(ok => answers++);
+		Assert.Equal(1, answers);
 		PiecesSocial.Instance.UpdateAndReport("test.counted", 1);
 		Assert.Null(PiecesSocial.Instance.FindAchivement("test.counted"));
 	}

@@ -99,8 +99,8 @@ namespace PiecesAchivements{
 			return string.Format("{0}{1}#{2}#{3}#{4}#{5}#{6}#{7}",
 				                     _preSaveString,
 				                     this.id,
-				                     _current.ToString("F4"),
-				                     _target.ToString("F4"),
+				                     _current.ToString("F4", CultureInfo.InvariantCulture),
+				                     _target.ToString("F4", CultureInfo.InvariantCulture),
 				                     this.isHidden?"t":"f",
 				                     this._lastReported.ToString("yyyy-MM-dd HH-mm"),
 				                     this.UsesBufferedReport?"t":"f",
@@ -295,6 +295,7 @@ namespace PiecesAchivements{
 			if(this.completed && this.HasReportedCompletion){
 				DEBUG (this.id+"Had already been completed !");
 				callback(true);
+				return;
 			}
 			// Reset before each report so that a result from an earlier report is not passed on.
 			this._pendingReportedProgressSucess = false;
