@@ -115,7 +115,7 @@ public class SocialTests
 		string[] shows = output.Split("Main Camera (");
 		Harness.InOrder(shows[1], "ContentAnchor/OtherTitlesItem(Clone) (-4.6, 1.5)", "text=\"racer\"", "OtherTitlesItem(Clone) (-2.3, 1.5)", "text=\"stacker\"");
 		Assert.DoesNotContain("text=\"thisgame\"", shows[1]);
-		Assert.Contains("OpenURL http://store.example/android/stacker", output);
+		Assert.Contains("OpenURL http://store.example/android/stacker", output); // its link in the titles list holds an ampersand
 		Assert.Contains("OtherTitlesButton (6.5, -2.3)", shows[2]);
 		Assert.DoesNotContain("OtherTitlesMenu", shows[2]);
 		foreach (string icon in new[] { "racer", "stacker", "thisgame" })

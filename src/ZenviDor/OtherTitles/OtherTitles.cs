@@ -31,7 +31,8 @@ namespace ZenviDor.OtherTitles
 		
 		public String ToXML()
 		{
-			return String.Format(XML_FORMAT, ID, ImageURL, LinkToStore_IOS, LinkToStore_Android);
+			return String.Format(XML_FORMAT, System.Security.SecurityElement.Escape(ID), System.Security.SecurityElement.Escape(ImageURL),
+				System.Security.SecurityElement.Escape(LinkToStore_IOS), System.Security.SecurityElement.Escape(LinkToStore_Android));
 		}
 		
 		public override string ToString()
