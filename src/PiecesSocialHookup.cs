@@ -133,7 +133,7 @@ public class PiecesSocialHookup : MonoBehaviour
 			// Entries already registered in Start are matched by id and only have their progress
 			// merged, so the report flag takes effect only for entries registered here for the
 			// first time.
-			PiecesSocial.Instance.RegisterAchivement(A,!A.OnlyReportWhenCompleted);
+			PiecesSocial.Instance.RegisterAchivement(A,A!=null && !A.OnlyReportWhenCompleted);
 		}
 		Thread.Sleep(0);
 	}

@@ -61,7 +61,7 @@ public class SocialTests
 		Social.localUser.Authenticate(ok => { });
 		Social.ReportProgress("test.merged", 40, ok => { });
 		Social.ReportProgress("test.done", 100, ok => { });
-		StartHookup(new PiecesAchivement("test.merged") { Target = 10 }, new PiecesAchivement("test.done") { Target = 1 });
+		StartHookup(null, new PiecesAchivement("test.merged") { Target = 10 }, new PiecesAchivement("test.done") { Target = 1 }); // an unset slot first
 
 		Assert.Equal(4, PiecesSocial.Instance.FindAchivement("test.merged").Current);
 		Assert.Null(PiecesSocial.Instance.FindAchivement("test.done"));
