@@ -74,7 +74,9 @@ public class ShopMenu : PageSliderMenu {
 
 		UpdateCurrentCredits(); // start with current credits
 		System.Threading.Thread.Sleep(0); // give initial focus to worker before validating
-		ValidateWithStore();
+		if (!_canShop && !_waitingForResponse) {
+			ValidateWithStore();
+		}
 		System.Threading.Thread.Sleep(0); // give chance for initial validation response
 	}
 
@@ -103,6 +105,16 @@ public class ShopMenu : PageSliderMenu {
 			ValidateWithStore();
 		} 
 		Show();
+	}
+
+	// the billing events are static: a destroyed menu must not stay bound to them
+	void OnDestroy() {
+		IABAndroidManager.billingSupportedEvent -= BillingSupported;
+		IABAndroidManager.purchaseCancelledEvent -= purchaseCancelled;
+		IABAndroidManager.purchaseFailedEvent -= purchaseFailed;
+		IABAndroidManager.purchaseSucceededEvent -= purchaseSucessfull;
+		IABAndroidManager.transactionsRestoredEvent -= RestoreFinishedEvent;
+		IABAndroidManager.transactionRestoreFailedEvent -= RestoreFailedEvent;
 	}
 
 	public override void Update() {
@@ -187,7 +199,7 @@ public class ShopMenu : PageSliderMenu {
 			_restorerItem.IconSpriteManagerIndex = 2;
 			_restorerItem.init();
 		}
-        pageCount = Mathf.CeilToInt(loopCap / (float)_itemsPerPage);
+        pageCount = Mathf.CeilToInt((loopCap + 1) / (float)_itemsPerPage);
 
 
 		//- - start animation offset - - - -

@@ -2,6 +2,7 @@
 // player; paid only here, from test code), restore, the coins menu and the way back to the menu.
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using UnityEngine;
 using Xunit;
 
@@ -62,11 +63,25 @@ public class ShopTests
 			LevelCollectionManager.Instance.ReloadCollections();
 			Assert.Equal(new[] { "liteFloor1", "floor2" }, LevelCollectionManager.Instance.GetLoadedFloors().Select(f => f.fileName));
 			Assert.DoesNotContain("Exception", output.ToString());
+
+			Engine.LoadScene("menu"); // the shop left
+			Assert.Null(typeof(IABAndroidManager).GetField("purchaseSucceededEvent", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null)); // the left shop is bound to no billing event
 		}
 		finally
 		{
 			IABAndroid.paid = false;
 		}
+	}
+
+	[Fact]
+	public void TheRestoreItemHasAPageWhenTheFloorsFillThePages()
+	{
+		var host = new Host(new StringWriter(), Harness.NewDataFolder(), null);
+		System.Action<string> loaded = Engine.sceneLoaded;
+		Engine.sceneLoaded = name => { loaded(name); ((ShopMenu)Object.FindObjectOfType(typeof(ShopMenu)))._itemsPerPage = 5; };
+		host.Start("shop");
+		host.Execute("wait 1");
+		Assert.Equal(2, ((ShopMenu)Object.FindObjectOfType(typeof(ShopMenu))).pageCount);
 	}
 
 	static bool Live(string path) { return Engine.LiveObjects.Any(g => Engine.PathOf(g) == path); }
