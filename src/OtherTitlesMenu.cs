@@ -243,7 +243,7 @@ public class OtherTitlesMenu : MonoBehaviour
 		{
 			float timeOut = 30.0f;
 			float syncDuration = 0.0f;
-			while((_siteContent == null || !_siteContent.isDone || !string.IsNullOrEmpty(_siteContent.error)) && syncDuration < timeOut)
+			while((_siteContent == null || !_siteContent.isDone) && syncDuration < timeOut)
 			{
 				syncDuration += Time.deltaTime;
 				yield return null;
@@ -413,6 +413,10 @@ public class OtherTitlesMenu : MonoBehaviour
 		}
         
         _loadedBlueprints = loadedBlueprints;
+        if(!_backgroundLoading && !_hasFilledTheMenu)
+        {
+            FillTheMenu();
+        }
         
 		// Unsubscribe for updates-		
 		OtherTitlesIO.CompletedDownloadingMissingIcons -= this.ServerSyncingDone;

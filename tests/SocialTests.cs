@@ -128,4 +128,23 @@ public class SocialTests
 		Assert.Contains("StatusText (0, -3.5) text=\"OtherTitlesMenu => There was an error communicating with the server, will try to use local data instead.\\nMessage: Could not resolve host: no network\"", output);
 		Harness.InOrder(output, "text=\"racer\"", "text=\"stacker\"");
 	}
+
+	[Fact]
+	public void TheTitlesMenuShownWithoutTheBackgroundLoadFillsOnceTheTitlesAreIn()
+	{
+		var host = new Host(new StringWriter(), Harness.NewDataFolder(), Web);
+		OtherTitlesMenu menu = null;
+		System.Action<string> loaded = Engine.sceneLoaded;
+		Engine.sceneLoaded = name =>
+		{
+			loaded(name);
+			var loader = (OtherTitlesManagedLoader)Object.FindObjectOfType(typeof(OtherTitlesManagedLoader));
+			menu = loader._otherTitlesMenu;
+			Object.DestroyImmediate(loader.gameObject);
+		};
+		host.Start("menu");
+		menu.Show();
+		host.Execute("wait 1");
+		Assert.Equal(2, Engine.LiveObjects.Count(g => g.name == "OtherTitlesItem(Clone)"));
+	}
 }
