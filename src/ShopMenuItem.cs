@@ -49,8 +49,10 @@ public abstract class ShopMenuItem : ClickableButton {
 		_growScale = 1.1f;
 
 		// check if game object has the needed elements
-		_boughtOverlaySprite = gameObject.transform.FindChild("boughtOverlay").GetComponent<EasySprite>();
-		_boughtOverlayCaption = gameObject.transform.FindChild("boughtOverlay/Caption").GetComponent<TextMesh>();
+		Transform overlay = gameObject.transform.FindChild("boughtOverlay");
+		Transform overlayCaption = gameObject.transform.FindChild("boughtOverlay/Caption");
+		_boughtOverlaySprite = (overlay != null) ? overlay.GetComponent<EasySprite>() : null;
+		_boughtOverlayCaption = (overlayCaption != null) ? overlayCaption.GetComponent<TextMesh>() : null;
 		if (_isOneTimeItem) {
 			if ((_boughtOverlaySprite == null) || (_boughtOverlayCaption == null)) {
 				Debug.LogError("ShopMenuItem is set to be a onetime item yet the boughtOverlay "  +
@@ -202,6 +204,7 @@ public sealed class ShopMenuItem_Floor : ShopMenuItem {
 	}
 
 	public override void init () {
+		_levelsShopBlueprint = GeneratedLevelCollectionHelper.GenerateFrom(_xmlFileName).GetShopData();
 		IconSpriteName = _levelsShopBlueprint._nameInSpriteMap;
 		if (string.IsNullOrEmpty(IconSpriteName)) {
 			// we 'safe' typed int assignment by using our	assignment in front of 
@@ -211,7 +214,6 @@ public sealed class ShopMenuItem_Floor : ShopMenuItem {
 			IconSpriteManagerIndex = _levelsShopBlueprint._spriteMapFile = 2;
 		}
 		base.init();
-		_levelsShopBlueprint = GeneratedLevelCollectionHelper.GenerateFrom(_xmlFileName).GetShopData();
 		_iconSprite._spriteManagerLayer = (SpriteLayer)((_levelsShopBlueprint._spriteMapFile != 999) ? _levelsShopBlueprint._spriteMapFile : 2);
 		if (string.IsNullOrEmpty(_levelsShopBlueprint._displayName)) {
 			Debug.LogWarning(_xmlFileName + ".xml is not a valid ShopMenuItem since it has no " +

@@ -84,5 +84,18 @@ public class ShopTests
 		Assert.Equal(2, ((ShopMenu)Object.FindObjectOfType(typeof(ShopMenu))).pageCount);
 	}
 
+	[Fact]
+	public void ARestoreButtonWithoutABoughtOverlaySetsUpItsIcon()
+	{
+		Harness.FreshEngine();
+		var button = new GameObject("Restore");
+		var icon = new GameObject("icon").AddComponent<EasySprite>();
+		icon.transform.parent = button.transform;
+		var restorer = button.AddComponent<ShopMenuItem_Restorer>();
+		restorer.IconSpriteName = "shopRestorePurchases";
+		restorer.init();
+		Assert.Equal("shopRestorePurchases", icon._spriteName);
+	}
+
 	static bool Live(string path) { return Engine.LiveObjects.Any(g => Engine.PathOf(g) == path); }
 }
