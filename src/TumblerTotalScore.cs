@@ -25,6 +25,8 @@ public class TumblerTotalScore : IScore
         _userID = userID;
         _formattedValue = value.ToString();
         _date = date;
+        if (!string.IsNullOrEmpty(leaderBoardID))
+            _id = leaderBoardID;
     }
 
     public DateTime date

@@ -290,12 +290,15 @@ namespace ZenviDor.OtherTitles
 					}
 					if(string.IsNullOrEmpty(download.error) == false)
 					{
+						download.Dispose();
 						continue;
 					}
 					
 					Texture2D tex = new Texture2D(OtherTitlesIO.CACHED_IMG_ICON_WIDTH_HEIGHT, OtherTitlesIO.CACHED_IMG_ICON_WIDTH_HEIGHT, TextureFormat.RGBA32, false);
 					download.LoadImageIntoTexture(tex); //it has loaded to memory, but not to disk
 					byte[] pngData = tex.EncodeToPNG(); //we encode to the png format
+					download.Dispose();
+					UnityEngine.Object.Destroy(tex);
 					
 					string localURL = kvp.Value;
 					
