@@ -375,9 +375,12 @@ public static class SaveSystem
             newArray.CopyTo(array, 0);
         }
 
-        if (array[requestedLevelIndex] == null)
+        for (int i = 0; i <= requestedLevelIndex; ++i)
         {
-            array[requestedLevelIndex] = new LevelSave();
+            if (array[i] == null)
+            {
+                array[i] = new LevelSave();
+            }
         }
 
         _levelCollectionSaves[requestedLevelCollectionKey] = array;

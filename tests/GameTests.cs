@@ -191,6 +191,12 @@ public class GameTests
 			"Star2 (-3, 1.1) sprite=gradeStar", "Star3 (-2.7, 1.1)\n", "LevelSelectItem(Clone)/Active (-1.5, 1.5)" })
 			Assert.Contains(item, shows[0]);
 		Assert.Contains("PauseMenu/HighScore (0, 1.5) text=\"1300\"", shows[1]);
+
+		// A later level asked for before the earlier ones of its floor: the save writes them all.
+		string fresh = Harness.FreshEngine();
+		SaveSystem.getHighScore("test.floor", 2);
+		SaveSystem.saveToDisk();
+		Assert.Contains("s\ttest.floor\t!!!!!!\n", Harness.PrefsFile(fresh));
 	}
 
 	[Fact]
