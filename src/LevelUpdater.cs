@@ -270,7 +270,7 @@ public sealed class LevelUpdater : MonoBehaviour
 		{
 			weightedScore = baseScore * 1.6f;
 		}
-		else if(numJumps == thisLevelsPar - 5)
+		else if(numJumps <= thisLevelsPar - 5)
 		{
 			weightedScore = baseScore * 1.7f;
 		}

@@ -284,5 +284,7 @@ public class GameTests
 	{
 		var bonus = new[] { 2, 1, 0 }.Select(jumps => { LevelUpdater.CalcAndSetScore(1000, jumps, 1); return LevelUpdater.WeightedBonusScore; });
 		Assert.Equal(new[] { 0, 200, 300 }, bonus);
+		LevelUpdater.CalcAndSetScore(1000, 0, 6);
+		Assert.Equal(700, LevelUpdater.WeightedBonusScore); // six under par keeps the top bonus
 	}
 }
