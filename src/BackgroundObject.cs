@@ -1,5 +1,6 @@
 using UnityEngine;
 using System.Collections;
+using System.Globalization;
 
 [RequireComponent(typeof(EasySprite))]
 public class BackgroundObject : LevelObject 
@@ -44,8 +45,8 @@ public class BackgroundObject : LevelObject
 
 		values[0] = sprite._useSpriteMapSize.ToString();
 		values[1] = _isHinged.ToString();
-		values[2] = _hingePosition.x.ToString();
-		values[3] = _hingePosition.y.ToString();
+		values[2] = _hingePosition.x.ToString(CultureInfo.InvariantCulture);
+		values[3] = _hingePosition.y.ToString(CultureInfo.InvariantCulture);
 
 		return getParsedOtherAttributes( keys, values );
     }
@@ -56,8 +57,8 @@ public class BackgroundObject : LevelObject
         
         sprite._useSpriteMapSize = bool.Parse( attributes["spriteMapSize"] as string );
         _isHinged = bool.Parse( attributes["isHinged"] as string );
-        _hingePosition.x = float.Parse(attributes["hingeX"] as string); 
-        _hingePosition.y = float.Parse(attributes["hingeY"] as string); 
+        _hingePosition.x = float.Parse(attributes["hingeX"] as string, CultureInfo.InvariantCulture); 
+        _hingePosition.y = float.Parse(attributes["hingeY"] as string, CultureInfo.InvariantCulture); 
 
         name = "BG " + sprite._spriteName;
     }

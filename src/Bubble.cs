@@ -1,5 +1,6 @@
 using UnityEngine;
 using System.Collections;
+using System.Globalization;
 
 public class Bubble : LevelObject
 {
@@ -607,66 +608,66 @@ public class Bubble : LevelObject
 			"PROJECTILE_SPAWN_DIRECTION",
 			"PROJECTILE_CIRCLE_SPAWN_DEGREE"
 		}, new string[]{
-			transform.localScale.x.ToString(),
+			transform.localScale.x.ToString(CultureInfo.InvariantCulture),
 			_useProjectiles.ToString(),
-			_projectileSpawnInterval.ToString(),
-			_projectileSpeed.ToString(),
-			_projectileSize.ToString(),
-			_projectileAnticipationTime.ToString(),
-			_projectileVibrateTime.ToString(),
-			_projectileVibrateAmount.ToString(),
+			_projectileSpawnInterval.ToString(CultureInfo.InvariantCulture),
+			_projectileSpeed.ToString(CultureInfo.InvariantCulture),
+			_projectileSize.ToString(CultureInfo.InvariantCulture),
+			_projectileAnticipationTime.ToString(CultureInfo.InvariantCulture),
+			_projectileVibrateTime.ToString(CultureInfo.InvariantCulture),
+			_projectileVibrateAmount.ToString(CultureInfo.InvariantCulture),
 			_usePush.ToString(),
-			_pushInterval.ToString(),
-			_pushForcePower.ToString(),
-			_pushAnticipationTime.ToString(),
-			_pushForceRadius.ToString(),
+			_pushInterval.ToString(CultureInfo.InvariantCulture),
+			_pushForcePower.ToString(CultureInfo.InvariantCulture),
+			_pushAnticipationTime.ToString(CultureInfo.InvariantCulture),
+			_pushForceRadius.ToString(CultureInfo.InvariantCulture),
 			System.Enum.Parse(typeof(BaseIntervalOn), _pushBaseIntervalOn.ToString()).ToString(),
-			_mineSpawnInterval.ToString(),
-			_mineSpeed.ToString(),
-			_mineStartSize.ToString(),
-			_mineBurstSize.ToString(),
-			_mineTimeActive.ToString(),
-			_mineForcePower.ToString(),
-			_mineForceRadius.ToString(),
+			_mineSpawnInterval.ToString(CultureInfo.InvariantCulture),
+			_mineSpeed.ToString(CultureInfo.InvariantCulture),
+			_mineStartSize.ToString(CultureInfo.InvariantCulture),
+			_mineBurstSize.ToString(CultureInfo.InvariantCulture),
+			_mineTimeActive.ToString(CultureInfo.InvariantCulture),
+			_mineForcePower.ToString(CultureInfo.InvariantCulture),
+			_mineForceRadius.ToString(CultureInfo.InvariantCulture),
 			_useMines.ToString(),
-			_mineMinDistance.ToString(),
-			_mineMaxDistance.ToString(),
+			_mineMinDistance.ToString(CultureInfo.InvariantCulture),
+			_mineMaxDistance.ToString(CultureInfo.InvariantCulture),
 			System.Enum.Parse(typeof(SpawnDirection), _projectileSpawnDirection.ToString()).ToString(),
-			_projectileCircleSpawnDegree.ToString()
+			_projectileCircleSpawnDegree.ToString(CultureInfo.InvariantCulture)
 		});
 	}
 
 	protected override void setOtherAttributes (Hashtable attributes)
 	{
-		float scale = float.Parse(attributes["scale"] as string);
+		float scale = float.Parse(attributes["scale"] as string, CultureInfo.InvariantCulture);
 		transform.localScale = new Vector3(scale, scale, 1);
 
 		_useProjectiles = bool.Parse(attributes["USE_PROJECTILES"] as string);
 		_projectileSpawnDirection = (SpawnDirection)(int)System.Enum.Parse(typeof(SpawnDirection),attributes["PROJECTILE_SPAWN_DIRECTION"] as string);
-		_projectileCircleSpawnDegree = float.Parse(attributes["PROJECTILE_CIRCLE_SPAWN_DEGREE"] as string);
-		_projectileSpawnInterval = float.Parse(attributes["PROJECTILE_SPAWN_INTERVAL"] as string);
-		_projectileSpeed = float.Parse(attributes["PROJECTILE_SPEED"] as string);
-		_projectileSize = float.Parse(attributes["PROJECTILE_SIZE"] as string);
-		_projectileAnticipationTime = float.Parse(attributes["PROJECTILE_ANTICIPATION_TIME"] as string);
-		_projectileVibrateTime = float.Parse(attributes["PROJECTILE_VIBRATE_TIME"] as string);
-		_projectileVibrateAmount = float.Parse(attributes["PROJECTILE_VIBRATE_AMOUNT"] as string);
+		_projectileCircleSpawnDegree = float.Parse(attributes["PROJECTILE_CIRCLE_SPAWN_DEGREE"] as string, CultureInfo.InvariantCulture);
+		_projectileSpawnInterval = float.Parse(attributes["PROJECTILE_SPAWN_INTERVAL"] as string, CultureInfo.InvariantCulture);
+		_projectileSpeed = float.Parse(attributes["PROJECTILE_SPEED"] as string, CultureInfo.InvariantCulture);
+		_projectileSize = float.Parse(attributes["PROJECTILE_SIZE"] as string, CultureInfo.InvariantCulture);
+		_projectileAnticipationTime = float.Parse(attributes["PROJECTILE_ANTICIPATION_TIME"] as string, CultureInfo.InvariantCulture);
+		_projectileVibrateTime = float.Parse(attributes["PROJECTILE_VIBRATE_TIME"] as string, CultureInfo.InvariantCulture);
+		_projectileVibrateAmount = float.Parse(attributes["PROJECTILE_VIBRATE_AMOUNT"] as string, CultureInfo.InvariantCulture);
 
 		_usePush = bool.Parse(attributes["USE_PUSH"] as string);
 		_pushBaseIntervalOn = (BaseIntervalOn)(int)System.Enum.Parse(typeof(BaseIntervalOn),attributes["PUSH_BASE_INTERVAL_ON"] as string);
-		_pushInterval = float.Parse(attributes["PUSH_INTERVAL"] as string);
-		_pushForcePower = float.Parse(attributes["PUSH_FORCE_POWER"] as string);
-		_pushAnticipationTime = float.Parse(attributes["PUSH_ANTICIPATION_TIME"] as string);
-		_pushForceRadius = float.Parse(attributes["PUSH_FORCE_RADIUS"] as string);
+		_pushInterval = float.Parse(attributes["PUSH_INTERVAL"] as string, CultureInfo.InvariantCulture);
+		_pushForcePower = float.Parse(attributes["PUSH_FORCE_POWER"] as string, CultureInfo.InvariantCulture);
+		_pushAnticipationTime = float.Parse(attributes["PUSH_ANTICIPATION_TIME"] as string, CultureInfo.InvariantCulture);
+		_pushForceRadius = float.Parse(attributes["PUSH_FORCE_RADIUS"] as string, CultureInfo.InvariantCulture);
 
 		_useMines = bool.Parse(attributes["USE_MINES"] as string);
-		_mineSpawnInterval = float.Parse(attributes["MINE_SPAWN_INTERVAL"] as string);
-		_mineSpeed = float.Parse(attributes["MINE_SPEED"] as string);
-		_mineMinDistance = float.Parse(attributes["MINE_MIN_DISTANCE"] as string);
-		_mineMaxDistance = float.Parse(attributes["MINE_MAX_DISTANCE"] as string);
-		_mineStartSize = float.Parse(attributes["MINE_START_SIZE"] as string);
-		_mineBurstSize = float.Parse(attributes["MINE_BURST_SIZE"] as string);
-		_mineTimeActive = float.Parse(attributes["MINE_TIME_ACTIVE"] as string);
-		_mineForcePower = float.Parse(attributes["MINE_FORCE_POWER"] as string);
-		_mineForceRadius = float.Parse(attributes["MINE_FORCE_RADIUS"] as string);
+		_mineSpawnInterval = float.Parse(attributes["MINE_SPAWN_INTERVAL"] as string, CultureInfo.InvariantCulture);
+		_mineSpeed = float.Parse(attributes["MINE_SPEED"] as string, CultureInfo.InvariantCulture);
+		_mineMinDistance = float.Parse(attributes["MINE_MIN_DISTANCE"] as string, CultureInfo.InvariantCulture);
+		_mineMaxDistance = float.Parse(attributes["MINE_MAX_DISTANCE"] as string, CultureInfo.InvariantCulture);
+		_mineStartSize = float.Parse(attributes["MINE_START_SIZE"] as string, CultureInfo.InvariantCulture);
+		_mineBurstSize = float.Parse(attributes["MINE_BURST_SIZE"] as string, CultureInfo.InvariantCulture);
+		_mineTimeActive = float.Parse(attributes["MINE_TIME_ACTIVE"] as string, CultureInfo.InvariantCulture);
+		_mineForcePower = float.Parse(attributes["MINE_FORCE_POWER"] as string, CultureInfo.InvariantCulture);
+		_mineForceRadius = float.Parse(attributes["MINE_FORCE_RADIUS"] as string, CultureInfo.InvariantCulture);
 	}
 }

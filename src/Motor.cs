@@ -1,5 +1,6 @@
 using System;
 using System.Collections;
+using System.Globalization;
 using UnityEngine;
 
 public class Motor : LevelObject
@@ -66,16 +67,16 @@ public class Motor : LevelObject
         string[] attributeNames = new string[2];
         string[] attributeValues = new string[2];
         attributeNames[0] = "defaultVelocity";
-        attributeValues[0] = _defaultVelocity.ToString();
+        attributeValues[0] = _defaultVelocity.ToString(CultureInfo.InvariantCulture);
         attributeNames[1] = "triggeredVelocity";
-        attributeValues[1] = _triggeredVelocity.ToString();
+        attributeValues[1] = _triggeredVelocity.ToString(CultureInfo.InvariantCulture);
         return getParsedOtherAttributes(attributeNames, attributeValues);
     }
 
     protected override void setOtherAttributes(Hashtable attributes)
     {
-        _defaultVelocity = float.Parse(attributes["defaultVelocity"] as string);
-        _triggeredVelocity = float.Parse(attributes["triggeredVelocity"] as string);
+        _defaultVelocity = float.Parse(attributes["defaultVelocity"] as string, CultureInfo.InvariantCulture);
+        _triggeredVelocity = float.Parse(attributes["triggeredVelocity"] as string, CultureInfo.InvariantCulture);
     }
     
 	public void setOn(bool on)

@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using UnityEngine;
 
 public class Util
@@ -10,10 +11,10 @@ public class Util
             color = color.Replace(")", string.Empty);
             color = color.Replace(" ", string.Empty);
             string[] values = color.Split(',');
-            return new Vector4(float.Parse(values[0]),
-                                      float.Parse(values[1]),
-                                      float.Parse(values[2]),
-                                      float.Parse(values[3]));
+            return new Vector4(float.Parse(values[0], CultureInfo.InvariantCulture),
+                                      float.Parse(values[1], CultureInfo.InvariantCulture),
+                                      float.Parse(values[2], CultureInfo.InvariantCulture),
+                                      float.Parse(values[3], CultureInfo.InvariantCulture));
         }
 
         public static void AddToString(ref string target, string preTex)
