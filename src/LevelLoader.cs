@@ -2,6 +2,7 @@ using UnityEngine;
 using System.Collections;
 using System.Xml;
 using System;
+using System.Globalization;
 
 public class LevelLoader : MonoBehaviour
 {
@@ -267,11 +268,11 @@ public class LevelLoader : MonoBehaviour
 
             if (X != null)
             {
-                v3.x = float.Parse(X.InnerText);
+                v3.x = float.Parse(X.InnerText, CultureInfo.InvariantCulture);
             }
             if (Y != null)
             {
-                v3.y = float.Parse(Y.InnerText);
+                v3.y = float.Parse(Y.InnerText, CultureInfo.InvariantCulture);
             }
             l.position = v3;
 
@@ -279,17 +280,17 @@ public class LevelLoader : MonoBehaviour
 
             if (ScaleX != null)
             {
-                v3s.x = float.Parse(ScaleX.InnerText);
+                v3s.x = float.Parse(ScaleX.InnerText, CultureInfo.InvariantCulture);
             }
             if (ScaleY != null)
             {
-                v3s.y = float.Parse(ScaleY.InnerText);
+                v3s.y = float.Parse(ScaleY.InnerText, CultureInfo.InvariantCulture);
             }
             l.localScale = v3s;
 
             if (Mass != null)
             {
-                l.rigidbody.mass = float.Parse(Mass.InnerText);
+                l.rigidbody.mass = float.Parse(Mass.InnerText, CultureInfo.InvariantCulture);
             }
 
             Vector3 rotZQuat;
@@ -298,7 +299,7 @@ public class LevelLoader : MonoBehaviour
 
             if (RotationZ != null)
             {
-                rotZQuat.z = float.Parse(RotationZ.InnerText);
+                rotZQuat.z = float.Parse(RotationZ.InnerText, CultureInfo.InvariantCulture);
             }
             l.rotation = Quaternion.Euler(rotZQuat);
 
@@ -446,23 +447,23 @@ public class LevelLoader : MonoBehaviour
                     switch (loa)
                     {
                         case (LevelObjectAttribute.X):
-                            buff.AppendFormat(@"X='{0}' ", transfo.position.x.ToString());
+                            buff.AppendFormat(@"X='{0}' ", transfo.position.x.ToString(CultureInfo.InvariantCulture));
                             break;
 
                         case (LevelObjectAttribute.Y):
-                            buff.AppendFormat(@"Y='{0}' ", transfo.position.y.ToString());
+                            buff.AppendFormat(@"Y='{0}' ", transfo.position.y.ToString(CultureInfo.InvariantCulture));
                             break;
 
                         case (LevelObjectAttribute.SCALE_X):
-                            buff.AppendFormat(@"SCALE_X='{0}' ", transfo.localScale.x.ToString());
+                            buff.AppendFormat(@"SCALE_X='{0}' ", transfo.localScale.x.ToString(CultureInfo.InvariantCulture));
                             break;
 
                         case (LevelObjectAttribute.SCALE_Y):
-                            buff.AppendFormat(@"SCALE_Y='{0}' ", transfo.localScale.y.ToString());
+                            buff.AppendFormat(@"SCALE_Y='{0}' ", transfo.localScale.y.ToString(CultureInfo.InvariantCulture));
                             break;
 
                         case (LevelObjectAttribute.MASS):
-                            buff.AppendFormat(@"MASS='{0}' ", transfo.rigidbody.mass.ToString());
+                            buff.AppendFormat(@"MASS='{0}' ", transfo.rigidbody.mass.ToString(CultureInfo.InvariantCulture));
                             break;
 
                         case (LevelObjectAttribute.SPRITE_NAME):
@@ -470,7 +471,7 @@ public class LevelLoader : MonoBehaviour
                             break;
 
                         case (LevelObjectAttribute.ROTATION_Z):
-                            buff.AppendFormat(@"ROTATION_Z='{0}' ", transfo.rotation.eulerAngles.z.ToString());
+                            buff.AppendFormat(@"ROTATION_Z='{0}' ", transfo.rotation.eulerAngles.z.ToString(CultureInfo.InvariantCulture));
                             break;
 
                         case (LevelObjectAttribute.ATTRIBUTE_SPRITE_NAME):

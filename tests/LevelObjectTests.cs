@@ -2,6 +2,7 @@
 // tests/data/levels loaded with the example's `loadfile` into the game scene and played with its commands.
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using UnityEngine;
@@ -269,6 +270,7 @@ public class LevelObjectTests
 			// Leaving the game scene destroys its objects, so their event listeners go with them.
 			Engine.LoadScene(Host.FirstScene);
 			Directory.SetCurrentDirectory(cwd);
+			CultureInfo.CurrentCulture = CultureInfo.InvariantCulture;
 		}
 		Assert.DoesNotContain("Exception", log.ToString());
 		return log.ToString();
@@ -296,5 +298,19 @@ public class LevelObjectTests
 		});
 		Assert.Equal("cage.xml", LevelLoader.CurrentlyLoadedLevelFileName);
 		Assert.Equal(new[] { "Solid(Clone)", "Player(Clone)", "Cage(Clone)", "Key(Clone)" }, names);
+
+		// A machine whose culture writes decimal commas reads and exports the levels' numbers as any other does.
+		var exports = new List<string>();
+		InProcess(host =>
+		{
+			foreach (string culture in new[] { "", "de-DE" })
+				foreach (string file in new[] { "scenery.xml", "bubble.xml" })
+				{
+					CultureInfo.CurrentCulture = new CultureInfo(culture);
+					LevelLoader.loadLevel(file, false);
+					exports.Add(LevelLoader.getLevelXmlString());
+				}
+		});
+		Assert.Equal(exports.Take(2), exports.Skip(2));
 	}
 }
