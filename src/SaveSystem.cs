@@ -68,6 +68,11 @@ public static class SaveSystem
         "grp.leaderboardFloor3"
     };
 
+    /// <summary>
+    /// Keys of the floors whose scores go to the leaderboards above, in the same order.
+    /// </summary>
+    static readonly string[] Leaderboard_Floor_Keys = { "floor1", "floor2", "floor3" };
+
     private static UnityEngine.SocialPlatforms.ILeaderboard _leaderBoard = null;
     private static TumblerTotalScore _currentTotalScore = null;
 
@@ -532,7 +537,8 @@ public static class SaveSystem
             {
                 if (Leaderboard_ID_Floors != null)
                 {
-                    if (floorCounter >= 0 && floorCounter < Leaderboard_ID_Floors.Length - 1)
+                    floorCounter = Array.IndexOf(Leaderboard_Floor_Keys, entry.Key as string);
+                    if (floorCounter >= 0 && floorCounter < Leaderboard_ID_Floors.Length)
                     {
                         string floorLeaderboardID = Leaderboard_ID_Floors[floorCounter];
                         UpdateLeaderboard_Floor(floorLeaderboardID, floorScore);
@@ -540,7 +546,6 @@ public static class SaveSystem
                     }
                 }
             }
-            floorCounter++;
             floorScore = 0;
         }
 
