@@ -204,15 +204,15 @@ public class LevelCollection
 			return;
 		}
 		
-		XmlNodeList levelNodes = levels.ChildNodes;
+		XmlNodeList levelNodes = levels.SelectNodes("*");
 		if(levelNodes == null || levelNodes.Count == 0)
 		{
 			UnityEngine.Debug.LogError(string.Format("No <Level> nodes within the <Levels> node in {0}.xml", fileName));
 			return;
 		}
 		
-		// Every child node of Levels counts as a level, comment nodes included, and its node name
-		// is stored as the level name.
+		// Every element within Levels counts as a level (comments and whitespace do not), and its
+		// node name is stored as the level name.
 		_levelsCount = levelNodes.Count;
 		_levelNames = new string[_levelsCount];
 		for(int i = 0; i < _levelsCount; i++)
