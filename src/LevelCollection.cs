@@ -361,7 +361,7 @@ public class LevelCollection
 		}
 		
 		float maxMedalsCollectible = 3f * _levelsCount;
-		int percentCleared = (int)((totalCollected / maxMedalsCollectible) * 100);
+		int percentCleared = (maxMedalsCollectible > 0) ? (int)((totalCollected / maxMedalsCollectible) * 100) : 0;
 		return percentCleared;
 	}
 
