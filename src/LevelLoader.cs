@@ -421,7 +421,7 @@ public class LevelLoader : MonoBehaviour
         {
             parStr = @"par='" + par.ToString() + @"'";
         }
-        buff.AppendFormat(@"<Level music='{0}' {1}>", _currentLevelMusic, parStr);
+        buff.AppendFormat(@"<Level music='{0}' {1}>", System.Security.SecurityElement.Escape(_currentLevelMusic), parStr);
         LevelObject[] lolist = FindObjectsOfType(typeof(LevelObject)) as LevelObject[];
         if (lolist == null || lolist.Length == 0)
         {
@@ -467,7 +467,7 @@ public class LevelLoader : MonoBehaviour
                             break;
 
                         case (LevelObjectAttribute.SPRITE_NAME):
-                            buff.AppendFormat(@"SPRITE_NAME='{0}' ", lo.getAttribute_SPRITE_NAME());
+                            buff.AppendFormat(@"SPRITE_NAME='{0}' ", System.Security.SecurityElement.Escape(lo.getAttribute_SPRITE_NAME()));
                             break;
 
                         case (LevelObjectAttribute.ROTATION_Z):
@@ -475,15 +475,15 @@ public class LevelLoader : MonoBehaviour
                             break;
 
                         case (LevelObjectAttribute.ATTRIBUTE_SPRITE_NAME):
-                            buff.AppendFormat(@"ATTRIBUTE_SPRITE_NAME='{0}' ", lo.getAttribute_ATTRIBUTE_SPRITE_NAME());
+                            buff.AppendFormat(@"ATTRIBUTE_SPRITE_NAME='{0}' ", System.Security.SecurityElement.Escape(lo.getAttribute_ATTRIBUTE_SPRITE_NAME()));
                             break;
 
                         case (LevelObjectAttribute.BACKGROUND_NAME):
-                            buff.AppendFormat(@"BACKGROUND_NAME='{0}' ", lo.getAttribute_BACKGROUND_NAME());
+                            buff.AppendFormat(@"BACKGROUND_NAME='{0}' ", System.Security.SecurityElement.Escape(lo.getAttribute_BACKGROUND_NAME()));
                             break;
 
                         case (LevelObjectAttribute.OTHER):
-                            buff.AppendFormat(@"OTHER='{0}' ", lo.getOtherAttributes());
+                            buff.AppendFormat(@"OTHER='{0}' ", System.Security.SecurityElement.Escape(lo.getOtherAttributes()));
                             break;
 
                         default:
