@@ -325,8 +325,11 @@ public sealed class LevelUpdater : MonoBehaviour
 		Thread.Sleep(0);
 		_successScreen.show(starsScored, baseScore, oldHighScore, numJumps, _currentPar, longEffectDelay, _currentLevelCollectionKey, _treasuresCollected);
 		
-		_playerLevelClear.activate(_thePlayer.transform.position, longEffectDelay);
-		Destroy(_thePlayer.gameObject);
+		if (player != null)
+		{
+			_playerLevelClear.activate(_thePlayer.transform.position, longEffectDelay);
+			Destroy(_thePlayer.gameObject);
+		}
 		
 		foreach (PanelSwitch panel in _panelSwitches)
 		{
