@@ -140,7 +140,7 @@ public class LevelCollectionFloor : ClickableButton
 					
 					_wallLeft = ((GameObject)temp.gameObject).GetComponent<EasySprite>();
 					
-					spriteName = WallSpriteNames[Random.Range(0, WallSpriteNames.Count)];
+					spriteName = WallSpriteNames[Mathf.Min((int)(Random.Range(0.0f, 1.0f) * (WallSpriteNames.Count)), WallSpriteNames.Count - 1)];
 					
 					_wallLeft._spriteManagerLayer = SpriteLayer.MENU;
 					_wallLeft.initSprite(spriteName);
