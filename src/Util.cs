@@ -24,7 +24,7 @@ public class Util
                 return;
             }
 
-            int startOfIndexString = ( target + preTex ).Length;
+            int startOfIndexString = target.IndexOf(preTex) + preTex.Length;
             string indexString = target.Substring(startOfIndexString, target.Length - startOfIndexString);
             int index = 1;
             bool worked = int.TryParse(indexString, out index);
@@ -33,7 +33,7 @@ public class Util
                 return;
             }
 
-            target += preTex + (index+1);
+            target = target.Substring(0, startOfIndexString) + (index+1);
         }
 
     }

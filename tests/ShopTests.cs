@@ -97,5 +97,18 @@ public class ShopTests
 		Assert.Equal("shopRestorePurchases", icon._spriteName);
 	}
 
+	[Fact]
+	public void AFloorListedAgainIsRenamedWithTheNextDuplicateNumber()
+	{
+		string name = "floor2";
+		var names = new string[3];
+		for (int i = 0; i < 3; i++)
+		{
+			Util.StringUtils.AddToString(ref name, "_duplicate_"); // as ShopMenu.setupPages names each repeat of a file
+			names[i] = name;
+		}
+		Assert.Equal(new[] { "floor2_duplicate_1", "floor2_duplicate_2", "floor2_duplicate_3" }, names);
+	}
+
 	static bool Live(string path) { return Engine.LiveObjects.Any(g => Engine.PathOf(g) == path); }
 }
