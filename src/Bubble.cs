@@ -150,7 +150,7 @@ public class Bubble : LevelObject
 	{
 		if (_health > 0)
 		{
-			var dt = Time.fixedDeltaTime;
+			var dt = Time.deltaTime;
 			var ut = Time.deltaTime;
 			
 			// If this object is using either projectile, mine or push abilities then check how to use those.
@@ -404,7 +404,7 @@ public class Bubble : LevelObject
 
 	private void rotateTowards(float angle)
 	{
-		var dt = Time.fixedDeltaTime;
+		var dt = Time.deltaTime;
 		
 		var rotationAmount = 0.0f;
 		var currentAngle = _doctor.transform.rotation.eulerAngles.z;
@@ -442,7 +442,7 @@ public class Bubble : LevelObject
 	//Called regularly to check for Bubbles walls. Returns true if correction needs to be added to velocity.
 	private bool updateWallCorrection()
 	{
-		_timer += Time.fixedDeltaTime;
+		_timer += Time.deltaTime;
 		if (_timer >= 1.0f)
 		{
 			_timer -= 1.0f;

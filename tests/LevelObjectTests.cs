@@ -118,6 +118,11 @@ public class LevelObjectTests
 		Assert.Contains("BubbleProjectile(Clone)/HitFireEmitter (3.08, -3.09)", hit);
 		Assert.Contains("sound Audio/PlayerDiesByFire on LevelUpdater", hit);
 		Assert.Contains("FailureScreen (0, 0)", hit);
+
+		// The bubble bounces off the ledge under it once a second, and not while the game is paused.
+		string[] paused = Play("loadfile bubbleledge.xml", "wait 3", "click PauseButton", "show", "wait 3", "show");
+		Assert.Contains("sound Audio/Bubble/Bounce01 on Bubble(Clone)", paused[0]);
+		Assert.DoesNotContain("Bounce01", paused[1]);
 	}
 
 	[Fact]
