@@ -1,5 +1,5 @@
 /*
- * Base class that runs a subclass's DoStuffOnceExecute from Start, Awake or OnEnabled, according
+ * Base class that runs a subclass's DoStuffOnceExecute from Start, Awake or OnEnable, according
  * to the bit flags in WHEN. If the ALWAYS bit is set, every one of these calls runs it. Otherwise
  * a hook runs it only when its own bit is set, and a per-hook flag stops that hook from running it
  * twice.
@@ -60,7 +60,7 @@ public abstract class DoStuffOnce : MonoBehaviour
 		}
 	}
 	
-	public void OnEnabled()
+	public void OnEnable()
 	{
 		if((WHEN & DoStuffOnce_When.ALWAYS) == DoStuffOnce_When.ALWAYS)
 		{
