@@ -56,7 +56,7 @@ public class Util
             DotDestFrom = Mathf.Clamp(DotDestFrom, -1f, 1f);
             var AngleFrom = Mathf.Acos(DotDestFrom);
             var DotRightDir = Mathf.Acos(DotRightFrom);
-            if (DotRightDir >= 1.0f)
+            if (DotRightDir > Mathf.PI * 0.5f)
                 AngleFrom *= -1.0f;
             return inRadians? AngleFrom: AngleFrom * Mathf.Rad2Deg;
         }
