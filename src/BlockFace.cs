@@ -297,7 +297,7 @@ public class BlockFace : AttributeSpriteNameStorer {
                 }
                 
                 float scaledWidth = shpatsel.width * (1f - Mathf.Abs(attr._relativeOffset.x) * 2);
-                float scaledHeight = boxScale * (1f - Mathf.Abs(attr._relativeOffset.x) * 2);
+                float scaledHeight = boxScale * (1f - Mathf.Abs(attr._relativeOffset.y) * 2);
                 
                 shpatsel.SetSizeXY(scaledWidth * maxScale, scaledHeight * maxScale);
             }

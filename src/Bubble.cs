@@ -433,10 +433,8 @@ public class Bubble : LevelObject
 		   (rotationAmount > 0 && rotationAmount > angleDifference))
 		{
 			rotationAmount = angleDifference;
-		}else
-		{
-			_doctor.Rotate(rotationAmount, !RotationAllowed);
 		}
+		_doctor.Rotate(rotationAmount, !RotationAllowed);
 	}
 
 	//Called regularly to check for Bubbles walls. Returns true if correction needs to be added to velocity.
@@ -509,7 +507,10 @@ public class Bubble : LevelObject
 		if(other.CompareTag("LaserBeam"))
 		{
 			other.gameObject.SendMessageUpwards("bubbleCollision");
-			hurt(other.transform.position);
+			if (_health > 0)
+			{
+				hurt(other.transform.position);
+			}
 		}
 	}
 	

@@ -82,7 +82,7 @@ public class SpeeachBubble : MonoBehaviour
 		
 		_soundPlayer.Init();
 		
-		if (_audioSource != null)
+		if (_audioSource == null)
 		{
 			_audioSource = _soundPlayer._audioSource;
 		}

@@ -25,7 +25,7 @@ public class TouchInput : MonoBehaviour
 		
 		if(Input.GetMouseButtonUp(0) ) {
 			Vector2 newPos = Input.mousePosition;
-			_swipeVelocity = (newPos - _lastMousePosition)*Time.deltaTime;
+			_swipeVelocity = (newPos - _lastMousePosition)/Time.deltaTime;
 		}
 		
 		_lastMousePosition.x = Input.mousePosition.x;

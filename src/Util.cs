@@ -43,7 +43,7 @@ public class Util
         public static float UnsignedAngleBetweenTwoV3(Vector3 v1, Vector3 v2){
             v1.Normalize();
             v2.Normalize();
-            return Mathf.Acos(Vector3.Dot(v1, v2));
+            return Mathf.Acos(Mathf.Clamp(Vector3.Dot(v1, v2), -1f, 1f));
         }
 
         public static float GetSignedAngleBetween2DVectors(Vector3 FromVector, Vector3 DestVector, Vector3 Right, bool inRadians = true )
