@@ -80,6 +80,7 @@ public class ShopTests
 		System.Action<string> loaded = Engine.sceneLoaded;
 		Engine.sceneLoaded = name => { loaded(name); ((ShopMenu)Object.FindObjectOfType(typeof(ShopMenu)))._itemsPerPage = 5; };
 		host.Start("shop");
+		Engine.sceneLoaded = loaded;
 		host.Execute("wait 1");
 		Assert.Equal(2, ((ShopMenu)Object.FindObjectOfType(typeof(ShopMenu))).pageCount);
 	}

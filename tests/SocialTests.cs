@@ -143,6 +143,7 @@ public class SocialTests
 			Object.DestroyImmediate(loader.gameObject);
 		};
 		host.Start("menu");
+		Engine.sceneLoaded = loaded;
 		menu.Show();
 		host.Execute("wait 1");
 		Assert.Equal(2, Engine.LiveObjects.Count(g => g.name == "OtherTitlesItem(Clone)"));

@@ -195,7 +195,8 @@ namespace UnityEngine
 		}
 
 		public void LoadImageIntoTexture(Texture2D tex) { tex.LoadImage(bytes); }
-		public void Dispose() { }
+		/// <summary>Releases the downloaded bytes.</summary>
+		public void Dispose() { bytes = null; }
 		public static string EscapeURL(string s) { return Uri.EscapeDataString(s).Replace("%20", "+"); }
 	}
 }
