@@ -52,6 +52,21 @@ public static class Harness
 		return data;
 	}
 
+	/// <summary>Starts the host at the scene with atLoad run as the scene loads, before its objects wake (an inspector's change).</summary>
+	public static void StartWith(Host host, string scene, Action atLoad)
+	{
+		Action<string> loaded = Engine.sceneLoaded;
+		Engine.sceneLoaded = name => { loaded(name); atLoad(); };
+		try
+		{
+			host.Start(scene);
+		}
+		finally
+		{
+			Engine.sceneLoaded = loaded;
+		}
+	}
+
 	/// <summary>Asserts that the output holds the lines in this order.</summary>
 	public static void InOrder(string output, params string[] lines)
 	{

@@ -77,10 +77,7 @@ public class ShopTests
 	public void TheRestoreItemHasAPageWhenTheFloorsFillThePages()
 	{
 		var host = new Host(new StringWriter(), Harness.NewDataFolder(), null);
-		System.Action<string> loaded = Engine.sceneLoaded;
-		Engine.sceneLoaded = name => { loaded(name); ((ShopMenu)Object.FindObjectOfType(typeof(ShopMenu)))._itemsPerPage = 5; };
-		host.Start("shop");
-		Engine.sceneLoaded = loaded;
+		Harness.StartWith(host, "shop", () => ((ShopMenu)Object.FindObjectOfType(typeof(ShopMenu)))._itemsPerPage = 5);
 		host.Execute("wait 1");
 		Assert.Equal(2, ((ShopMenu)Object.FindObjectOfType(typeof(ShopMenu))).pageCount);
 	}

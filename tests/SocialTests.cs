@@ -134,16 +134,12 @@ public class SocialTests
 	{
 		var host = new Host(new StringWriter(), Harness.NewDataFolder(), Web);
 		OtherTitlesMenu menu = null;
-		System.Action<string> loaded = Engine.sceneLoaded;
-		Engine.sceneLoaded = name =>
+		Harness.StartWith(host, "menu", () =>
 		{
-			loaded(name);
 			var loader = (OtherTitlesManagedLoader)Object.FindObjectOfType(typeof(OtherTitlesManagedLoader));
 			menu = loader._otherTitlesMenu;
 			Object.DestroyImmediate(loader.gameObject);
-		};
-		host.Start("menu");
-		Engine.sceneLoaded = loaded;
+		});
 		menu.Show();
 		host.Execute("wait 1");
 		Assert.Equal(2, Engine.LiveObjects.Count(g => g.name == "OtherTitlesItem(Clone)"));
