@@ -1,4 +1,4 @@
-// Job tests of the game scene (J6, J7, J9, J10, J11, J12, J19), played through the example's commands on
+// Tests of the game scene, played through the example's commands on
 // the lite floor: level 0 opens with the introduction help screen, level 1 has none. Both hold walls, a
 // block, a treasure, the damsel and the player; par 1.
 using System.IO;
@@ -41,7 +41,7 @@ public class GameTests
 	}
 
 	[Fact]
-	public void J6_TheLevelIsCreatedThenHelpGetReadyAndTauntAndThePlayerIsEnabledAtTheStart()
+	public void TheLevelIsCreatedThenHelpGetReadyAndTauntAndThePlayerIsEnabledAtTheStart()
 	{
 		string output = Harness.Play(SavedPrefs("i\ttreasures\t40"), Level0, "wait 1", "show", "click HelpScreen_introduction(Clone)",
 			"click Damsel(Clone)", "wait 1", "show", "wait 0.6", "show", "wait 1", "show", "click Damsel(Clone)", "show");
@@ -73,7 +73,7 @@ public class GameTests
 	}
 
 	[Fact]
-	public void J7_ATapJumpsAWallKnocksBackTiltIsCalibratedASwipeJumpsAndADrawnDragSetsGravity()
+	public void ATapJumpsAWallKnocksBackTiltIsCalibratedASwipeJumpsAndADrawnDragSetsGravity()
 	{
 		string output = Harness.Play(Harness.NewDataFolder(), Level1,
 			"tilt -0.5 0 -0.8", "wait 3", "click Block(Clone)", "wait 0.1", "show", "drag -4.5 -3.5 -6.5 -3.5", "wait 0.1",
@@ -99,7 +99,7 @@ public class GameTests
 	}
 
 	[Fact]
-	public void J9_FreeingTheDamselClearsTheLevelWithParBonusGradeAndHighScoreSavedAndTreasuresAdded()
+	public void FreeingTheDamselClearsTheLevelWithParBonusGradeAndHighScoreSavedAndTreasuresAdded()
 	{
 		string data = Harness.NewDataFolder();
 		string output = Harness.Play(data, Level1, "wait 3", "touch Player(Clone) Pickup", "touch Player(Clone) Damsel(Clone)", "show", "wait 4", "show",
@@ -133,7 +133,7 @@ public class GameTests
 	}
 
 	[Fact]
-	public void J10_ACrushedDamselFailsRetryReloadsAndSkipCosts50TreasuresOrRefuses()
+	public void ACrushedDamselFailsRetryReloadsAndSkipCosts50TreasuresOrRefuses()
 	{
 		string failed = Harness.NewDataFolder();
 		string output = Harness.Play(failed, Level1, "wait 3", "touch Player(Clone) Pickup", "touch Block(Clone) Damsel(Clone)", "wait 4", "show",
@@ -161,7 +161,7 @@ public class GameTests
 	}
 
 	[Fact]
-	public void J11_PauseUnpauseBackKeyRetryAndExitToTheMenu()
+	public void PauseUnpauseBackKeyRetryAndExitToTheMenu()
 	{
 		string output = Harness.Play(Harness.NewDataFolder(), Level1, "wait 3", "click PauseButton", "show", "click Unpause", "show",
 			"key Escape", "show", "click Retry", "wait 1", "show", "wait 2", "click PauseButton", "click Exit", "wait 1");
@@ -178,7 +178,7 @@ public class GameTests
 	}
 
 	[Fact]
-	public void J12_ARestartReadsTheLevelSaveBack()
+	public void ARestartReadsTheLevelSaveBack()
 	{
 		string data = Harness.NewDataFolder();
 		Harness.Play(data, Level0, "wait 1", "click HelpScreen_introduction(Clone)", "wait 3", "touch Player(Clone) Damsel(Clone)", "wait 1");
@@ -200,7 +200,7 @@ public class GameTests
 	}
 
 	[Fact]
-	public void J19_EventsPlayTheirClipsAndTheOptionsMuteThem()
+	public void EventsPlayTheirClipsAndTheOptionsMuteThem()
 	{
 		string[] play = { "wait 3", "touch Player(Clone) Pickup", "wait 1.2", "show", "click Damsel(Clone)", "touch Player(Clone) Damsel(Clone)", "wait 1" };
 		string output = Harness.Play(SavedPrefs("b\tsoundMuteOption\t1"), Level1, play);
@@ -225,7 +225,7 @@ public class GameTests
 	}
 
 	[Fact]
-	public void J19_AHookedPlayCallsBackOnceAsItsSoundEndsOnItsOwnClockAndAnEmptiedCategoryOrUnplayedSharedMusicThrowsNothing()
+	public void AHookedPlayCallsBackOnceAsItsSoundEndsOnItsOwnClockAndAnEmptiedCategoryOrUnplayedSharedMusicThrowsNothing()
 	{
 		Harness.FreshEngine();
 		SoundManager.Instance.RegisterSound("test_hook", "one", AudioClip.Blank("one", 1f));

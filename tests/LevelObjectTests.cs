@@ -1,4 +1,4 @@
-// Job tests of the level objects (J8) and the level editor's load and export (J18): small level files from
+// Tests of the level objects and the level editor's load and export: small level files from
 // tests/data/levels loaded with the example's `loadfile` into the game scene and played with its commands.
 using System;
 using System.Collections.Generic;

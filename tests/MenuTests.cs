@@ -1,4 +1,4 @@
-// The scenes before a level (J1-J5, J16, J17): the intro movies, the title screen, the options, the floors
+// The scenes before a level: the intro movies, the title screen, the options, the floors
 // menu and the level select, the link buttons and the quit, run through the example as a player does.
 using System.IO;
 using System.Linq;

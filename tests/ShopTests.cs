@@ -1,4 +1,4 @@
-// The shop (J13): the floors for sale with their popup, buying through the billing stand-in (unpaid for a
+// The shop: the floors for sale with their popup, buying through the billing stand-in (unpaid for a
 // player; paid only here, from test code), restore, the coins menu and the way back to the menu.
 using System.IO;
 using System.Linq;

@@ -1,4 +1,4 @@
-// Achievements and leaderboards (J14) and the other-titles menu (J15), run through the example as a player
+// Achievements and leaderboards and the other-titles menu, run through the example as a player
 // does, and the achievement rules they rest on.
 using System.Collections.Generic;
 using System.Globalization;
