@@ -50,7 +50,7 @@ public class AutoCalibration {
 			yield return null;
 		} else {
 			while (_hasBeenAborted == false && !HasBeenStabilLongEnough) {
-				DoCalib2();
+				DoCalib();
 				yield return null;
 			}
 		}
@@ -60,7 +60,7 @@ public class AutoCalibration {
 		_hasBeenAborted = true;
 	}
 
-	private void DoCalib2() {
+	private void DoCalib() {
 		float deltaTime = RealTime.deltaTime;
 
 		_totalTime += deltaTime;

@@ -125,11 +125,11 @@ public class BlockFace : AttributeSpriteNameStorer {
         }
     }
     public override void setAttribute_ATTRIBUTE_SPRITE_NAME(string name) {
-        Skin skinInt = Skin.NONE;
+        Skin skin = Skin.NONE;
         if (System.Enum.IsDefined(typeof(Skin), name)) {
-            skinInt = (Skin) System.Enum.Parse( typeof(Skin), name );
+            skin = (Skin) System.Enum.Parse( typeof(Skin), name );
         }
-        _skin = skinInt;
+        _skin = skin;
         _attributeSpriteName = name;
     }
     
@@ -267,26 +267,26 @@ public class BlockFace : AttributeSpriteNameStorer {
                 spriteObject = _pupilTransform.gameObject;
             }
             
-            Sprite shpatsel = SpriteLoader.addSprite(attr._spriteName, spriteObject, true, 1, 1, 0, false, 0);
+            Sprite skinSprite = SpriteLoader.addSprite(attr._spriteName, spriteObject, true, 1, 1, 0, false, 0);
 			if (attr._isPupils == true) {
-			    _pupilSprite = shpatsel;
+			    _pupilSprite = skinSprite;
 			}
             
-            shpatsel.drawLayer = 4; // draw tophat etc in front
+            skinSprite.drawLayer = 4; // draw tophat etc in front
             
-            _sprites[spritesCt++] = shpatsel;
+            _sprites[spritesCt++] = skinSprite;
             
             if (attr._useSpriteHeight) {
                 Vector2 size = SpriteLoader.getSpriteSizeInWorldUnits(attr._spriteName);
                 size.x = size.x / transform.localScale.x;
                 size.y = size.y / transform.localScale.y;
-                shpatsel.SetSizeXY(size.x, size.y);
+                skinSprite.SetSizeXY(size.x, size.y);
             } else {
                 // scale it to fit inside object perfectly
-                float boxScale = thisTransform.localScale.x / thisTransform.localScale.y * shpatsel.height;
+                float boxScale = thisTransform.localScale.x / thisTransform.localScale.y * skinSprite.height;
                 
                 // calculate largest scale skin can be
-                float boxOuterScale = shpatsel.width * (1f + Mathf.Abs(attr._relativeOffset.x) * 2);
+                float boxOuterScale = skinSprite.width * (1f + Mathf.Abs(attr._relativeOffset.x) * 2);
                 float boxInnerScale = boxScale * (1f + Mathf.Abs(attr._relativeOffset.y) * 2);
                 
                 float maxScale = 1;
@@ -296,36 +296,36 @@ public class BlockFace : AttributeSpriteNameStorer {
                     maxScale = 1f / boxInnerScale;
                 }
                 
-                float scaledWidth = shpatsel.width * (1f - Mathf.Abs(attr._relativeOffset.x) * 2);
+                float scaledWidth = skinSprite.width * (1f - Mathf.Abs(attr._relativeOffset.x) * 2);
                 float scaledHeight = boxScale * (1f - Mathf.Abs(attr._relativeOffset.y) * 2);
                 
-                shpatsel.SetSizeXY(scaledWidth * maxScale, scaledHeight * maxScale);
+                skinSprite.SetSizeXY(scaledWidth * maxScale, scaledHeight * maxScale);
             }
             
             
-            float distX = attr._relativeOffset.x * shpatsel.width;
-            float distY = attr._relativeOffset.y * shpatsel.height;
+            float distX = attr._relativeOffset.x * skinSprite.width;
+            float distY = attr._relativeOffset.y * skinSprite.height;
             
             float offsetX = 0;
             float offsetY = 0;
             switch (attr._placement) {
             case Placement.LEFT:
-                offsetX = -0.5f + shpatsel.width * 0.5f;
+                offsetX = -0.5f + skinSprite.width * 0.5f;
                 break;
  			case Placement.TOP_RIGHT:
-                offsetX = 0.5f - shpatsel.width * 0.5f;
-			    offsetY = 0.5f - shpatsel.height * 0.5f;
+                offsetX = 0.5f - skinSprite.width * 0.5f;
+			    offsetY = 0.5f - skinSprite.height * 0.5f;
                 break;
             case Placement.TOP:
-			    offsetY = 0.5f - shpatsel.height * 0.5f;
+			    offsetY = 0.5f - skinSprite.height * 0.5f;
                 break;
             default: break;
             }      
             
-            shpatsel.SetOffset(new Vector3(offsetX + distX, offsetY + distY));
+            skinSprite.SetOffset(new Vector3(offsetX + distX, offsetY + distY));
             
             if (attr._isAnimatedFace) {
-                _faceSprite = shpatsel;
+                _faceSprite = skinSprite;
                 Sprite.AnimCompleteDelegate animCompleteDelegate = new Sprite.AnimCompleteDelegate(onAnimationComplete);
                 _faceSprite.SetAnimCompleteDelegate(animCompleteDelegate);
             }

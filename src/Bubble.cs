@@ -375,8 +375,8 @@ public class Bubble : LevelObject
 				projObjScript._direction.Normalize();
 			}
 
-			float mineAngle = Mathf.Atan2(projObjScript._direction.x, projObjScript._direction.y) * Mathf.Rad2Deg;
-			projObj.transform.rotation = Quaternion.Euler(0, 0, -mineAngle + 360);
+			float projectileAngle = Mathf.Atan2(projObjScript._direction.x, projObjScript._direction.y) * Mathf.Rad2Deg;
+			projObj.transform.rotation = Quaternion.Euler(0, 0, -projectileAngle + 360);
 
 			projObjScript._maxScale = _projectileSize;
 			projObjScript._speed = _projectileSpeed;
@@ -565,8 +565,8 @@ public class Bubble : LevelObject
 	{
 		var hitDirection3d = new Vector3(hitDirection.x, hitDirection.y, 0.0f);
 		
-		var mineAngle = Mathf.Atan2(hitDirection.y, hitDirection.x) * Mathf.Rad2Deg;
-		var rotation = Quaternion.Euler(0, 0, mineAngle);
+		var smearAngle = Mathf.Atan2(hitDirection.y, hitDirection.x) * Mathf.Rad2Deg;
+		var rotation = Quaternion.Euler(0, 0, smearAngle);
 		
 		_smearEffect.emit (transform.position + hitDirection3d * force, rotation);
 	}

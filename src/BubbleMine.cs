@@ -210,10 +210,10 @@ public class BubbleMine : LevelObject
 	}
 	private void CreateSmear(Vector2 hitDirection, float force)
 	{
-		Vector3 cameraDirection = new Vector3(hitDirection.x, hitDirection.y, 0);
+		Vector3 hitDirection3d = new Vector3(hitDirection.x, hitDirection.y, 0);
 		Quaternion rotation = Quaternion.Euler(0, 0, Mathf.Atan2(hitDirection.y, hitDirection.x) * Mathf.Rad2Deg);
 
-		_smearEffect.emit(base.transform.position + cameraDirection * force * 2f, rotation, this._transform.localScale.x * 0.3f);
+		_smearEffect.emit(base.transform.position + hitDirection3d * force * 2f, rotation, this._transform.localScale.x * 0.3f);
 	}
 	void Die()
 	{

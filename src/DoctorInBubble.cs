@@ -256,9 +256,9 @@ public class DoctorInBubble : MonoBehaviour
         //Do horizontal panic-shaking before escaping
         if (_deathTimer > 1.2f && _deathTimer < _pauseBeforeEscape)
         {
-            Vector3 lookingAtPos = _transform.localPosition;
-            lookingAtPos.x = UnityEngine.Random.Range(-0.02f,0.02f);
-            _transform.localPosition = lookingAtPos;
+            Vector3 shakePos = _transform.localPosition;
+            shakePos.x = UnityEngine.Random.Range(-0.02f,0.02f);
+            _transform.localPosition = shakePos;
         }
     }
 

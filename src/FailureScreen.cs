@@ -93,9 +93,9 @@ public class FailureScreen : MonoBehaviour {
 
 		//If the player has clicked during the zoom in/out/pause process, then we skip the rest of the zoom, not the FAILURE process
 		if (_speedUpProcess) {
-			float cutoffTimeIThink = _zoomPause + _zoomTime;
-			if (_timer < cutoffTimeIThink && _timer > _zoomTime) {
-				_startTime -= cutoffTimeIThink - _timer;
+			float zoomOutStartTime = _zoomPause + _zoomTime;
+			if (_timer < zoomOutStartTime && _timer > _zoomTime) {
+				_startTime -= zoomOutStartTime - _timer;
 			}
 		}
 

@@ -135,8 +135,8 @@ public class GravityTumbler : MonoBehaviour {
 			return timeSinceLastNotification;
 		}
 		
-		Vector3 gravity = Physics.gravity.normalized;
-		float angle = Mathf.Atan2(gravity.y, gravity.x);
+		Vector3 gravityDir = Physics.gravity.normalized;
+		float angle = Mathf.Atan2(gravityDir.y, gravityDir.x);
 		
 		// check whether we're coming from - to +
 		if (Mathf.Sign(angle) != Mathf.Sign(_lastGravityAngleNotificated)

@@ -123,9 +123,9 @@ public class JumpPlayer : MonoBehaviour
 		_trailRenderer.enabled = true;
 		
 		int ownLayer = LayerMask.NameToLayer("Player");
-		int noClickLayer = LayerMask.NameToLayer("Collectable");
+		int collectableLayer = LayerMask.NameToLayer("Collectable");
 		
-		Physics.IgnoreLayerCollision(ownLayer, noClickLayer);
+		Physics.IgnoreLayerCollision(ownLayer, collectableLayer);
 		_noClickZone = Pause.getGameObject().collider.bounds;
 		
 		_knockBackEffect = KnockbackEffect.instance;
@@ -241,20 +241,20 @@ public class JumpPlayer : MonoBehaviour
 			
 			// early abort if the collision is to shallow
 			Vector3 rayDir = -cp.normal;
-			int _playerMask = LayerMask.NameToLayer("Player");
-			_playerMask = 1 << _playerMask;
-			_playerMask = ~_playerMask;
+			int nonPlayerMask = LayerMask.NameToLayer("Player");
+			nonPlayerMask = 1 << nonPlayerMask;
+			nonPlayerMask = ~nonPlayerMask;
 			
-			RaycastHit ah;
-			if(Physics.Raycast(checkPos, rayDir, out ah, 1f, _playerMask)){
-				float vecAngle = Vector3.Angle(ah.normal, _lastVelocity.normalized) - 90f;
+			RaycastHit surfaceHit;
+			if(Physics.Raycast(checkPos, rayDir, out surfaceHit, 1f, nonPlayerMask)){
+				float vecAngle = Vector3.Angle(surfaceHit.normal, _lastVelocity.normalized) - 90f;
 				if(vecAngle>-_inboundAngleRange && vecAngle<_inboundAngleRange){
 					return;
 				}
 			}
 
 			if (collisionInfo.collider.gameObject.layer == LayerMask.NameToLayer("Solid")
-					&& !Physics.Raycast(transform.position, _lastVelocity.normalized, out ah, 2f, _playerMask)) {
+					&& !Physics.Raycast(transform.position, _lastVelocity.normalized, out surfaceHit, 2f, nonPlayerMask)) {
 				// Corner Sliding!
 				_cornerSlidingCollider = collisionInfo.collider;
 				
@@ -409,9 +409,9 @@ public class JumpPlayer : MonoBehaviour
 					changeState(State.FALLING);
 				}
 			}else if(_state.Equals(State.FALLING)){
-				Vector3 hit;
+				Vector3 groundNormal;
 				
-				if(_rigidbody.velocity.magnitude <= _stillVelocity && findGround(out hit)){
+				if(_rigidbody.velocity.magnitude <= _stillVelocity && findGround(out groundNormal)){
 					_numGroundTouches++;
 					changeState(State.IDLE);
 				}
@@ -475,9 +475,9 @@ public class JumpPlayer : MonoBehaviour
 			if(base.rigidbody.velocity.magnitude > _stillVelocity){
 				changeState(State.FALLING);
 			}else{
-				Vector3 hit;
-				if(findGround(out hit)){
-					float _angle = Mathf.Atan2(hit.x, hit.y) * Mathf.Rad2Deg;
+				Vector3 groundNormal;
+				if(findGround(out groundNormal)){
+					float _angle = Mathf.Atan2(groundNormal.x, groundNormal.y) * Mathf.Rad2Deg;
 					_angle = 360f - _angle;
 					_transform.rotation = Quaternion.Euler(0f, 0f, _angle);;
 				}else{

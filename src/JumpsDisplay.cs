@@ -24,20 +24,20 @@ public class JumpsDisplay : ParDisplay_Animating {
 		
 		textPos_OneNumber = _text.transform.position;
 		
-		Transform oneNumber = transform.Find("oneNumber");
-		if(oneNumber != null)
-			textPos_OneNumber = oneNumber.position;
+		Transform anchor = transform.Find("oneNumber");
+		if(anchor != null)
+			textPos_OneNumber = anchor.position;
 		
-		oneNumber = transform.Find("twoNumbers");
-		if(oneNumber != null)
-			textPos_TwoNumbers = oneNumber.position;
+		anchor = transform.Find("twoNumbers");
+		if(anchor != null)
+			textPos_TwoNumbers = anchor.position;
 		
-		oneNumber = transform.Find("threeNumbers");
-		if(oneNumber != null)
-			textPos_ThreeNumbers = oneNumber.position;
+		anchor = transform.Find("threeNumbers");
+		if(anchor != null)
+			textPos_ThreeNumbers = anchor.position;
 		
-		Vector3 Oke = _text.transform.localScale * 0.7f; Oke.z = 1;
-		scale_ThreeNumbers = Oke;
+		Vector3 threeNumbersScale = _text.transform.localScale * 0.7f; threeNumbersScale.z = 1;
+		scale_ThreeNumbers = threeNumbersScale;
 	}
 	
 	public void Show(int jumps, int par)

@@ -119,7 +119,7 @@ public class LevelCollectionFloor : ClickableButton
 				int previousSeed = Random.seed;
 				Random.seed = floor + 33;
 				
-				Transform temp;
+				Transform wall;
 				
 				
 				string floortheme = "Default";
@@ -135,10 +135,10 @@ public class LevelCollectionFloor : ClickableButton
 				
 				// left wall
 				{
-					temp = gameObject.transform.Find("Wall_Left");
+					wall = gameObject.transform.Find("Wall_Left");
 				
 					
-					_wallLeft = ((GameObject)temp.gameObject).GetComponent<EasySprite>();
+					_wallLeft = ((GameObject)wall.gameObject).GetComponent<EasySprite>();
 					
 					spriteName = WallSpriteNames[Mathf.Min((int)(Random.Range(0.0f, 1.0f) * (WallSpriteNames.Count)), WallSpriteNames.Count - 1)];
 					
@@ -149,9 +149,9 @@ public class LevelCollectionFloor : ClickableButton
 				
 				// right wall
 				{
-					temp = gameObject.transform.Find("Wall_Right");
+					wall = gameObject.transform.Find("Wall_Right");
 					
-					_wallRight = ((GameObject)temp.gameObject).GetComponent<EasySprite>();
+					_wallRight = ((GameObject)wall.gameObject).GetComponent<EasySprite>();
 					
 					spriteName = WallSpriteNames[Random.Range(0, WallSpriteNames.Count)];
 					
@@ -276,10 +276,10 @@ public class LevelCollectionFloor : ClickableButton
 			}
 		}
 		
-		Vector3 temp = obj.transform.localScale;
-		temp.x *= localScale.x;
-		temp.y *= localScale.y;
-		obj.transform.localScale = temp;
+		Vector3 scale = obj.transform.localScale;
+		scale.x *= localScale.x;
+		scale.y *= localScale.y;
+		obj.transform.localScale = scale;
 		
 		((Behaviour)easySprite).enabled = enabled;
 			
@@ -299,7 +299,7 @@ public class LevelCollectionFloor : ClickableButton
 		}
 	}
 	
-	const float MEDAL_COUNT_PERCENTAGE_TO_HAVE_TWEETS_VISIBLE = 0.1f;
+	const float MAX_ZOOM_ALPHA_FOR_TWEETS_VISIBLE = 0.1f;
 	
 	public void updateZoomAdapt(float alpha)
 	{
@@ -318,7 +318,7 @@ public class LevelCollectionFloor : ClickableButton
 		
 		foreach(GameObject tw in _tweets)
 		{
-			tw.active = (alpha <= MEDAL_COUNT_PERCENTAGE_TO_HAVE_TWEETS_VISIBLE);
+			tw.active = (alpha <= MAX_ZOOM_ALPHA_FOR_TWEETS_VISIBLE);
 		}
 	}
 	

@@ -279,9 +279,9 @@ public class LevelCollectionManager
 	
 	public int GetMedalCollectionPercentageOnFloor(string floorFileName, out string floorRealName)
 	{
-		bool boo = false;
+		bool isAllClear = false;
 		// This overload is for callers that do not need the all-clear flag.
-		return GetMedalCollectionPercentageOnFloor(floorFileName, out floorRealName, out boo);
+		return GetMedalCollectionPercentageOnFloor(floorFileName, out floorRealName, out isAllClear);
 	}
 	
 	public int GetMedalCollectionPercentageOnFloor(string floorFileName, out string floorRealName, out bool isAllClear)
@@ -370,10 +370,10 @@ public class LevelCollectionManager
 		
 		// Purchased floors are stored as one string of file names separated by '|', so a file name
 		// must not contain that character.
-		string che = PreviewLabs.PlayerPrefs.GetString("nonStandardCollections", string.Empty);	
-		if(!string.IsNullOrEmpty(che))
+		string boughtFloors = PreviewLabs.PlayerPrefs.GetString("nonStandardCollections", string.Empty);	
+		if(!string.IsNullOrEmpty(boughtFloors))
 		{
-			string[] all = che.Split(new char[]{'|'});	
+			string[] all = boughtFloors.Split(new char[]{'|'});	
 			if(all != null && all.Length > 0)
 			{
 				for(int i = 0; i < all.Length; i ++)
@@ -408,10 +408,10 @@ public class LevelCollectionManager
 			sb.Append(s + "|");
 		});
 		
-		string che = sb.ToString();
+		string boughtFloors = sb.ToString();
 		// Drops the trailing separator, so names a and b are stored as "a|b".
-		che = che.Substring(0, che.Length-1);
-		PreviewLabs.PlayerPrefs.SetString("nonStandardCollections", che);
+		boughtFloors = boughtFloors.Substring(0, boughtFloors.Length-1);
+		PreviewLabs.PlayerPrefs.SetString("nonStandardCollections", boughtFloors);
 		PreviewLabs.PlayerPrefs.Flush();
 	}
 	#endregion

@@ -356,10 +356,10 @@ public class LevelCollectionMenu : PageSliderMenu
 		
 		// spawn-platform
 		locationY += _pageSize;
-		Vector3 playerPos = _shopFloor.position;
-		playerPos.y = locationY;
+		Vector3 shopFloorPos = _shopFloor.position;
+		shopFloorPos.y = locationY;
 		
-		_shopFloor.position = playerPos;
+		_shopFloor.position = shopFloorPos;
 
 	
 		string score = _totalScore.ToString();

@@ -195,8 +195,8 @@ public class LevelGraphics : LevelObject
         //Set all needed layers, including children
         int guiLayer = LayerMask.NameToLayer("GUI");
         screen.layer = guiLayer; //We assume prefab is a container and not an actual UI-piece.
-        int childlen = screen.transform.childCount;
-        for (int i = 0; i < childlen; i++)
+        int childCount = screen.transform.childCount;
+        for (int i = 0; i < childCount; i++)
         {
             screen.transform.GetChild(i).gameObject.layer = guiLayer;
         }

@@ -263,8 +263,8 @@ public class LevelLoader : MonoBehaviour
             XmlNode BackgroundName = n.SelectSingleNode("@BACKGROUND_NAME");
             XmlNode OtherAttributes = n.SelectSingleNode("@OTHER");
 
-            Transform l = Instantiate(getPrefabFromString(type)) as Transform;
-            Vector3 v3 = l.position;
+            Transform instance = Instantiate(getPrefabFromString(type)) as Transform;
+            Vector3 v3 = instance.position;
 
             if (X != null)
             {
@@ -274,9 +274,9 @@ public class LevelLoader : MonoBehaviour
             {
                 v3.y = float.Parse(Y.InnerText, CultureInfo.InvariantCulture);
             }
-            l.position = v3;
+            instance.position = v3;
 
-            Vector3 v3s = l.localScale;
+            Vector3 v3s = instance.localScale;
 
             if (ScaleX != null)
             {
@@ -286,24 +286,24 @@ public class LevelLoader : MonoBehaviour
             {
                 v3s.y = float.Parse(ScaleY.InnerText, CultureInfo.InvariantCulture);
             }
-            l.localScale = v3s;
+            instance.localScale = v3s;
 
             if (Mass != null)
             {
-                l.rigidbody.mass = float.Parse(Mass.InnerText, CultureInfo.InvariantCulture);
+                instance.rigidbody.mass = float.Parse(Mass.InnerText, CultureInfo.InvariantCulture);
             }
 
-            Vector3 rotZQuat;
-            Quaternion quatThenRot = l.rotation;
-            rotZQuat = quatThenRot.eulerAngles;
+            Vector3 euler;
+            Quaternion quatThenRot = instance.rotation;
+            euler = quatThenRot.eulerAngles;
 
             if (RotationZ != null)
             {
-                rotZQuat.z = float.Parse(RotationZ.InnerText, CultureInfo.InvariantCulture);
+                euler.z = float.Parse(RotationZ.InnerText, CultureInfo.InvariantCulture);
             }
-            l.rotation = Quaternion.Euler(rotZQuat);
+            instance.rotation = Quaternion.Euler(euler);
 
-            LevelObject lo = l.GetComponent(typeof(LevelObject)) as LevelObject;
+            LevelObject lo = instance.GetComponent(typeof(LevelObject)) as LevelObject;
 
             if (SpriteName != null)
             {
@@ -345,11 +345,11 @@ public class LevelLoader : MonoBehaviour
             if (lo._type == LevelObjectType.HINGE || lo._type == LevelObjectType.MOTOR)
             {
                 RaycastHit hit;
-                Vector3 test = lo.transform.position - Vector3.forward * 1.5f;
+                Vector3 rayOrigin = lo.transform.position - Vector3.forward * 1.5f;
                 int guiLayerIndex = LayerMask.NameToLayer("GUI");
                 int layerMask = 1 << guiLayerIndex;
                 layerMask = ~layerMask;
-                if (Physics.Raycast(test, Vector3.forward, out hit, 2f, layerMask))
+                if (Physics.Raycast(rayOrigin, Vector3.forward, out hit, 2f, layerMask))
                 {
                     LevelObject hinged = hit.transform.gameObject.GetComponent(typeof(LevelObject)) as LevelObject;
                     if (hinged._type == LevelObjectType.BLOCK || hinged._type == LevelObjectType.BREAKABLE)
@@ -400,14 +400,14 @@ public class LevelLoader : MonoBehaviour
             }
         }
 
-        CachedParticle[] parthos = FindObjectsOfType(typeof(CachedParticle)) as CachedParticle[];
-        if (parthos != null && parthos.Length > 0)
+        CachedParticle[] cachedParticles = FindObjectsOfType(typeof(CachedParticle)) as CachedParticle[];
+        if (cachedParticles != null && cachedParticles.Length > 0)
         {
-            for (int i = 0; i < parthos.Length; i++)
+            for (int i = 0; i < cachedParticles.Length; i++)
             {
-                if (parthos[i].gameObject != null)
+                if (cachedParticles[i].gameObject != null)
                 {
-                    parthos[i].gameObject.SetActiveRecursively(false);
+                    cachedParticles[i].gameObject.SetActiveRecursively(false);
                 }
             }
         }

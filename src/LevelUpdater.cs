@@ -291,7 +291,7 @@ public sealed class LevelUpdater : MonoBehaviour
 		PiecesSocial.Instance.ReportBufferedAchivements("LevelUpdater::levelClear()");
 		_scoreCounter.SetActiveRecursively(false);
 		_parDisplay.Hide();
-		bool is_new_high_score = false;
+		bool parMet = false;
 		int numJumps = 0;
 
 		JumpPlayer player = _thePlayer;
@@ -302,7 +302,7 @@ public sealed class LevelUpdater : MonoBehaviour
 		else
 		{
 			numJumps = player.GetNumJumps();
-			is_new_high_score = numJumps <= _currentPar;
+			parMet = numJumps <= _currentPar;
 		}
 		
 		_jumpsDisplay.Show(numJumps, _currentPar);
@@ -320,7 +320,7 @@ public sealed class LevelUpdater : MonoBehaviour
 		ScoreSystem.GetInstance().SetShowing(false);
 
 		int oldHighScore = SaveSystem.getHighScore(_currentLevelCollectionKey, _currentLevel);
-		SaveSystem.saveLevel(_currentLevelCollectionKey, _currentLevel, baseScore + WeightedBonusScore, starsScored, is_new_high_score, true);
+		SaveSystem.saveLevel(_currentLevelCollectionKey, _currentLevel, baseScore + WeightedBonusScore, starsScored, parMet, true);
 
 		Thread.Sleep(0);
 		_successScreen.show(starsScored, baseScore, oldHighScore, numJumps, _currentPar, longEffectDelay, _currentLevelCollectionKey, _treasuresCollected);
@@ -487,10 +487,10 @@ public sealed class LevelUpdater : MonoBehaviour
 		_slowMusicTimer = Mathf.Clamp(_slowMusicTimer, 0, 1);
 		
 		float shifted_pitch = 0.8f;
-		float twoDigitCutoff = 861; //perfect lowpass for heavy bass
-		float fivethousandCutoff = 12000; // barely affects the music
+		float slowedCutoff = 861; //perfect lowpass for heavy bass
+		float normalCutoff = 12000; // barely affects the music
 		_musicSource._audioSource.pitch = Mathf.Lerp(1, shifted_pitch, _slowMusicTimer);
-		_musicAudioFilter.cutoffFrequency = Mathf.Lerp(fivethousandCutoff, twoDigitCutoff, _slowMusicTimer);
+		_musicAudioFilter.cutoffFrequency = Mathf.Lerp(normalCutoff, slowedCutoff, _slowMusicTimer);
 		
 		_musicAudioFilter.enabled = _slowMusicTimer > 0;
 	}

@@ -386,9 +386,9 @@ public class OtherTitlesMenu : MonoBehaviour
 			for(int i = 0; i < possibleSpotlightTitles.Count; i++)
 			{
 				bool excluded = false;
-				foreach(string setting in filteredTitles)
+				foreach(string filteredTitle in filteredTitles)
 				{
-					if(setting == possibleSpotlightTitles[i])
+					if(filteredTitle == possibleSpotlightTitles[i])
 					{
 						excluded = true;
 						break;
@@ -431,7 +431,7 @@ public class OtherTitlesMenu : MonoBehaviour
         
 		if(_loadedBlueprints.Count > 0)
 		{
-			bool hasUsedSpotlight = true;
+			bool spotlightUnused = true;
 			List<OtherTitlesTitle> titlesToLoadUp = new List<OtherTitlesTitle>();
 			foreach(OtherTitleBlueprint OTB in _loadedBlueprints)
 			{
@@ -459,11 +459,11 @@ public class OtherTitlesMenu : MonoBehaviour
 				}
 				
 				OtherTitlesTitle OTT = null;
-				if(hasUsedSpotlight && _spotlightTitle != null && (_spotlightTitle.ID == OTB.ID)
+				if(spotlightUnused && _spotlightTitle != null && (_spotlightTitle.ID == OTB.ID)
                     && _spotlightTitle.Texture != null)
 				{
 					OTT = _spotlightTitle;
-					hasUsedSpotlight = false;
+					spotlightUnused = false;
 					titlesToLoadUp.Insert(0, OTT);
 				}
 				else

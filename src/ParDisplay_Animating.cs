@@ -31,21 +31,21 @@ public class ParDisplay_Animating : MonoBehaviour {
 	protected virtual void Update () {
 		_timer += RealTime.deltaTime;
 		
-		float moveUpTime = 0f;
+		float shownAmount = 0f;
 		
 		if(_timer >= _totalDisplayTime)	{
 			gameObject.SetActiveRecursively(false);
 		}
 		else if(_timer >= (_totalDisplayTime - _transitionTime))	{
-			moveUpTime = (_totalDisplayTime - _timer) / _transitionTime;
+			shownAmount = (_totalDisplayTime - _timer) / _transitionTime;
 		}
 		else if(_timer >= _transitionTime)	{
-			moveUpTime = 1f;
+			shownAmount = 1f;
 		}
 		else if(_timer >= 0f) {
-			moveUpTime = _timer / _transitionTime;
+			shownAmount = _timer / _transitionTime;
 		}
 		
-		transform.position = _defaultPosition + (_transitionDir * moveUpTime * _offsetWhenShowing);
+		transform.position = _defaultPosition + (_transitionDir * shownAmount * _offsetWhenShowing);
 	}
 }

@@ -28,8 +28,8 @@ public sealed class ParDisplay_Fixed : MonoBehaviour {
 		
 		_shownPos = new Vector3(transform.position.x, transform.position.y, _posZ);
 		//Move it out of screen
-		Vector3 y = _shownPos + Vector3.up * 5f; 
-		transform.position = _hiddenPos = new Vector3(y.x, y.y, _posZ);
+		Vector3 raisedPos = _shownPos + Vector3.up * 5f; 
+		transform.position = _hiddenPos = new Vector3(raisedPos.x, raisedPos.y, _posZ);
 		_hidden = true;
 	}
 	

@@ -97,7 +97,7 @@ public class PlayerLevelClear : MonoBehaviour
                 _smoke.active = true;
 			}
 			
-			float distance = 0;
+			float xVelocity = 0;
 			float scaleRate = 1f;
 			
 			if (_timer < _approachStart)
@@ -109,9 +109,9 @@ public class PlayerLevelClear : MonoBehaviour
 				
 				float approachTimer = _approachStart - _timer;
 				
-				distance = (approachTimer * horizontalRate);
+				xVelocity = (approachTimer * horizontalRate);
 				
-				_zRotation -= Mathf.Sign (distance) * dt * _zRotationScale;
+				_zRotation -= Mathf.Sign (xVelocity) * dt * _zRotationScale;
 			}
 			else
 			{
@@ -129,8 +129,8 @@ public class PlayerLevelClear : MonoBehaviour
 				scaleRate *= scaleRate * scaleRate * scaleRate * scaleRate * scaleRate;
 				
 				float fallTimer = _timer - _approachStart;
-				distance = -_directionModifier * Mathf.Pow (fallTimer * 20f, 2f);
-				_targetRotation = -Mathf.Sign (distance) * 18f;
+				xVelocity = -_directionModifier * Mathf.Pow (fallTimer * 20f, 2f);
+				_targetRotation = -Mathf.Sign (xVelocity) * 18f;
 				if (_zRotation < _targetRotation)
 				{
 					_zRotation = Mathf.Min (_zRotation + (_zRotationScale * dt * 3f), _targetRotation);
@@ -150,7 +150,7 @@ public class PlayerLevelClear : MonoBehaviour
 			_scale.y = _scale.x;
 			_transform.localScale = _scale;
 
-			_transform.Translate (distance * dt, _yVelocity * dt, 0, Space.World);
+			_transform.Translate (xVelocity * dt, _yVelocity * dt, 0, Space.World);
 			_transform.rotation = Quaternion.Euler (0, 0, _zRotation);
 			
 			_smoke.transform.Rotate (0, 0, 150f * dt);

@@ -30,11 +30,11 @@ public class PositionAtScreenHorizontalEdge : MonoBehaviour
 		}
 		
 		// Determine the width of the screen in world units
-		float zeroPoint = Camera.main.ScreenToWorldPoint(Vector3.zero).x;
-		float screenWidthInPoints = Camera.main.ScreenToWorldPoint(new Vector3(Screen.width, 0f, 0f)).x;
+		float leftEdgeX = Camera.main.ScreenToWorldPoint(Vector3.zero).x;
+		float rightEdgeX = Camera.main.ScreenToWorldPoint(new Vector3(Screen.width, 0f, 0f)).x;
 		// Example: with the camera at x 10, a world width of 20, the right edge and an offset of
 		// -1, the object lands at x 19. The offset is not mirrored for the left edge.
-		float screenWidth = screenWidthInPoints - zeroPoint;
+		float screenWidth = rightEdgeX - leftEdgeX;
 		
 		//and modify its horizontal position by taking cam pos half screenwidth and applying an On Screen X Offset
 		Vector3 pos = this.transform.position;

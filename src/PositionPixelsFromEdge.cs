@@ -131,24 +131,24 @@ public class PositionPixelsFromEdge : MonoBehaviour
 		yOffset += offset.y;
 
 		// Determine the width of the screen in world units
-		Vector3 screenPos = Camera.main.ScreenToWorldPoint(new Vector3(xOffset, yOffset, 0.0f));
+		Vector3 worldPos = Camera.main.ScreenToWorldPoint(new Vector3(xOffset, yOffset, 0.0f));
 		
 		// Example: RIGHT with Offset.x -50 on a 1024-wide screen converts pixel 974 to world
 		// space. An axis set to NOTHING keeps its original world value instead.
 		if(this.XAlign == XAlignment.NOTHING)
 		{
-			screenPos.x = myOriginalWorldPosition.x;
+			worldPos.x = myOriginalWorldPosition.x;
 		}
 
 		if(this.YAlign == YAlignment.NOTHING)
 		{
 		
-			screenPos.y = myOriginalWorldPosition.y;
+			worldPos.y = myOriginalWorldPosition.y;
 		}
 		//reset it's z position also
-		screenPos.z = (myOriginalWorldPosition.z);
+		worldPos.z = (myOriginalWorldPosition.z);
 		
-		this.transform.position = screenPos;
+		this.transform.position = worldPos;
 	}
 
 	#endregion

@@ -372,23 +372,23 @@ public static class SaveSystem
             _levelCollectionSaves.Add(requestedLevelCollectionKey, new LevelSave[requestedLevelIndex + 1]);
         }
 
-        LevelSave[] array = (_levelCollectionSaves[requestedLevelCollectionKey] as LevelSave[]);
-        if (array.Length <= requestedLevelIndex)
+        LevelSave[] levelSaves = (_levelCollectionSaves[requestedLevelCollectionKey] as LevelSave[]);
+        if (levelSaves.Length <= requestedLevelIndex)
         {
-            LevelSave[] newArray = array;
-            array = new LevelSave[requestedLevelIndex + 1];
-            newArray.CopyTo(array, 0);
+            LevelSave[] oldLevelSaves = levelSaves;
+            levelSaves = new LevelSave[requestedLevelIndex + 1];
+            oldLevelSaves.CopyTo(levelSaves, 0);
         }
 
         for (int i = 0; i <= requestedLevelIndex; ++i)
         {
-            if (array[i] == null)
+            if (levelSaves[i] == null)
             {
-                array[i] = new LevelSave();
+                levelSaves[i] = new LevelSave();
             }
         }
 
-        _levelCollectionSaves[requestedLevelCollectionKey] = array;
+        _levelCollectionSaves[requestedLevelCollectionKey] = levelSaves;
     }
 
     /// <summary>
@@ -476,8 +476,8 @@ public static class SaveSystem
                 }
             }
 
-            string achFloorGUID = string.Empty;
-            int percentCompleted_MedalCollection = LevelCollectionManager.Instance.GetMedalCollectionPercentageOnFloor(levelCollectionKey, out achFloorGUID);
+            string floorRealName = string.Empty;
+            int percentCompleted_MedalCollection = LevelCollectionManager.Instance.GetMedalCollectionPercentageOnFloor(levelCollectionKey, out floorRealName);
             if (-1 != percentCompleted_MedalCollection)
             {
                 if (percentCompleted_MedalCollection >= 100)
@@ -514,7 +514,7 @@ public static class SaveSystem
     {
         int totalScore = 0;
         int floorScore = 0;
-        int floorCounter = 0;
+        int floorIndex = 0;
         foreach (DictionaryEntry entry in _levelCollectionSaves)
         {
             LevelSave[] levels = entry.Value as LevelSave[];
@@ -537,12 +537,12 @@ public static class SaveSystem
             {
                 if (Leaderboard_ID_Floors != null)
                 {
-                    floorCounter = Array.IndexOf(Leaderboard_Floor_Keys, entry.Key as string);
-                    if (floorCounter >= 0 && floorCounter < Leaderboard_ID_Floors.Length)
+                    floorIndex = Array.IndexOf(Leaderboard_Floor_Keys, entry.Key as string);
+                    if (floorIndex >= 0 && floorIndex < Leaderboard_ID_Floors.Length)
                     {
-                        string floorLeaderboardID = Leaderboard_ID_Floors[floorCounter];
+                        string floorLeaderboardID = Leaderboard_ID_Floors[floorIndex];
                         UpdateLeaderboard_Floor(floorLeaderboardID, floorScore);
-                        DEBUG_SOCIAL_EDITOR(string.Format("Total score for floor {0} ({1}) is {2}", floorCounter, floorLeaderboardID, floorScore));
+                        DEBUG_SOCIAL_EDITOR(string.Format("Total score for floor {0} ({1}) is {2}", floorIndex, floorLeaderboardID, floorScore));
                     }
                 }
             }

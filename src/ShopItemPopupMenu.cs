@@ -166,12 +166,12 @@ public class ShopItemPopupMenu : MonoBehaviour
             }
             else
             {
-                string name = thumbnail.name;
+                string prefabName = thumbnail.name;
 
                 thumbnail = Instantiate(thumbnail) as GameObject;
                 thumbnail.transform.position = _thumbNail.transform.position;
                 thumbnail.transform.parent = _thumbNail.transform;
-                thumbnail.name = name;
+                thumbnail.name = prefabName;
                 
                 SpriteLoader.sortDrawingOrder(true);
             }

@@ -220,14 +220,14 @@ public class ShopMenu : PageSliderMenu {
 				iter++;
 			}
 
-			FloatingAnimation hb = _restorerItem.GetComponentInChildren<FloatingAnimation>();
-			ScaleAnimation hc = _restorerItem.GetComponentInChildren<ScaleAnimation>();
+			FloatingAnimation restorerFloating = _restorerItem.GetComponentInChildren<FloatingAnimation>();
+			ScaleAnimation restorerScaling = _restorerItem.GetComponentInChildren<ScaleAnimation>();
 
-			if (hb != null) {
-				hb._timeOffset = 0.2f * iter;
+			if (restorerFloating != null) {
+				restorerFloating._timeOffset = 0.2f * iter;
 			}
-			if (hc != null) {
-				hc._timeOffset = 0.2f * iter;
+			if (restorerScaling != null) {
+				restorerScaling._timeOffset = 0.2f * iter;
 			}
 		}
 		//- - end animation offset - - - - 
@@ -605,11 +605,11 @@ public class ShopMenu : PageSliderMenu {
 			if (child == null){
 				continue;
 			}
-			GameObject temp = child.gameObject;
-			if (temp == null) 
+			GameObject childObject = child.gameObject;
+			if (childObject == null) 
 				continue;
-			if (temp.GetComponent<ShopMenuItem>()==null) {
-				temp.SetActiveRecursively(active);
+			if (childObject.GetComponent<ShopMenuItem>()==null) {
+				childObject.SetActiveRecursively(active);
 			}
 		}
 	}

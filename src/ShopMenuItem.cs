@@ -62,12 +62,12 @@ public abstract class ShopMenuItem : ClickableButton {
 		if (_iconSprite == null) {
 			Transform icon = transform.FindChild("icon");
 			if (icon != null) {
-				EasySprite It = icon.gameObject.GetComponent<EasySprite>();
-				if (It == null) {
+				EasySprite iconSprite = icon.gameObject.GetComponent<EasySprite>();
+				if (iconSprite == null) {
 					Debug.LogError("ShopMenuItem property _iconSprite was not set and noone could " +
 					               "be found as child of prefab !");
 				} else {
-					_iconSprite = It;
+					_iconSprite = iconSprite;
 				}
 			} else {
 				Debug.LogError("ShopMenuItem property _iconSprite was not set and noone could " +

@@ -45,12 +45,12 @@ public class Treasure : MonoBehaviour
 		_hits = 3;
 		_destroyedEffect = ParticleSystemManager.getEmitter(ParticleSystemType.TREASURE_DESTROYED);
 		_collectedEffect = ParticleSystemManager.getEmitter(ParticleSystemType.TREASURE_COLLECTED);
-		int w;
+		int spriteIndex;
 		// A single random index picks both the sprite name and its y offset, so _spriteYOffset
 		// needs at least as many entries as _spriteNames.
-		w = Random.Range(0, _spriteNames.Length);
-		_sprite._initialOffset.y = _spriteYOffset[w];
-		_sprite.initSprite (_spriteNames[w]);
+		spriteIndex = Random.Range(0, _spriteNames.Length);
+		_sprite._initialOffset.y = _spriteYOffset[spriteIndex];
+		_sprite.initSprite (_spriteNames[spriteIndex]);
 		_playsSoundsScript = GetComponent<PlaysSoundsAdvanced>();
 		
 		if (_playsSoundsScript != null)

@@ -63,8 +63,8 @@ public class TreasureCounter : PositionPixelsFromEdge
 		
 		float spaceOutsideEdge = UnityEngine.Screen.width + 350;
 		
-		Vector3 OutsdeEdge2 = Camera.main.ScreenToWorldPoint(new Vector3(spaceOutsideEdge, 0, 0));
-		_xPosition_Hidden = OutsdeEdge2.x;
+		Vector3 hiddenEdgePoint = Camera.main.ScreenToWorldPoint(new Vector3(spaceOutsideEdge, 0, 0));
+		_xPosition_Hidden = hiddenEdgePoint.x;
 		
 		SetPosition(_xPosition_Hidden);
 		

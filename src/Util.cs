@@ -55,16 +55,16 @@ public class Util
             var DotRightFrom = Vector2.Dot(FromVector.XY(), Right.XY());
             DotDestFrom = Mathf.Clamp(DotDestFrom, -1f, 1f);
             var AngleFrom = Mathf.Acos(DotDestFrom);
-            var DotRightDir = Mathf.Acos(DotRightFrom);
-            if (DotRightDir > Mathf.PI * 0.5f)
+            var AngleRightFrom = Mathf.Acos(DotRightFrom);
+            if (AngleRightFrom > Mathf.PI * 0.5f)
                 AngleFrom *= -1.0f;
             return inRadians? AngleFrom: AngleFrom * Mathf.Rad2Deg;
         }
 
      public static Vector3 CalculateDeflection(Vector3 CurrentVelocity,float Elasticity,Vector3 CollisionNormal)
         {
-            Vector3 Vnormal = Vector3.Reflect(CurrentVelocity, CollisionNormal);
-            return Vnormal * Elasticity;
+            Vector3 Reflected = Vector3.Reflect(CurrentVelocity, CollisionNormal);
+            return Reflected * Elasticity;
         }
 
     }
