@@ -118,8 +118,8 @@ public class Bubble : LevelObject
 		_bubbleBurstSprite.setShowing(false);
 		_bubbleBurstSprite.enabled = false;
 
-		_smearEffect = (gameObject.transform.Find("SmearParticleSystem") as Transform).GetComponent<CachedParticleEmitter>();
-		_numSmearsMax = (gameObject.transform.Find("SmearParticleSystem") as Transform).GetComponent<ObjectCache>()._numberOfSlots;
+		_smearEffect = gameObject.transform.Find("SmearParticleSystem").GetComponent<CachedParticleEmitter>();
+		_numSmearsMax = gameObject.transform.Find("SmearParticleSystem").GetComponent<ObjectCache>()._numberOfSlots;
 
 		var scale = _transform.localScale;
 		scale.y = scale.x;
@@ -127,7 +127,7 @@ public class Bubble : LevelObject
 		
 		_gravityPower = Mathf.Clamp01(_gravityPower);
 
-		_pushSounds = (_transform.Find("PushSounds") as Transform).GetComponent<PlaysSounds>();
+		_pushSounds = _transform.Find("PushSounds").GetComponent<PlaysSounds>();
 		_playsSoundsScript = GetComponent<PlaysSounds>();
 		
 		if (_playsSoundsScript == null)
@@ -527,7 +527,7 @@ public class Bubble : LevelObject
 		}else
 		{
 			var hitDir = (Vector2)(-rigidbody.velocity.normalized);
-			rigidbody.AddForce( (Vector3)(hitDir * 2.0f), ForceMode.Impulse);
+			rigidbody.AddForce( hitDir * 2.0f, ForceMode.Impulse);
 			_doctor.hurt();
 			CameraShake.StartShake(Camera.main, .33f, .2f, .08f);
 		}
@@ -644,7 +644,7 @@ public class Bubble : LevelObject
 		transform.localScale = new Vector3(scale, scale, 1);
 
 		_useProjectiles = bool.Parse(attributes["USE_PROJECTILES"] as string);
-		_projectileSpawnDirection = (SpawnDirection)(int)System.Enum.Parse(typeof(SpawnDirection),attributes["PROJECTILE_SPAWN_DIRECTION"] as string);
+		_projectileSpawnDirection = (SpawnDirection)System.Enum.Parse(typeof(SpawnDirection),attributes["PROJECTILE_SPAWN_DIRECTION"] as string);
 		_projectileCircleSpawnDegree = float.Parse(attributes["PROJECTILE_CIRCLE_SPAWN_DEGREE"] as string, CultureInfo.InvariantCulture);
 		_projectileSpawnInterval = float.Parse(attributes["PROJECTILE_SPAWN_INTERVAL"] as string, CultureInfo.InvariantCulture);
 		_projectileSpeed = float.Parse(attributes["PROJECTILE_SPEED"] as string, CultureInfo.InvariantCulture);
@@ -654,7 +654,7 @@ public class Bubble : LevelObject
 		_projectileVibrateAmount = float.Parse(attributes["PROJECTILE_VIBRATE_AMOUNT"] as string, CultureInfo.InvariantCulture);
 
 		_usePush = bool.Parse(attributes["USE_PUSH"] as string);
-		_pushBaseIntervalOn = (BaseIntervalOn)(int)System.Enum.Parse(typeof(BaseIntervalOn),attributes["PUSH_BASE_INTERVAL_ON"] as string);
+		_pushBaseIntervalOn = (BaseIntervalOn)System.Enum.Parse(typeof(BaseIntervalOn),attributes["PUSH_BASE_INTERVAL_ON"] as string);
 		_pushInterval = float.Parse(attributes["PUSH_INTERVAL"] as string, CultureInfo.InvariantCulture);
 		_pushForcePower = float.Parse(attributes["PUSH_FORCE_POWER"] as string, CultureInfo.InvariantCulture);
 		_pushAnticipationTime = float.Parse(attributes["PUSH_ANTICIPATION_TIME"] as string, CultureInfo.InvariantCulture);

@@ -138,26 +138,26 @@ public class LevelCollectionFloor : ClickableButton
 					wall = gameObject.transform.Find("Wall_Left");
 				
 					
-					_wallLeft = ((GameObject)wall.gameObject).GetComponent<EasySprite>();
+					_wallLeft = wall.gameObject.GetComponent<EasySprite>();
 					
 					spriteName = WallSpriteNames[Mathf.Min((int)(Random.Range(0.0f, 1.0f) * (WallSpriteNames.Count)), WallSpriteNames.Count - 1)];
 					
 					_wallLeft._spriteManagerLayer = SpriteLayer.MENU;
 					_wallLeft.initSprite(spriteName);
-					((Behaviour)_wallLeft).enabled = true;
+					_wallLeft.enabled = true;
 				}
 				
 				// right wall
 				{
 					wall = gameObject.transform.Find("Wall_Right");
 					
-					_wallRight = ((GameObject)wall.gameObject).GetComponent<EasySprite>();
+					_wallRight = wall.gameObject.GetComponent<EasySprite>();
 					
 					spriteName = WallSpriteNames[Random.Range(0, WallSpriteNames.Count)];
 					
 					_wallRight._spriteManagerLayer = SpriteLayer.MENU;
 					_wallRight.initSprite(spriteName);
-					((Behaviour)_wallRight).enabled = true;
+					_wallRight.enabled = true;
 					
 					_wallRight.transform.RotateAroundLocal(Vector3.up, Mathf.PI);
 				}
@@ -179,7 +179,7 @@ public class LevelCollectionFloor : ClickableButton
 					}
 					Transform client = SetExtraSprite((ExtraSpriteIndex)i,
 						                        spriteName,
-						(Vector2)Vector3.one,
+						Vector3.one,
 						enabled,
 						offset );
 					
@@ -205,7 +205,7 @@ public class LevelCollectionFloor : ClickableButton
 						SetExtraSprite( client,
 							           (ExtraSpriteIndex)i,
 							            LeftRightSpriteNames[leftSpriteIndex],
-							(Vector2)Vector3.one,
+							Vector3.one,
 							           enabled,
 							            offset,
 						               false
@@ -281,7 +281,7 @@ public class LevelCollectionFloor : ClickableButton
 		scale.y *= localScale.y;
 		obj.transform.localScale = scale;
 		
-		((Behaviour)easySprite).enabled = enabled;
+		easySprite.enabled = enabled;
 			
 		if(index > ExtraSpriteIndex.right_2)
 		{

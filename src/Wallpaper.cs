@@ -51,8 +51,8 @@ public class Wallpaper : LevelObject
 		TiledSprite tiledSprite = GetComponent<TiledSprite>();
 		// Both colors are read back from the strings getOtherAttributes wrote under backColor and
 		// frontColor. The background sprite is recolored here if Awake has already created it.
-		_backColor =  (Color)Util.StringUtils.StringToColor(attributes["backColor"] as string);
-		tiledSprite.setTintColor((Color)Util.StringUtils.StringToColor(attributes["frontColor"] as string)); 
+		_backColor =  Util.StringUtils.StringToColor(attributes["backColor"] as string);
+		tiledSprite.setTintColor(Util.StringUtils.StringToColor(attributes["frontColor"] as string)); 
 
 		if (_backgroundSprite != null)
 		{
