@@ -8,9 +8,8 @@ public class AnimateOnceSpriteParticle : SpriteAlphaFadeCachedParticle
 {
 	void Start() 
 	{
-		Sprite.AnimCompleteDelegate finishedAnim = animationOver;
 		// The completion callback is registered once at Start and serves every later reuse.
-		_sprite.sprite.SetAnimCompleteDelegate(finishedAnim);
+		_sprite.sprite.SetAnimCompleteDelegate(animationOver);
 	}
 	
 	private void animationOver()

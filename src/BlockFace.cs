@@ -326,8 +326,7 @@ public class BlockFace : AttributeSpriteNameStorer {
             
             if (attr._isAnimatedFace) {
                 _faceSprite = skinSprite;
-                Sprite.AnimCompleteDelegate animCompleteDelegate = new Sprite.AnimCompleteDelegate(onAnimationComplete);
-                _faceSprite.SetAnimCompleteDelegate(animCompleteDelegate);
+                _faceSprite.SetAnimCompleteDelegate(onAnimationComplete);
             }
         } 
     }

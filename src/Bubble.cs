@@ -151,24 +151,23 @@ public class Bubble : LevelObject
 		if (_health > 0)
 		{
 			var dt = Time.deltaTime;
-			var ut = Time.deltaTime;
 			
 			// If this object is using either projectile, mine or push abilities then check how to use those.
 			if(!Pause.isPaused && passedGetReadyScene)
 			{
 				if (_usePush)
 				{
-					PushAbilityUpdate(ut);
+					PushAbilityUpdate(dt);
 				}
 
 				if (_useProjectiles)
 				{
-					SpawnProjectileUpdate(ut);
+					SpawnProjectileUpdate(dt);
 				}
 
 				if (_useMines)
 				{
-					SpawnMineUpdate(ut);
+					SpawnMineUpdate(dt);
 				}
 			}
 

@@ -54,8 +54,7 @@ public class FadeInOutSprite : EasySprite
 			// As factor approaches 1, alpha rises to full and scale shrinks toward 1.
 			float factor = Mathf.Clamp01(0.0741f + (_timer / _fadeInDuration));
 			transform.localScale = Vector3.one * (1f + (1f-factor) * 0.2f);
-			Color c = Color.Lerp(_clearColor, Color.white, factor);
-			setColor(c);
+			setColor( Color.Lerp(_clearColor, Color.white, factor) );
 		}
 		else if( prevTime <= _fadeInDuration )
 		{

@@ -267,8 +267,7 @@ public class JumpPlayer : MonoBehaviour
 			_knockBackEffect.transform.position = cp.point;
 			float _angle = Mathf.Atan2(cp.normal.y, cp.normal.x) * Mathf.Rad2Deg + 270f;
 			
-			Quaternion _rotation = Quaternion.Euler(0f, 0f, _angle);
-			_knockBackEffect.transform.rotation = _rotation;
+			_knockBackEffect.transform.rotation = Quaternion.Euler(0f, 0f, _angle);
 			CameraShake.StartShake(Camera.main, 0.05f, 0.07f, 0.07f);
 			_knockBackEffect.show();
 			

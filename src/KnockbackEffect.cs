@@ -12,8 +12,7 @@ public class KnockbackEffect : MonoBehaviour {
 		
 		_sprite = SpriteLoader.addSprite("captainKnockbackEffect", gameObject, false, 1f, 1f, 0, true, 0);
 		
-		Sprite.AnimCompleteDelegate _del = onAnimationOver;
-		_sprite.SetAnimCompleteDelegate(_del);
+		_sprite.SetAnimCompleteDelegate(onAnimationOver);
 		_sprite.drawLayer = 20;
 		
 		_sprite.SetOffset(new Vector3(0f, 0.5f, 0f));

@@ -293,9 +293,7 @@ public class LevelLoader : MonoBehaviour
                 instance.rigidbody.mass = float.Parse(Mass.InnerText, CultureInfo.InvariantCulture);
             }
 
-            Vector3 euler;
-            Quaternion quatThenRot = instance.rotation;
-            euler = quatThenRot.eulerAngles;
+            Vector3 euler = instance.rotation.eulerAngles;
 
             if (RotationZ != null)
             {
@@ -358,8 +356,7 @@ public class LevelLoader : MonoBehaviour
                         HingeJoint hj = hinged.gameObject.AddComponent(typeof(HingeJoint)) as HingeJoint;
                         hj.axis = Vector3.forward;
                         Vector3 anchor = hinged.transform.InverseTransformPoint(lo.transform.position);
-                        Vector3 noz = new Vector3(anchor.x, anchor.y, 0);
-                        hj.anchor = noz;
+                        hj.anchor = new Vector3(anchor.x, anchor.y, 0);
                         if (lo._type == LevelObjectType.MOTOR)
                         {
                             Motor m = lo.GetComponent<Motor>();

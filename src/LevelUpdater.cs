@@ -308,9 +308,7 @@ public sealed class LevelUpdater : MonoBehaviour
 		_jumpsDisplay.Show(numJumps, _currentPar);
 		
 		int starsScored = 1;
-		int score = ScoreSystem.GetInstance().Score;
-
-		int baseScore = score;
+		int baseScore = ScoreSystem.GetInstance().Score;
 		if (baseScore >= gradeLevel3 && numJumps <= _currentPar)
 			starsScored = 3;
 		else if (baseScore >= gradeLevel2 || numJumps <= _currentPar)

@@ -97,8 +97,7 @@ public sealed class ParDisplay_Fixed : MonoBehaviour {
 			
 			//Try find the player
 
-			var foundObjects = FindSceneObjectsOfType(typeof(JumpPlayer)); 
-			JumpPlayer[] players = foundObjects as JumpPlayer[];
+			JumpPlayer[] players = FindSceneObjectsOfType(typeof(JumpPlayer)) as JumpPlayer[];
 			
 			if(players != null && players.Length > 0) {
 				if(players.Length > 1)

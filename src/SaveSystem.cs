@@ -574,8 +574,7 @@ public static class SaveSystem
         highScoreByte += ASCII_OFFSET;
         gradeByte += ASCII_OFFSET;
 
-        string ret = ((char)gradeByte).ToString() + ((char)highScoreByte).ToString();
-        return ret;
+        return ((char)gradeByte).ToString() + ((char)highScoreByte).ToString();
     }
 
     /// <summary>
