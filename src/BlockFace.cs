@@ -267,7 +267,7 @@ public class BlockFace : AttributeSpriteNameStorer {
                 spriteObject = _pupilTransform.gameObject;
             }
             
-            Sprite skinSprite = SpriteLoader.addSprite(attr._spriteName, spriteObject, true, 1, 1, 0, false, 0);
+            Sprite skinSprite = SpriteLoader.addSprite(attr._spriteName, spriteObject, true, 1, 1, (int)SpriteLayer.MAIN, false, 0);
 			if (attr._isPupils == true) {
 			    _pupilSprite = skinSprite;
 			}

@@ -15,7 +15,7 @@ public class BlockOutline {
  	}
 	
 	private Sprite CreateOutlineStretch(float width, float height, Vector3 border, string spriteName, GameObject client, Color color) {
-		Sprite spr = SpriteLoader.addSprite(spriteName, client, false, width, height, 0, false, 0);
+		Sprite spr = SpriteLoader.addSprite(spriteName, client, false, width, height, (int)SpriteLayer.MAIN, false, 0);
 		
 		// use direct references so we can have multiple distinct outlines
 		spr.drawLayer = 3;

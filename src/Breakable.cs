@@ -103,7 +103,7 @@ public class Breakable : MonoBehaviour
             size.x /= transform.localScale.x;
             size.y /= transform.localScale.y;
             // create sprite
-            Sprite sprite = SpriteLoader.addSprite( spriteName, gameObject, false, size.x, size.y, 0, false, 0 );
+            Sprite sprite = SpriteLoader.addSprite( spriteName, gameObject, false, size.x, size.y, (int)SpriteLayer.MAIN, false, 0 );
             _sprites.Add( sprite );
             
             // adjust sprite

@@ -42,7 +42,7 @@ public class DoctorInBubble : MonoBehaviour
         _transform.localScale = new Vector3(newScale,newScale,1f);
         
         //Create propellersprite
-        _propellerSprite = SpriteLoader.addSprite("propeller", gameObject, false, 1f, 1f, 0, true, 0);
+        _propellerSprite = SpriteLoader.addSprite("propeller", gameObject, false, 1f, 1f, (int)SpriteLayer.MAIN, true, 0);
         _propellerSprite.drawLayer = _sprite._drawLayer-1;
         _propellerSprite.SetOffset(new Vector3(0,-1.3f,0));
         _propellerSprite.PlayAnim("idle",false);

@@ -7,7 +7,7 @@ using UnityEngine;
 public sealed class ForceScreenNeverSleep : MonoBehaviour
 {
 	public void Awake(){
-		Screen.sleepTimeout = -1; // NEVER sleep (thanks to the kids complaining)
+		Screen.sleepTimeout = SleepTimeout.NeverSleep; // NEVER sleep (thanks to the kids complaining)
 		Thread.Sleep(0);
 		enabled = false;
 	}

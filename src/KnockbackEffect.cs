@@ -10,7 +10,7 @@ public class KnockbackEffect : MonoBehaviour {
 	void Start () {
 		_instance = this;
 		
-		_sprite = SpriteLoader.addSprite("captainKnockbackEffect", gameObject, false, 1f, 1f, 0, true, 0);
+		_sprite = SpriteLoader.addSprite("captainKnockbackEffect", gameObject, false, 1f, 1f, (int)SpriteLayer.MAIN, true, 0);
 		
 		_sprite.SetAnimCompleteDelegate(onAnimationOver);
 		_sprite.drawLayer = 20;

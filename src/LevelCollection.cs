@@ -125,13 +125,13 @@ public class LevelCollection
 				// that is not a number.
 				if (!(Enum.IsDefined(typeof(SpriteLayer), parsedMapFileInt)))
 				{
-					parsedMapFileInt = 999;
+					parsedMapFileInt = (int)SpriteLayer.INVALID;
 				}
 				_levelShopBlueprint._spriteMapFile = parsedMapFileInt;
 			}
 			else
 			{
-				_levelShopBlueprint._spriteMapFile = 999;
+				_levelShopBlueprint._spriteMapFile = (int)SpriteLayer.INVALID;
 			}
 			
 			innerNode = shopInfoNode.SelectSingleNode("@nameInSpriteMap");

@@ -52,7 +52,7 @@ public class LevelGraphics : LevelObject
             GameObject go = blocks[i];
             Transform t = go.transform;
 
-            Sprite s = SpriteLoader.addSprite(_solidSprite, gameObject, false, t.localScale.x, t.localScale.y, 1, false, 0);
+            Sprite s = SpriteLoader.addSprite(_solidSprite, gameObject, false, t.localScale.x, t.localScale.y, (int)SpriteLayer.BACKGROUND, false, 0);
             s.drawLayer = 100;
             s.SetOffset(t.position);
 
@@ -72,7 +72,7 @@ public class LevelGraphics : LevelObject
             false,
             t.localScale.x + (o / t.localScale.x),
             t.localScale.y + (o / t.localScale.y),
-            1,
+            (int)SpriteLayer.BACKGROUND,
             false,
             0);
         backdrop.drawLayer = 99;
@@ -131,7 +131,7 @@ public class LevelGraphics : LevelObject
             Vector2 pos = availablePositions[randIndex];
             
             //Create attribute sprite
-            Sprite sprite = SpriteLoader.addSprite(_attributeSprite, gameObject, false, 1, 1, 1, false, 0);
+            Sprite sprite = SpriteLoader.addSprite(_attributeSprite, gameObject, false, 1, 1, (int)SpriteLayer.BACKGROUND, false, 0);
             sprite.drawLayer = 50 + 5 + 50;
             sprite.SetOffset(pos);
             _sprites[i] = sprite;

@@ -62,7 +62,7 @@ public class Pause : MonoBehaviour
 			_instance._pauseButton.active = false;
 			CameraShake.TryPauseShake();
 		}
-        Screen.sleepTimeout = -2; // -2 == SleepTimeout.SystemSetting
+        Screen.sleepTimeout = SleepTimeout.SystemSetting;
 	}
 	
 	
@@ -98,7 +98,7 @@ public class Pause : MonoBehaviour
 			
             CameraShake.TryResumePausedShake();
 		}
-        Screen.sleepTimeout = GravityTumbler.IsUsingTilt ? -1 : -2; // -1 == SleepTimeout.NeverSleep -2 == SleepTimeout.SystemSetting
+        Screen.sleepTimeout = GravityTumbler.IsUsingTilt ? SleepTimeout.NeverSleep : SleepTimeout.SystemSetting;
 	}
 	
 	

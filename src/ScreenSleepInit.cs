@@ -10,9 +10,9 @@ public sealed class ScreenSleepInit : MonoBehaviour
 	public void Start ()
 	{
 		if(PreviewLabs.PlayerPrefs.GetBool("controlMethod",true)){
-			Screen.sleepTimeout = -1; // SleepTimeout.NeverSleep
+			Screen.sleepTimeout = SleepTimeout.NeverSleep;
 		}else{
-			Screen.sleepTimeout = -2; // SleepTimeout.SystemSetting
+			Screen.sleepTimeout = SleepTimeout.SystemSetting;
 		}
 		this.enabled = false;
 	}

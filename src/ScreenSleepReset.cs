@@ -19,6 +19,6 @@ public sealed class ScreenSleepReset : MonoBehaviour
 	public IEnumerator Start ()
 	{
 		yield return new WaitForSeconds(WaitSecs);
-		Screen.sleepTimeout = -2; // SleepTimeout.SystemSetting
+		Screen.sleepTimeout = SleepTimeout.SystemSetting;
 	}
 }

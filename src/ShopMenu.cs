@@ -196,7 +196,7 @@ public class ShopMenu : PageSliderMenu {
 
 			_restorerItem = item.gameObject.AddComponent<ShopMenuItem_Restorer>();
 			_restorerItem.IconSpriteName = "shopRestorePurchases";
-			_restorerItem.IconSpriteManagerIndex = 2;
+			_restorerItem.IconSpriteManagerIndex = (int)SpriteLayer.GUI;
 			_restorerItem.init();
 		}
         pageCount = Mathf.CeilToInt((loopCap + 1) / (float)_itemsPerPage);

@@ -211,10 +211,10 @@ public sealed class ShopMenuItem_Floor : ShopMenuItem {
 			// it but since string assignment doesn't return	anything we assign 
 			// in vice versa order	:)
 			IconSpriteName = _levelsShopBlueprint._nameInSpriteMap = "shopBox";
-			IconSpriteManagerIndex = _levelsShopBlueprint._spriteMapFile = 2;
+			IconSpriteManagerIndex = _levelsShopBlueprint._spriteMapFile = (int)SpriteLayer.GUI;
 		}
 		base.init();
-		_iconSprite._spriteManagerLayer = (SpriteLayer)((_levelsShopBlueprint._spriteMapFile != 999) ? _levelsShopBlueprint._spriteMapFile : 2);
+		_iconSprite._spriteManagerLayer = (SpriteLayer)((_levelsShopBlueprint._spriteMapFile != (int)SpriteLayer.INVALID) ? _levelsShopBlueprint._spriteMapFile : (int)SpriteLayer.GUI);
 		if (string.IsNullOrEmpty(_levelsShopBlueprint._displayName)) {
 			Debug.LogWarning(_xmlFileName + ".xml is not a valid ShopMenuItem since it has no " +
 			                 "DisplayName defined, and as such can't be indexed properly.");

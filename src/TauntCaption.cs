@@ -63,7 +63,7 @@ public class TauntCaption : MonoBehaviour
             const int minBossLevelCountUp = 5;
             if (currentLevel % 15 > minBossLevelCountUp)
             {
-                int levelsToBeBossLevel = 10 - currentLevel % 15;
+                int levelsToBeBossLevel = minLevelCountdown - currentLevel % 15;
 
                 float floorNum = LevelCollectionManager.Instance.GetFloorNumber(LevelUpdater._currentLevelCollectionKey);
                 int pseudoRandomNum = (int)(floorNum * 2) + currentLevel / 15;
@@ -78,9 +78,9 @@ public class TauntCaption : MonoBehaviour
         const int treasuresToShowSkip = 30;
         int minTreasuresTotalToDrawAttention = Mathf.Max(treasuresToShowSkip, 0);
         int currentTreasures = PreviewLabs.PlayerPrefs.GetInt("treasures", 0);
-        if (currentTreasures % 50 > minTreasuresTotalToDrawAttention)
+        if (currentTreasures % SkipButton.SKIP_COST > minTreasuresTotalToDrawAttention)
         {
-            int treasuresLeft = 50 - currentTreasures % 50;
+            int treasuresLeft = SkipButton.SKIP_COST - currentTreasures % SkipButton.SKIP_COST;
             string plural = "s";
             if (treasuresLeft == 1) plural = string.Empty;
             return "Only " + treasuresLeft + " more treasure" + plural + " until next skip amount!";

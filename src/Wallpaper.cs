@@ -19,7 +19,7 @@ public class Wallpaper : LevelObject
 		base.Awake();
 
         Vector2 spriteSize = Vector2.one;
-        _backgroundSprite = SpriteLoader.addSprite(_backgroundSpriteName, gameObject, false, spriteSize.x, spriteSize.y, 1, false, 0);
+        _backgroundSprite = SpriteLoader.addSprite(_backgroundSpriteName, gameObject, false, spriteSize.x, spriteSize.y, (int)SpriteLayer.BACKGROUND, false, 0);
 		_backgroundSprite.SetColor(_backColor);
 		// Draw layer -100 and the z of 3 set below are fixed for every wallpaper.
 		_backgroundSprite.drawLayer = -100;
