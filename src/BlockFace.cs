@@ -1,6 +1,5 @@
 using UnityEngine;
 using System.Collections;
-using System.Runtime.InteropServices;
 
 [RequireComponent(typeof(ParticlesOnCollision))]
 [RequireComponent(typeof(PlaysSoundsAdvanced))]
@@ -35,7 +34,7 @@ public class BlockFace : AttributeSpriteNameStorer {
         public bool _isAnimatedFace;
         public bool _isPupils;
         
-        public Attribute(string spriteName, [Optional, DefaultParameterValue(Placement.CENTER)]Placement placement,
+        public Attribute(string spriteName, Placement placement = Placement.CENTER,
 		                 Vector2 relativeOffset = new Vector2(), bool useSpriteHeight = false, bool isAnimatedFace = false, bool isPupils = false) {
             _spriteName = spriteName;
             _placement = placement;

@@ -621,7 +621,7 @@ public class Bubble : LevelObject
 			_pushForcePower.ToString(CultureInfo.InvariantCulture),
 			_pushAnticipationTime.ToString(CultureInfo.InvariantCulture),
 			_pushForceRadius.ToString(CultureInfo.InvariantCulture),
-			System.Enum.Parse(typeof(BaseIntervalOn), _pushBaseIntervalOn.ToString()).ToString(),
+			_pushBaseIntervalOn.ToString(),
 			_mineSpawnInterval.ToString(CultureInfo.InvariantCulture),
 			_mineSpeed.ToString(CultureInfo.InvariantCulture),
 			_mineStartSize.ToString(CultureInfo.InvariantCulture),
@@ -632,7 +632,7 @@ public class Bubble : LevelObject
 			_useMines.ToString(),
 			_mineMinDistance.ToString(CultureInfo.InvariantCulture),
 			_mineMaxDistance.ToString(CultureInfo.InvariantCulture),
-			System.Enum.Parse(typeof(SpawnDirection), _projectileSpawnDirection.ToString()).ToString(),
+			_projectileSpawnDirection.ToString(),
 			_projectileCircleSpawnDegree.ToString(CultureInfo.InvariantCulture)
 		});
 	}

@@ -44,7 +44,7 @@ public class Cage : MonoBehaviour
 		// Randomize what seconds it calls on:
 		var randSeed = Random.seed;
 		Random.seed = (int)(Time.deltaTime);
-		_callForHelpTime = (1) + Random.Range(_callForHelpMinTime, _callForHelpMaxTime);
+		_callForHelpTime = 1 + Random.Range(_callForHelpMinTime, _callForHelpMaxTime);
 		Random.seed = randSeed;
 	}
 

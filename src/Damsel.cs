@@ -94,7 +94,7 @@ public class Damsel : MonoBehaviour
 		// Randomize what seconds it calls on:
 		var randSeed = Random.seed;
 		Random.seed = (int)(Time.deltaTime);
-		_callForHelpTime = (1) + Random.Range(_callForHelpMinTime, _callForHelpMaxTime);
+		_callForHelpTime = 1 + Random.Range(_callForHelpMinTime, _callForHelpMaxTime);
 		Random.seed = randSeed;
 	}
 
@@ -178,8 +178,6 @@ public class Damsel : MonoBehaviour
 		}
 
 		PiecesSocial.Instance.UpdateAndReport("grp.crush100damsels", 1.0, false);
-
-		_isDeadOrCollected = true;
 
 		if(_playsSoundsScript)
 		{

@@ -478,7 +478,7 @@ public class JumpPlayer : MonoBehaviour
 				if(findGround(out groundNormal)){
 					float _angle = Mathf.Atan2(groundNormal.x, groundNormal.y) * Mathf.Rad2Deg;
 					_angle = 360f - _angle;
-					_transform.rotation = Quaternion.Euler(0f, 0f, _angle);;
+					_transform.rotation = Quaternion.Euler(0f, 0f, _angle);
 				}else{
 					changeState(State.FALLING);
 				}

@@ -201,7 +201,7 @@ public class LevelCollectionMenu : PageSliderMenu
 		
 			int currentFloor = Mathf.Clamp(Mathf.FloorToInt((-_pages.position.y - 2.0f) / _pageSize) + 1, 0, _loadedCollections.Count - 1);
 		
-			_glitterEmitter.transform.localPosition = new Vector3(_glitterOffsetX, currentFloor * _pageSize - 2.56f - 0.0f, -5.0f);
+			_glitterEmitter.transform.localPosition = new Vector3(_glitterOffsetX, currentFloor * _pageSize - 2.56f, -5.0f);
 			
 			_glitterEmitter.enabled = _loadedCollections[currentFloor].getMedalCollectionPercentage() >= 100 && _selectedFloor == null;
 		}

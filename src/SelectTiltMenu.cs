@@ -35,7 +35,7 @@ public class SelectTiltMenu : MonoBehaviour {
 
         if (_selectedTransform != null) {
             float delta = RealTime.deltaTime;
-            _lightUpTimer += delta * (1f);
+            _lightUpTimer += delta;
             Vector3 scaleFactor = Vector2.one;
             _selectedTransform.localScale += scaleFactor * delta * 2;
             Color normalColor = new Vector4( 1f, 1f, 1f, 0f);

@@ -361,7 +361,7 @@ public class SuccessScreen : MonoBehaviour
 				
 					if(percentage >= 100)
 					{
-						string id = "grp.parF" + floor.TrimStart("f"[0]);
+						string id = "grp.parF" + floor.TrimStart('f');
 						ACHIVEMENT_DEBUG_EDITOR("in 100% of floor: " + floor);
 						PiecesSocial.Instance.UpdateAndReport( id, 100, false);
 					}
