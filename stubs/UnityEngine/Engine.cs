@@ -12,7 +12,6 @@ namespace UnityEngine
 	{
 		internal static readonly List<GameObject> objects = new List<GameObject>();
 		internal static readonly List<Object> destroyQueue = new List<Object>();
-		static readonly List<KeyValuePair<Object, float>> destroyLater = new List<KeyValuePair<Object, float>>();
 		static readonly Dictionary<string, Action> scenes = new Dictionary<string, Action>();
 		static readonly List<Routine> routines = new List<Routine>();
 		static readonly Dictionary<string, MethodInfo> methods = new Dictionary<string, MethodInfo>();
@@ -147,12 +146,6 @@ namespace UnityEngine
 			Resume(r => !(r.wait is WaitForFixedUpdate) && !(r.wait is WaitForEndOfFrame));
 			ForLive(b => { if (b.started) Call(b, "LateUpdate", null); });
 			Resume(r => r.wait is WaitForEndOfFrame);
-			foreach (var later in destroyLater.ToArray())
-				if (Time.time >= later.Value)
-				{
-					destroyLater.Remove(later);
-					Object.Destroy(later.Key);
-				}
 			foreach (Object o in destroyQueue.ToArray())
 				DestroyNow(o);
 			destroyQueue.Clear();
@@ -195,7 +188,6 @@ namespace UnityEngine
 			}
 			objects.Clear();
 			destroyQueue.Clear();
-			destroyLater.Clear();
 			routines.Clear();
 			contacts.Clear();
 			scenes.Clear();
@@ -227,17 +219,6 @@ namespace UnityEngine
 		}
 
 		internal static void Register(GameObject go) { objects.Add(go); }
-
-		internal static Type FindType(string name)
-		{
-			foreach (Assembly a in AppDomain.CurrentDomain.GetAssemblies())
-			{
-				Type t = a.GetType(name) ?? a.GetType("UnityEngine." + name);
-				if (t != null)
-					return t;
-			}
-			return null;
-		}
 
 		internal static Component[] TypedArray(Type type, IEnumerable<Component> items)
 		{
@@ -445,7 +426,6 @@ namespace UnityEngine
 
 		// ---- destruction ----
 
-		internal static void DestroyLater(Object obj, float when) { destroyLater.Add(new KeyValuePair<Object, float>(obj, when)); }
 
 		internal static void DestroyNow(Object obj)
 		{

@@ -209,7 +209,6 @@ namespace UnityEngine
 				return go.GetComponent(type);
 			return type.IsInstanceOfType(o) ? o : null;
 		}
-		public static T Load<T>(string path) where T : Object { return Load(path, typeof(T)) as T; }
 		public static Object LoadAssetAtPath(string path, Type type) { return Load(path, type); }
 		/// <summary>Forgets the assets made on demand (they are made again when loaded).</summary>
 		public static void UnloadUnusedAssets() { made.Clear(); }

@@ -302,11 +302,6 @@ namespace UnityEngine
 			return v + q.w * t + Vector3.Cross(u, t);
 		}
 
-		public static float Dot(Quaternion a, Quaternion b)
-		{
-			return a.x * b.x + a.y * b.y + a.z * b.z + a.w * b.w;
-		}
-
 		public override bool Equals(object other)
 		{
 			if (!(other is Quaternion))
@@ -363,7 +358,6 @@ namespace UnityEngine
 			return new Color(a.r + (b.r - a.r) * t, a.g + (b.g - a.g) * t, a.b + (b.b - a.b) * t, a.a + (b.a - a.a) * t);
 		}
 
-		public static implicit operator Vector4(Color c) { return new Vector4(c.r, c.g, c.b, c.a); }
 		public static implicit operator Color(Vector4 v) { return new Color(v.x, v.y, v.z, v.w); }
 
 		// Util.StringUtils.StringToColor parses this format back.
@@ -399,12 +393,6 @@ namespace UnityEngine
 		{
 			this.center = center;
 			this.extents = size * 0.5f;
-		}
-
-		public Vector3 size
-		{
-			get { return extents * 2f; }
-			set { extents = value * 0.5f; }
 		}
 
 		public Vector3 min { get { return center - extents; } }
