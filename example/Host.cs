@@ -1,7 +1,6 @@
 // The host's part: what the engine player does for the scripts. It registers the scenes, serves the
 // resources, runs the frame loop and turns typed commands into a player's input and the physics contacts.
 using System;
-using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
 using System.Linq;

@@ -1,6 +1,5 @@
 // Achievements and leaderboards and the other-titles menu, run through the example as a player
 // does, and the achievement rules they rest on.
-using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
 using System.Linq;

@@ -352,7 +352,6 @@ public static partial class Scenes
 		return go;
 	}
 
-	/// <summary>A TextMesh with its renderer (for scripts that show, hide or colour it).</summary>
 	/// <summary>A clickable button: a box that ButtonClicker's rays hit, a sprite, and the button script.</summary>
 	static T Button<T>(Transform parent, string name, string sprite, float x, float y) where T : ClickableButton
 	{
