@@ -338,16 +338,7 @@ public class PlaysSoundsAdvanced : MonoBehaviour {
 			Debug.LogWarning("PlaysSoundsAdvanced => Warning: No point in hooking a sound if you don't want to know when the hook releases !");
 		}
 		
-		//A hook still running is released first, so its callback is not lost
-		Action earlierAction = _isHooked ? _hookAction : null;
-		_isHooked = false;
-		if(earlierAction != null)
-			earlierAction();
-		
-		_hookAction = whenDone;
-		_hookThroughDisabled = updateThroughDisable;
-		_hookFunc = whenUpdate;
-		_hookTimer = 0f;
+		StartHook(updateThroughDisable, whenUpdate, whenDone);
 		
 		PlaySound(soundName, soundCategory, stopIfPlaying, false, out _hookMaxTime);
 		if(_hookMaxTime > 0f)
@@ -467,14 +458,12 @@ public class PlaysSoundsAdvanced : MonoBehaviour {
 		}
 	}
 	
-	public void PlayHookedRandomSound(bool updateThroughDisable, HookTimeUpdateFunc whenUpdate, Action whenDone, string soundCategory, bool stopIfPlaying, float timePercentage = 1f)
+	/// <summary>
+	/// Starts a hooked play's hook: a hook still running is released first, so its callback is not
+	/// lost, then the new callback and settings are stored and the hook timer starts from zero.
+	/// </summary>
+	private void StartHook(bool updateThroughDisable, HookTimeUpdateFunc whenUpdate, Action whenDone)
 	{
-		if(whenDone == null)
-		{
-			Debug.LogWarning("PlaysSoundsAdvanced => Warning: No point in hooking a sound if you don't want to know when the hook releases !");
-		}
-		
-		//A hook still running is released first, so its callback is not lost
 		Action earlierAction = _isHooked ? _hookAction : null;
 		_isHooked = false;
 		if(earlierAction != null)
@@ -484,6 +473,16 @@ public class PlaysSoundsAdvanced : MonoBehaviour {
 		_hookThroughDisabled = updateThroughDisable;
 		_hookFunc = whenUpdate;
 		_hookTimer = 0f;
+	}
+	
+	public void PlayHookedRandomSound(bool updateThroughDisable, HookTimeUpdateFunc whenUpdate, Action whenDone, string soundCategory, bool stopIfPlaying, float timePercentage = 1f)
+	{
+		if(whenDone == null)
+		{
+			Debug.LogWarning("PlaysSoundsAdvanced => Warning: No point in hooking a sound if you don't want to know when the hook releases !");
+		}
+		
+		StartHook(updateThroughDisable, whenUpdate, whenDone);
 		
 		PlayRandomSound(soundCategory, stopIfPlaying, false, out _hookMaxTime);
 		if(_hookMaxTime > 0f)
